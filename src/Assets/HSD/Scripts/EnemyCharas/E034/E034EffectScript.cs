@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Profiling;
+
+using Random = UnityEngine.Random;
+
+public class E034EffectScript : E031EffectScript
+{
+}

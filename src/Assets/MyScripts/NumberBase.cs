@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class NumberBaseEx
+{
+    public static void SetLocalPosition(this UnityEngine.Component c, NumberBase n)
+    {
+        if(c == null)
+        {
+            return;
+        }
+        c.transform.localPosition = n.CurrentValue;
+    }
+}

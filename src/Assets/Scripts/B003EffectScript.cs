@@ -1,0 +1,12 @@
+using UnityEngine;
+using Util;
+
+public class B003EffectScript : EffectBaseScript
+{
+  public SsSprite MainSprite;
+
+  public override void OnFrame()
+  {
+    base.OnFrame();
+  }
+}

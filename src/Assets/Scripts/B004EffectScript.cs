@@ -1,0 +1,8 @@
+using UnityEngine;
+using Util;
+
+public class B004EffectScript : EffectBaseScript
+{
+  public SsSprite MainSprite;
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using GameDataEnum;
+
+public class StageSelectorRoot : PrefabTableView {
+
+	protected override void OnStart() {
+		base.OnStart();
+        this.Init();
+	}
+}

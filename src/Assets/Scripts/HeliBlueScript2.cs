@@ -1,0 +1,11 @@
+using UnityEngine;
+using Util;
+
+public class B002Script : EnemyScript
+{
+  protected override void StandingFrame()
+  {
+  }
+
+
+}

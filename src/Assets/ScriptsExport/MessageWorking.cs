@@ -1,0 +1,6 @@
+using HSDLocalScene;
+
+public class MessageWorking : MessageWindowSetComponent
+{
+	
+}

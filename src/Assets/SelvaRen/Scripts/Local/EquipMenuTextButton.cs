@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using LitJson;
+using LanroNor;
+//------------------------------------------------------------------------------
+
+public class EqupMenuTextButton : LocalMono
+{
+	public EquipMenuScene EventSendTo;
+
+	//------------------------------------------------------------------------------
+	protected override void OnAwake()
+	{
+		base.OnAwake();
+		this.RegisterTouchProc ("MainTouch", (TouchProcessEvent e, int b) => {
+			this.EventSendTo.OnTouched(this.gameObject, e, b);
+		});
+	}
+
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class B011Script : B005Script {
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class B012Script : B002Script {
+}

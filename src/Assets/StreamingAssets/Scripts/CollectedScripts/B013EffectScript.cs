@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class B013EffectScript : B003EffectScript {
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class B013Script : B003Script {
+}

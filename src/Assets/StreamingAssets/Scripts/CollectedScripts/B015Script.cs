@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class B015Script : B009Script {
+}

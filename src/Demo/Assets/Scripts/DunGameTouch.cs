@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class DunGameTouch : LocalMono {
+
+    public StageDemoMaster TargetScene;
+    
+    protected override void OnAwake()
+    {
+        base.OnAwake();
+
+        RegisterPointTouchProc("MainTouch", TargetScene.GamePlayTouchProc);
+    }
+    
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SimpleCharaComponent : LocalMono
+{
+    public SsSprite CharMainSprite;
+    public SsSprite WeaponSprite;
+    public SsSprite ShieldSprite;
+
+}

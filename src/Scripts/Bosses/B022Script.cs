@@ -1,0 +1,4 @@
+using UnityEngine;
+public class B022Script : B010Script
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+public class B023Script : B010Script
+{
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+public class B024Script : B005Script
+{
+
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class B021EffectScript : EffectBaseScript
+{
+	public SsSprite MainSprite;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+public class B023BulletScript : B010BulletScript
+{
+
+}

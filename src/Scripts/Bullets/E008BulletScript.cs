@@ -1,0 +1,5 @@
+using UnityEngine;
+public class E008BulletScript:E003BulletScript
+{
+
+}

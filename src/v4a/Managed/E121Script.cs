@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E121Script : E120Script
+{
+}

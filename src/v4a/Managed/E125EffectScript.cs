@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class E125EffectScript : EffectBaseScript
+{
+	public SsSprite MainSprite;
+}

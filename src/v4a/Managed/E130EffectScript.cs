@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class E130EffectScript : EffectBaseScript
+{
+	public SsSprite MainSprite;
+}

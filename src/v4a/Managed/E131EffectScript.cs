@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E131EffectScript : E130EffectScript
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E131Script : E130Script
+{
+}

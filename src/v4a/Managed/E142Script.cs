@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E142Script : E141Script
+{
+}

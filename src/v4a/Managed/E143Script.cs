@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E143Script : E140Script
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E144Script : E141Script
+{
+}

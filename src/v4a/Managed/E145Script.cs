@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E145Script : E140Script
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class E420Script : B001Script
+{
+}
