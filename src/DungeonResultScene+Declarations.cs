@@ -2,15 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using PortableTasks;
 using UniRx;
 
-using ItemsMaster;
-using CharactorMaster;
-using LvUpMaster;
-using AttributeParam;
-using SkillParam;
-using InitParamManage;
+using static ItemsMaster;
+using static CharactorMaster;
 
 public partial class DungeonResultScene : HSDLocalScene
 {

@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using PortableTasks;
 using UniRx;
 
-using ItemsMaster;
-using CharactorMaster;
-using LvUpMaster;
-using AttributeParam;
+using static ItemsMaster;
+using static CharactorMaster;
 
 public partial class DungeonResultScene : HSDLocalScene
 {

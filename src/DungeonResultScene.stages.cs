@@ -1,12 +1,9 @@
 using UnityEngine;
 
-using PortableTasks;
 using UniRx;
 
-using ItemsMaster;
-using CharactorMaster;
-using LvUpMaster;
-using AttributeParam;
+using static ItemsMaster;
+using static CharactorMaster;
 
 public partial class DungeonResultScene : HSDLocalScene
 {

@@ -5,11 +5,11 @@ using UniRx;
 
 public static class TupleExt
 {
-    public static List<Tuple<X, Y>> Merge<X,Y>(this List<Tuple<X , Y>> src, List<Tuple<X, Y>> op1)
+    public static List<UniRx.Tuple<X, Y>> Merge<X,Y>(this List<UniRx.Tuple<X , Y>> src, List<UniRx.Tuple<X, Y>> op1)
         where X : System.IComparable
         where Y : System.IComparable
     {
-        return  src.Aggregate(new List<Tuple<X, Y>>(),
+        return  src.Aggregate(new List<UniRx.Tuple<X, Y>>(),
             (res, el) =>
             {
                 foreach (var sec in op1)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LitJson;
-using PartsInDungeonScene;
 using UnityEngine;
 
 public class KikanFromShuren : DungeonResultStateBase

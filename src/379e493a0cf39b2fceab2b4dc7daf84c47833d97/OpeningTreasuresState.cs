@@ -1,5 +1,3 @@
-using Dice;
-using PartsInDungeonScene;
 using UnityEngine;
 
 public class OpeningTreasuresState : DungeonResultStateBase

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 using UniRx;
-using BCIAP;
 
 public class DebugScene : HSDLocalScene
 {

@@ -72,6 +72,6 @@ public class InBattleSkitMaster {
 
 	public InBattleSkitMaster() {
 		AllEntries = new List<InBattleSkitEntry>();
-		cache      = new Dictionary<Tuple<int,int>, InBattleSkitEntry>();
+		cache      = new Dictionary<UniRx.Tuple<int,int>, InBattleSkitEntry>();
 	}
 }

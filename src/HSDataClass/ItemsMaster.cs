@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using TypeMagic;
 
 /// アイテムマスタです
 /// 属性ごとのアイテムIDに注意！

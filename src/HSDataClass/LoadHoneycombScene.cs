@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using TypeMagic;
 using UniRx;
 
 /// マップの波データです。

@@ -181,9 +181,9 @@ public static class SystemExt
         return rand.Draw();
     }
 
-    public static List<Tuple<int, int>> ChooseAnyFromLeveledWeightedDef(this string source)
+    public static List<UniRx.Tuple<int, int>> ChooseAnyFromLeveledWeightedDef(this string source)
     {
-        var lst = new List<Tuple<int, int>>();
+        var lst = new List<UniRx.Tuple<int, int>>();
         if (string.IsNullOrEmpty(source))
         {
             return lst;
@@ -194,15 +194,15 @@ public static class SystemExt
             var nums = a.SplitToIntList(':');
             if (LocalRandom.Instance.Next(1024) < nums[2])
             {
-                lst.Add(Tuple.Create(nums[0], nums[1]));
+                lst.Add(UniRx.Tuple.Create(nums[0], nums[1]));
             }
         }
         return lst;
     }
 
-    public static List<Tuple<int, int>> SplitToIntTuple(this string source)
+    public static List<UniRx.Tuple<int, int>> SplitToIntTuple(this string source)
     {
-        var lst = new List<Tuple<int, int>>();
+        var lst = new List<UniRx.Tuple<int, int>>();
         if (string.IsNullOrEmpty(source))
         {
             return lst;
@@ -211,7 +211,7 @@ public static class SystemExt
         foreach (var a in ary)
         {
             var nums = a.SplitToIntList(':');
-            lst.Add(Tuple.Create(nums[0], nums[1]));
+            lst.Add(UniRx.Tuple.Create(nums[0], nums[1]));
         }
         return lst;
     }

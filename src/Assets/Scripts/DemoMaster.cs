@@ -1,5 +1,4 @@
 using UnityEngine;
-using Util;
 using System;
 
 public class DemoMaster : LocalMono

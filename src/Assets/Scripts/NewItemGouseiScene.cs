@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HomuCruiserLib;
-using LibDataMaster;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
 public class NewItemGouseiScene : HSDLocalScene

@@ -86,7 +86,7 @@ public class TacticsEntriesMaster
         Blue01
     }
 
-    static public void InitInstance(VELROLIXLocalScene scene)
+    static public void InitInstance(HSDLocalScene scene)
     {
         TheInstance = new TacticsEntriesMaster();
 

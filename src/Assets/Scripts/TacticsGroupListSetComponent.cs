@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TacticsEntry = TacticsEntriesMaster.TacticsEntry;
 using System;
 
 public class TacticsGroupListSetComponent
@@ -18,7 +17,7 @@ public class TacticsGroupListSetComponent
 
     private LocalState lState;
     private ImportTacticsGroup tg;
-    private VELROLIXLocalScene scene;
+    private HSDLocalScene scene;
     public System.Action WhenMovePage = () => { };
 
     /// <summary>
@@ -61,7 +60,7 @@ public class TacticsGroupListSetComponent
         lState = LocalState.Closing;
     }
 
-    public void OpenTacticsGroupSet(Dictionary<TacticsEntriesMaster.TacticsGroup, List<TacticsEntry>> source, VELROLIXLocalScene s)
+    public void OpenTacticsGroupSet(Dictionary<TacticsEntriesMaster.TacticsGroup, List<TacticsEntriesMaster.TacticsEntry>> source, HSDLocalScene s)
     {
         lState = LocalState.Listing;
 
@@ -142,7 +141,7 @@ public class TacticsGroupListSetComponent
         this.CloseButon.gameObject.SetActive(false);
         HeaderBanner.SetGameObjectActive(false);
         CaravanLvForMessageBanner.SetGameObjectActive(false);
-        List<TacticsEntry> entries = TacticsEntriesMaster.TheInstance.TacticsEntries[group];
+        List<TacticsEntriesMaster.TacticsEntry> entries = TacticsEntriesMaster.TheInstance.TacticsEntries[group];
         TacticsSet.OpenTacticsSet(entries, scene);
         WhenMovePage();
     }

@@ -1,4 +1,3 @@
-using HSDLocalScene;
 
 public class MessageWorking : MessageWindowSetComponent
 {

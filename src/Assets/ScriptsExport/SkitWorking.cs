@@ -1,8 +1,7 @@
-using HSDLocalScene;
 using UnityEngine;
 
 
-public class SkitWorking : HSDLocalScene.HSDLocalScene
+public class SkitWorking : HSDLocalScene
 {
 	private enum LocalState
 	{

@@ -15,13 +15,13 @@ public class CharaPersonalMaster {
     public string Name;
     public int StonePrice;
     public int[] Specials;
-    public List<Tuple<int, int>> SpecialInfo;
+    public List<UniRx.Tuple<int, int>> SpecialInfo;
 
     public CharShopPriceEntry(string n, int sp, params int[] ss) {
       this.Name = n;
       this.StonePrice = sp;
       this.Specials = ss;
-      this.SpecialInfo = new List<Tuple<int, int>>();
+      this.SpecialInfo = new List<UniRx.Tuple<int, int>>();
 
       for (int i = 0; i < this.Specials.Length; ++i) {
         var spNum = this.Specials[i];
@@ -30,11 +30,11 @@ public class CharaPersonalMaster {
           continue;
         }
 
-        this.SpecialInfo.Add(Tuple.Create(i, spNum));
+        this.SpecialInfo.Add(UniRx.Tuple.Create(i, spNum));
       }
 
       while(this.SpecialInfo.Count < 3) { // 最大3個なので、足りなかったら [0,0] で補完
-        this.SpecialInfo.Add(Tuple.Create(0, 0));
+        this.SpecialInfo.Add(UniRx.Tuple.Create(0, 0));
       }
     }
 

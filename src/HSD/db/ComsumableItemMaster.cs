@@ -91,7 +91,7 @@ public class ComsumableItemMaster {
     return result;
   }
 
-  public static string CreateSpecialsCostDescription(List<Tuple<int, int>> specialInfo) {
+  public static string CreateSpecialsCostDescription(List<UniRx.Tuple<int, int>> specialInfo) {
     var sb = new StringBuilder();
     foreach(var si in specialInfo) {
       var spEntry = ComsumableItemMaster.GetItemById(100 + si.Item1);
@@ -101,7 +101,7 @@ public class ComsumableItemMaster {
     return sb.ToString();
   }
 
-  public static bool CanUseSpecialsCost(List<Tuple<int, int>> specialInfo, HSDLocalDocuments doc) {
+  public static bool CanUseSpecialsCost(List<UniRx.Tuple<int, int>> specialInfo, HSDLocalDocuments doc) {
    foreach(var si in specialInfo) {
       if(doc.Specials[si.Item1] < si.Item2) {
         return false;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 
 
-using VELROLIX.RPG.Definition;
 
 
 public class GlobalMenuRoot : LocalMono

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using VELROLIXWorks;
 public class B021Script : EnemyScript, SubDEGObjectOwner
 {
 	enum B021State

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VELROLIXWorks;
 
 public class E003Script : EnemyScript, SubDEGObjectOwner
 {

@@ -73,7 +73,7 @@ public class B021BulletScript : BulletBaseScript
 		}
 	
 	}
-	public override void CollidedWithMainChar(MovingChara targetChar, VELROLIXCharaState state)
+	public override void CollidedWithMainChar(MovingChara targetChar, HSDCharaState state)
 	{
 		base.CollidedWithMainChar(targetChar, state);
 		LssProc.SetMeAndRendererEnable(ThisSprite, false);

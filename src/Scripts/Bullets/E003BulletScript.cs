@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using VELROLIXWorks;
 
 public class E003BulletScript : WoodArrowScript
 {
@@ -90,7 +89,7 @@ public class E003BulletScript : WoodArrowScript
 		vz = -BulletBaseScript.CalculateVxForShooting(-vx, gravityForBullet, theStage.MainChara.CurrentSpeed, vy);
 		speed.Set(vz, vy, 0);
 	}
-	public override void CollidedWithMainChar(MovingChara targetChar, VELROLIXCharaState state)
+	public override void CollidedWithMainChar(MovingChara targetChar, HSDCharaState state)
 	{
 		base.CollidedWithMainChar(targetChar, state);
 

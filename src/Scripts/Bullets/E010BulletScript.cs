@@ -41,7 +41,7 @@ public class E010BulletScript : BulletBaseScript
 		}
 	
 	}
-	public override void CollidedWithMainChar(MovingChara targetChar, VELROLIXCharaState state)
+	public override void CollidedWithMainChar(MovingChara targetChar, HSDCharaState state)
 	{
 		base.CollidedWithMainChar(targetChar, state);
 

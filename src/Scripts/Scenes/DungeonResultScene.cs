@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Global;
-using PaqHand;
-using PaqHand.Accessor;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Tutorial;
-using SkitData;
 
 public class DungeonResultFailedStateManager : BaseManager<DungeonResultScene, DungeonResultSceneFailedStates> {
     public DungeonResultFailedStateManager(DungeonResultScene t, DungeonResultSceneFailedStates s) : base(t, s) { }

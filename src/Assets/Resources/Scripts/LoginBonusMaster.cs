@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using System;
 public class LoginBonusMaster {

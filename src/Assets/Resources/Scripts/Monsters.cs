@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using System;
 using System.IO;
@@ -129,7 +128,7 @@ public class Monsters {
 				if (work3.Length > 1) {
 					var effectStr1 = work3[0].Replace("%", String.Empty);
 					var effectStr2 = work3[1].Replace("%", String.Empty);
-					data.WorkBuff = Tuple.Create( effectStr1.ToInt32(), effectStr2.ToInt32());
+					data.WorkBuff = UniRx.Tuple.Create( effectStr1.ToInt32(), effectStr2.ToInt32());
 				}
 			}
 			
@@ -300,7 +299,7 @@ public class Monsters {
 		public float WorkRegLightRatio;
 		public float WorkRegDarkRatio;
 		public int WorkGuard;
-		public Tuple<int, int> WorkBuff;
+		public UniRx.Tuple<int, int> WorkBuff;
 		
 		public BadStatusParam WorkBadStatus = new BadStatusParam();
 		

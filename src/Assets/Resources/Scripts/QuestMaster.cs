@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using System;
 using System.IO;
@@ -76,8 +75,8 @@ public class QuestMaster {
 	/// <param name="did">Did.</param>
 	/// <param name="doc">Document.</param>
 	/// <returns>Count of beat, count of require.</returns>
-	public static List<Tuple<int,int>> ProgressQuestBeatCount( int did, HSDLocalDocuments doc) {
-		var rc = new List<Tuple<int, int>>();
+	public static List<UniRx.Tuple<int,int>> ProgressQuestBeatCount( int did, HSDLocalDocuments doc) {
+		var rc = new List<UniRx.Tuple<int, int>>();
 		QuestMonsterIDs = new int[3];
 
 		
@@ -91,7 +90,7 @@ public class QuestMaster {
 				int requireBeatCount = args[1];
 				int beat = doc.GetMonsterBeatCountInDungeon( did, enemyId);
 				if( beat > requireBeatCount) beat = requireBeatCount;
-				rc.Add( Tuple.Create( beat, requireBeatCount));
+				rc.Add( UniRx.Tuple.Create( beat, requireBeatCount));
 			}
 		}
 		return rc;

@@ -5,7 +5,6 @@ using UniRx;
 using System;
 using System.IO;
 
-using HSDSerialize;
 
 using S = System.String;
 using V2 = UnityEngine.Vector2;
@@ -25,13 +24,13 @@ public static class StringExtForItem {
 	/// <summary>
 	/// Choose one int value by weight
 	/// </summary>
-	public static Tuple<int,int> ChooseOneFromWeightedAttrDef( this string source) {
+	public static UniRx.Tuple<int,int> ChooseOneFromWeightedAttrDef( this string source) {
 		string[] attrs = source.Split( ',');
-		var rc = new RandomChoose<Tuple<int,int>>( Tuple.Create(-1, -1));
+		var rc = new RandomChoose<UniRx.Tuple<int,int>>( UniRx.Tuple.Create(-1, -1));
 		foreach (var pwSpan in attrs) {
 			int[] pwArray= pwSpan.SplitToIntArray( ':');
 			if (pwArray.Length < 3) continue;
-			rc.RegisterChoice( Tuple.Create( pwArray[0], pwArray[1]), pwArray[2]);
+			rc.RegisterChoice( UniRx.Tuple.Create( pwArray[0], pwArray[1]), pwArray[2]);
 		}
 		return rc.Draw();
 	}
@@ -58,8 +57,8 @@ public static class StringExtForItem {
 
 	
 
-	public static List<Tuple<int,int>> ToFixedAttrAndLevels( this string source) {
-		var rc = new List<Tuple<int, int>>();
+	public static List<UniRx.Tuple<int,int>> ToFixedAttrAndLevels( this string source) {
+		var rc = new List<UniRx.Tuple<int, int>>();
 		if (source == null) return rc;
 		string[] attrs = source.Split(',');
 		if (attrs.Length == 1 && String.IsNullOrEmpty(attrs[0])) {
@@ -69,7 +68,7 @@ public static class StringExtForItem {
 		foreach (var attrStr in attrs) {
 			var pair = attrStr.SplitToIntArray( ':');
 			if (pair.Length < 2) continue;
-			var anAttr = new Tuple<int, int>(pair[0], pair[1]);
+			var anAttr = new UniRx.Tuple<int, int>(pair[0], pair[1]);
 			rc.Add( anAttr);
 		}
 		return rc;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEnum;
 
 public class StageSelectorRoot : PrefabTableView {
 

@@ -143,7 +143,7 @@ public class WindowPauseComponent : LocalMono
 		this.MainWindowSprite.SetPictAreaTemporaryForDigit("num03_10", 0, 552, 16, tv[0]);
 		this.MainWindowSprite.SetPictAreaTemporaryForDigit("nym03_1", 0, 552, 16, tv[1]);
 	}
-	public void SetActiveAndStart(string[] quests, string[] rewards, System.Collections.Generic.List<Tuple<int, int>> beatCProgress, bool CanRetire, HSDLocalScene scene)
+	public void SetActiveAndStart(string[] quests, string[] rewards, System.Collections.Generic.List<UniRx.Tuple<int, int>> beatCProgress, bool CanRetire, HSDLocalScene scene)
 	{
 		this.gameObject.SetActive(true);
 		this.canRetire = CanRetire;

@@ -1,5 +1,3 @@
-using LLF;
-using LLFUtils;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LLFUtils;
 
 /// <summary>
 /// 年齢確認ウィンドウ

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Prime31;
 
 [Serializable]
 public class HSDWoodBoxEntry : ItemBaseInterface, HCServerProvidedItem, ItemValuesEntry, ItemIconEntry, ItemSkillsEntry, ItemSellableEntry, ItemBoxGradeEntry, ItemDropReservedEntry, HoneycombObjectBase

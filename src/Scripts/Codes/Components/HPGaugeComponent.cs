@@ -1,5 +1,4 @@
 using System;
-using VELROLIX.RPG.Definition;
 using UnityEngine;
 
 public class HPGaugeComponent : LocalMono

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.IO;
 
 
-using VELROLIX.RPG.Definition;
 /// <summary>
 /// Global デバイスデータアクセサクラス。
 /// </summary>

@@ -1,4 +1,3 @@
-using SsAnimation2D;
 using System;
 using UnityEngine;
 

@@ -14,7 +14,7 @@ public class AttrGrowMaster
 
 	public static AttrGrowMaster TheInstance;
 
-	public static void InitInstance(HSDLocalScene.HSDLocalScene scene)
+	public static void InitInstance(HSDLocalScene scene)
 	{
 		TheInstance = new AttrGrowMaster ();
 

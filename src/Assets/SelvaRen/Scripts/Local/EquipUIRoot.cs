@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using LitJson;
-using LanroNor;
 
 // ================================================================================================
 // アイテムセル

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BC;
-using KParam;
 using LitJson;
 using UnityEngine;
 

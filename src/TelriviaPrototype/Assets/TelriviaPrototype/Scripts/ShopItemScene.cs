@@ -1,5 +1,4 @@
 using UnityEngine;
-using Systems.QUEST;
 
 public class ShopItemScene : HSDLocalScene
 {

@@ -529,7 +529,7 @@ public class StageFloor
     public static RouteNode CreateRouteNodesCore (FloorEntry fe,int x,int y)
     {
         RouteNode ret = new RouteNode ();
-        var stack = new Stack<Tuple<FloorEntry, int, int, RouteNode>> ();
+        var stack = new Stack<UniRx.Tuple<FloorEntry, int, int, RouteNode>> ();
         var cfe = fe;
         var cx = x;
         var cy = y;
@@ -578,7 +578,7 @@ public class StageFloor
                 var cur1 = new RouteNode ();
                 cur.Children.Add (cur1);
                 cur1.Parent = cur;
-                stack.Push (Tuple.Create (theInstance.floors [cfe.workNextDoors [i]], cx + 1, cy + i, cur1));
+                stack.Push (UniRx.Tuple.Create (theInstance.floors [cfe.workNextDoors [i]], cx + 1, cy + i, cur1));
             }
 
 

@@ -11,14 +11,14 @@ public class WeaponSkillMaster
     static WeaponSkillMaster theInstance;
 
     // ItemType,ID
-    public Dictionary<Tuple<string,int>,WeaponSkillEntry> Entries;
+    public Dictionary<UniRx.Tuple<string,int>,WeaponSkillEntry> Entries;
 
-    public Dictionary<Tuple<string,int>,List<WeaponSkillEntry>> EntriesByGroup;
+    public Dictionary<UniRx.Tuple<string,int>,List<WeaponSkillEntry>> EntriesByGroup;
 
     public WeaponSkillMaster()
     {
-        Entries = new Dictionary<Tuple<string, int>, WeaponSkillEntry> ();
-        EntriesByGroup = new Dictionary<Tuple<string, int>, List<WeaponSkillMaster.WeaponSkillEntry>> ();
+        Entries = new Dictionary<UniRx.Tuple<string, int>, WeaponSkillEntry> ();
+        EntriesByGroup = new Dictionary<UniRx.Tuple<string, int>, List<WeaponSkillMaster.WeaponSkillEntry>> ();
     }
 
     static public string AssetBundlePath
@@ -97,9 +97,9 @@ public class WeaponSkillMaster
             ent.Description = e [17];
             ent.Price = e [18].ToInt32 ();
 
-            theInstance.Entries [Tuple.Create (ent.ItemType, ent.SkillID)] = ent;
+            theInstance.Entries [UniRx.Tuple.Create (ent.ItemType, ent.SkillID)] = ent;
 
-            var etuple = Tuple.Create (ent.ItemType, ent.SkillGroup);
+            var etuple = UniRx.Tuple.Create (ent.ItemType, ent.SkillGroup);
             var elis = theInstance.EntriesByGroup.GetOrCreate (etuple, (n) => {
                 
             });
@@ -110,7 +110,7 @@ public class WeaponSkillMaster
 
     public static WeaponSkillEntry GetSkillEntry (string type,int sid)
     {
-        var tu = Tuple.Create (type, sid);
+        var tu = UniRx.Tuple.Create (type, sid);
         if (!theInstance.Entries.ContainsKey (tu)) {
             return null;
         }
@@ -195,7 +195,7 @@ public class WeaponSkillMaster
 
     public WeaponSkillEntry GetSkillEntriesByGroup (string itemType, int g,Dictionary<int,int> excepts)
     {
-        var key = Tuple.Create (itemType, g);
+        var key = UniRx.Tuple.Create (itemType, g);
 
         if (!EntriesByGroup.ContainsKey (key)) {
             return null;

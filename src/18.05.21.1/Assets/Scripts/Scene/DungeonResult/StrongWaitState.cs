@@ -1,6 +1,3 @@
-using Dice;
-using DTInput;
-using DTInputsOld;
 
 public class StrongWaitState : DungeonResultStateBase
 {

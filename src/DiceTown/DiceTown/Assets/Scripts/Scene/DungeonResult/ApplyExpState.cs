@@ -1,5 +1,4 @@
 using UnityEngine;
-using DTInputsOld;
 
 public class ApplyExpState : DungeonResultStateBase
 {

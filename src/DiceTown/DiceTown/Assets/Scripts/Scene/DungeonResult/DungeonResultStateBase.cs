@@ -1,6 +1,3 @@
-using Dice;
-using MiniJSON;
-using DTInputsOld;
 
 public class DungeonResultStateBase : StateBase<DungeonResultScene, DungeonResultSceneStates>
 {

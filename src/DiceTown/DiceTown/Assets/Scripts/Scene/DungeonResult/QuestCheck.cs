@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Dice;
-using DTInput;
-using DTInputsOld;
 
 public class QuestCheck : DungeonResultStateBase
 {

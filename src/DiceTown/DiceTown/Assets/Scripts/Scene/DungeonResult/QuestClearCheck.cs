@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DTInputsOld;
 
 public class QuestClearCheck : DungeonResultStateBase
 {

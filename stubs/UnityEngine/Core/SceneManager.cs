@@ -1,0 +1,139 @@
+// Stand-in for Unity's scene loading. Scenes are engine assets and are not here: the player registers which
+// root script each scene holds. LoadScene (carried out at the end of the frame, as Unity does) destroys what is
+// not kept with DontDestroyOnLoad, adds a main camera and the root object with its script, and fills the
+// script's serialized references with blank placeholders, as a scene whose art is missing would load.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool IsValid() { return name != null; }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, Type> scenes = new Dictionary<string, Type>();
+        static readonly List<string> buildOrder = new List<string>();
+        static Scene active;
+
+        /// The player's registry: the scene name and the type of the script on its root object.
+        public static void Register(string sceneName, Type rootScript)
+        {
+            if (!scenes.ContainsKey(sceneName)) buildOrder.Add(sceneName);
+            scenes[sceneName] = rootScript;
+        }
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        public static Scene GetActiveScene() { return active; }
+
+        public static void LoadScene(int buildIndex) { LoadScene(buildOrder[buildIndex]); }
+        public static void LoadScene(string sceneName)
+        {
+            if (!scenes.ContainsKey(sceneName)) throw new ArgumentException("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+            Frames.endOfFrame += () => Load(sceneName);
+        }
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            var op = new AsyncOperation();
+            LoadScene(sceneName);
+            Frames.endOfFrame += () => op.isDone = true;
+            return op;
+        }
+
+        /// Loads a scene at once (the player's first scene).
+        public static GameObject LoadNow(string sceneName)
+        {
+            foreach (var g in GameObject.Roots()) if (!g.keptOnLoad) g.DestroyNow();
+            active = new Scene { name = sceneName, buildIndex = buildOrder.IndexOf(sceneName) };
+            Debug.Log("[scene] " + sceneName);
+            Placeholders.slot = 0;
+            var cam = new GameObject("Main Camera", false) { tag = "MainCamera" };
+            cam.AddComponentRaw(typeof(Camera));
+            cam.transform.position = new Vector3(0, 0, -10);
+            var root = new GameObject(sceneName, false);
+            var script = root.AddComponentRaw(scenes[sceneName]);
+            Placeholders.Fill(script, 3);
+            cam.Activate();
+            root.Activate();
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            return root;
+        }
+        static void Load(string sceneName) { LoadNow(sceneName); }
+
+        internal static void Reset() { active = default(Scene); }
+    }
+}
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation { get; set; } = true;
+    }
+
+    /// Blank placeholders for a script's serialized references (see SceneManager).
+    public static class Placeholders
+    {
+        internal static int slot;
+
+        public static void Fill(object target, int depth)
+        {
+            var owner = target as Component;
+            foreach (var f in Object.InstanceFields(target.GetType()))
+            {
+                if (!Object.IsSerialized(f)) continue;
+                var t = f.FieldType;
+                var cur = f.GetValue(target);
+                if (typeof(Object).IsAssignableFrom(t))
+                {
+                    if (cur is Object o && o) continue;
+                    if (depth <= 0 || owner == null) continue;
+                    f.SetValue(target, Make(t, f.Name, owner.transform, depth - 1));
+                }
+                else if (cur != null) continue;
+                else if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var v = Activator.CreateInstance(t);
+                    f.SetValue(target, v);
+                    if (depth > 0) Fill(v, depth - 1);
+                }
+            }
+        }
+
+        static Object Make(Type t, string name, Transform parent, int depth)
+        {
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+            {
+                var go = new GameObject(name, false);
+                go.transform.SetParentRaw(parent);
+                // a grid of one-unit cells, each placeholder in a cell of its own, so no two overlap
+                int i = slot++;
+                go.transform.position = new Vector3((i % 8) * 1.5f - 5.25f, 7f - (i / 8) * 1.5f, parent.position.z);
+                go.transform.localScale = Vector3.one;
+                if (t == typeof(GameObject)) return go;
+                if (t == typeof(Transform)) return go.transform;
+                if (t.IsAbstract || t == typeof(Component) || t == typeof(MonoBehaviour)) return null;
+                var c = go.AddComponentRaw(t);
+                Fill(c, depth);
+                return c;
+            }
+            if (t.IsAbstract || t == typeof(Object)) return null;
+            var asset = (Object)Activator.CreateInstance(t, true);
+            asset.name = name;
+            return asset;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine's maths type Bounds: an axis-aligned box (centre and extents), what
+// renderers, meshes and colliders report (the game reads size) and what hit tests check points against.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
+        public Vector3 min => m_Center - m_Extents;
+        public Vector3 max => m_Center + m_Extents;
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            m_Extents = (max - min) * 0.5f;
+            m_Center = min + m_Extents;
+        }
+
+        // Faces included.
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y
+                && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture,
+            "Center: {0}, Extents: {1}", m_Center, m_Extents);
+    }
+}
