@@ -212,7 +212,7 @@ public partial class DungeonResultScene : HSDLocalScene
         WindwEquipItemDetail.gameObject.SetActive(false);
         EffectLvUp.gameObject.SetActive(false);
         EffectGetSkill.gameObject.SetActive(false);
-        WindowsSkillDetail.SetVisible(false);
+        WindowsSkillDetail.SetVisible(false, null);
 
         UIForClearStage.SetTreasuresActive(false);
         LssProc.SetGameObjectActive(FailedSprite, false);
@@ -574,7 +574,7 @@ public partial class DungeonResultScene : HSDLocalScene
                 EffectGetSkill.gameObject.SetActive(true);
                 EffectGetSkill.Play();
 
-                WindowsSkillDetail.SetVisible(true);
+                WindowsSkillDetail.SetVisible(true, null);
                 WindowsSkillDetail.Play();
                 WindowsSkillDetail.OnWindowOpened = () => {
                     state = LocalState.WaitForSkillExit;

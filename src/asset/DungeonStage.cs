@@ -14,6 +14,25 @@ public class DungeonStage
 		Shuren,
 	}
 
+	// ダンジョン選択でのダンジョンの状態（GetDungeonStateの値）
+	public static class DungeonState
+	{
+		// 開放条件を満たしていない（？？？？）
+		public const int NotUnlockedWithoutPrompt = 0;
+		// 開いている
+		public const int UnlockedWithoutPrompt = 1;
+		// 鍵で開けられる（確認あり）
+		public const int NotUnlockedWithPrompt = 2;
+		// 今は開けられない
+		public const int TemporarilyNotUnlockedWithPrompt = 3;
+		// 修練場: 開放条件を満たしていない
+		public const int ShurenNotUnlockedWithoutPrompt = 4;
+		// 修練場: 鍵で開けられる（確認あり）
+		public const int ShurenNotUnlockedWithPrompt = 5;
+		// 修練場: クリア済みで開けられない
+		public const int ShurenTemporarilyNotUnlockedWithPrompt = 6;
+	}
+
 	public const string DungeonTypeEvent = "イベント";
 	public const string DungeonTypeNormal = "通常";
 	public const string DungeonTypeShuren = "修練場";
@@ -386,7 +405,7 @@ public class DungeonStage
 				continue;
 			}
 
-			if(GetDungeonState(doc,did) != (int)DungeonSelectCallback.DungeonState.Normal && GetDungeonState(doc, did) != (int)DungeonSelectCallback.DungeonState.ShurenNextHunt) {
+			if(GetDungeonState(doc,did) != (int)DungeonState.UnlockedWithoutPrompt && GetDungeonState(doc, did) != (int)DungeonState.ShurenNotUnlockedWithPrompt) {
 				continue;
 			}
 			if(ent.ListPriority > maxPriority) {
@@ -613,11 +632,11 @@ public class DungeonStage
 			if(JsonDataExt.ContainsKey(doc.ShurenDungeonStates, key)) {
 				int state = doc.ShurenDungeonStates[key].GetInt();
 				if(state == 0) {
-					return (DungeonStage.CheckClearCondition(dungeonId, doc) ? (int)DungeonSelectCallback.DungeonState.ShurenNextHunt : (int)DungeonSelectCallback.DungeonState.ShurenClears);
+					return (DungeonStage.CheckClearCondition(dungeonId, doc) ? (int)DungeonState.ShurenNotUnlockedWithPrompt : (int)DungeonState.ShurenNotUnlockedWithoutPrompt);
 				} else if(state == 2) {
-					return (int)DungeonSelectCallback.DungeonState.ShurenClear;
+					return (int)DungeonState.ShurenTemporarilyNotUnlockedWithPrompt;
 				} else {
-					return (int)DungeonSelectCallback.DungeonState.Normal;
+					return (int)DungeonState.UnlockedWithoutPrompt;
 				}
 			}
 		}
@@ -628,7 +647,7 @@ public class DungeonStage
 			return metaPiyoState;
 		}
 
-		return (DungeonStage.CheckClearCondition(dungeonId, doc) ? (int)DungeonSelectCallback.DungeonState.Normal : (int)DungeonSelectCallback.DungeonState.Locked);
+		return (DungeonStage.CheckClearCondition(dungeonId, doc) ? (int)DungeonState.UnlockedWithoutPrompt : (int)DungeonState.NotUnlockedWithoutPrompt);
 	}
 
 	public static StageEntry GetStageEntry(int sid)

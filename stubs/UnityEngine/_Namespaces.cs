@@ -1,13 +1,5 @@
-namespace UnityEngine { class __N {} }
-namespace UnityEngine.UI { class __N {} }
 namespace UnityEngine.Profiling { class __N {} }
-namespace UnityEngine.Advertisements { class __N {} }
-namespace UnityEngine.Purchasing { class __N {} }
-namespace UnityEngine.EventSystems { class __N {} }
-namespace UnityEngine.Analytics { class __N {} }
 namespace UnityEngine.SceneManagement { class __N {} }
 namespace LitJson { class __N {} }
 namespace UniRx { class __N {} }
 namespace UniRx.Triggers { class __N {} }
-namespace GoogleMobileAds { class __N {} }
-namespace GoogleMobileAds.Api { class __N {} }

@@ -11,3 +11,11 @@ public static class NumberBaseEx
         c.transform.localPosition = n.CurrentValue;
     }
 }
+
+/// <summary>
+/// a value that changes over frames (AccelNumber...).
+/// </summary>
+public interface NumberBase
+{
+    Vector3 CurrentValue { get; }
+}

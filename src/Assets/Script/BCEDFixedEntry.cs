@@ -524,7 +524,7 @@ public class HSDItemPassiveSkill : LocalSerializable
 	
 	public void Write(System.IO.BinaryWriter bw) {
 		bw.Write(this.PassiveSkillId);
-		this.ParametersD.Write(bw);
+		bw.Write(this.ParametersD);
 	}
 	
 	public void Load(System.IO.BinaryReader br, int ver) {

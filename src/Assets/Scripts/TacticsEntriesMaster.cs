@@ -133,7 +133,7 @@ public class TacticsEntriesMaster
                 importEntry.GroupName = groupName;
 
                 {
-                    VELROLIXLocalDocuments localDocuments =  scene.GetLocalDocuments();
+                    HSDLocalDocuments localDocuments =  scene.GetLocalDocuments();
 
                     if(localDocuments.TacticsStates.ContainsKey(importEntry.TacticsEntryId))
                     {

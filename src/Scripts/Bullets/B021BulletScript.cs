@@ -82,7 +82,7 @@ public class B021BulletScript : BulletBaseScript
 
 		if(!targetChar.GetIsGuarding())
 		{
-			VELROLIXLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE16);
+			HSDLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE16);
 		}
 		bState = B021BulletState.ReadyToRemove;
 	}

@@ -101,7 +101,7 @@ public class E003BulletScript : WoodArrowScript
 
 		if(!targetChar.GetIsGuarding())
 		{
-			VELROLIXLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE17);
+			HSDLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE17);
 		}
 	}
 

@@ -47,7 +47,7 @@ public class E010BulletScript : BulletBaseScript
 
 		if(!targetChar.GetIsGuarding())
 		{
-			VELROLIXLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE17);
+			HSDLocalScene.PersistentSingleton.AudioMasterObject.PlayWav(AudioMaster.SEId.SE17);
 		}
 		hitted ();
 	}

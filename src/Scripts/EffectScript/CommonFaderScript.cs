@@ -53,6 +53,11 @@ public class CommonFader : LocalMono {
     PlayHalfBlack(zpos);
   }
   
+  public void PlayHalfBlack()
+  {
+    PlayHalfBlack(this.transform.localPosition.z);
+  }
+
   public void PlayHalfBlack(float zpos)
   {
     this.SetGameObjectActive(true);
@@ -147,7 +152,7 @@ public class CommonFader : LocalMono {
   /** フェードイン 特殊
     * シーン切り替え pattern3
     */
-  public void PlayFadeInSpecial(Action onFinished, int animeFrame) {
+  public void PlayFadeInSpecial(Action onFinished, int animeFrame = DefaultAnimeFrame) {
     PlayFadeIn(onFinished);
     AnimeFrame = animeFrame;
   }

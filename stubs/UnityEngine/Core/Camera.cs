@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Camera: screen/world maths of an orthographic (or simple perspective) camera that
-// looks down +z without rotation, as the game's 2D scenes use it. Camera.main is the active camera tagged MainCamera.
+// looks down +z without rotation, within its viewport rect, as the game's 2D scenes use it. Camera.main is the
+// active camera tagged MainCamera.
 using System.Linq;
 
 namespace UnityEngine
@@ -13,6 +14,8 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public float depth;
         public Color backgroundColor;
+        public Rect rect = new Rect(0f, 0f, 1f, 1f);      // the viewport, in parts of the screen
+        public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 
         public static Camera main
         {
@@ -22,9 +25,11 @@ namespace UnityEngine
                     .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
             }
         }
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
+        public float aspect { get { return rect.width * Screen.width / (rect.height * Screen.height); } }
+        public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
+        public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
+        float Left { get { return rect.x * Screen.width; } }
+        float Bottom { get { return rect.y * Screen.height; } }
 
         float HalfHeightAt(float dist)
         {
@@ -35,16 +40,16 @@ namespace UnityEngine
         {
             var c = transform.position;
             float h = HalfHeightAt(p.z);
-            return new Vector3(c.x + (p.x / Screen.width * 2f - 1f) * h * aspect, c.y + (p.y / Screen.height * 2f - 1f) * h, c.z + p.z);
+            return new Vector3(c.x + ((p.x - Left) / pixelWidth * 2f - 1f) * h * aspect, c.y + ((p.y - Bottom) / pixelHeight * 2f - 1f) * h, c.z + p.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 w)
         {
             var c = transform.position;
             float d = w.z - c.z, h = HalfHeightAt(d);
-            return new Vector3(((w.x - c.x) / (h * aspect) + 1f) * 0.5f * Screen.width, ((w.y - c.y) / h + 1f) * 0.5f * Screen.height, d);
+            return new Vector3(Left + ((w.x - c.x) / (h * aspect) + 1f) * 0.5f * pixelWidth, Bottom + ((w.y - c.y) / h + 1f) * 0.5f * pixelHeight, d);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
-        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+        public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(Left + v.x * pixelWidth, Bottom + v.y * pixelHeight, v.z)); }
+        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3((s.x - Left) / pixelWidth, (s.y - Bottom) / pixelHeight, s.z); }
         public Ray ScreenPointToRay(Vector3 p)
         {
             if (orthographic) return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), Vector3.forward);

@@ -96,6 +96,13 @@ namespace UnityEngine
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
+            if (c is Transform nt)
+            {
+                if (type.IsInstanceOfType(tr)) return tr;
+                nt.TakePlaceOf(tr);
+                components[components.IndexOf(tr)] = nt;
+                return tr = nt;
+            }
             components.Add(c);
             return c;
         }

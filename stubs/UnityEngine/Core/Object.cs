@@ -98,6 +98,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var go = new GameObject(src.name, false);
+            if (src.transform.GetType() != typeof(Transform)) go.AddComponentRaw(src.transform.GetType());
             go.activeSelfFlag = src.activeSelf;
             go.tag = src.tag; go.layer = src.layer;
             map[src] = go; map[src.transform] = go.transform;

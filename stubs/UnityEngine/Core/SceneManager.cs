@@ -127,6 +127,7 @@ namespace UnityEngine
                 if (t == typeof(Transform)) return go.transform;
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(MonoBehaviour)) return null;
                 var c = go.AddComponentRaw(t);
+                if (go.transform is RectTransform rt) rt.sizeDelta = Vector2.one;   // the placeholder's cell
                 Fill(c, depth);
                 return c;
             }

@@ -15,7 +15,16 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        internal void CopyLocal(Transform src) { localPosition = src.localPosition; localRotation = src.localRotation; localScale = src.localScale; }
+        internal virtual void CopyLocal(Transform src) { localPosition = src.localPosition; localRotation = src.localRotation; localScale = src.localScale; }
+        // As Unity: a RectTransform added to an object takes the place of its Transform in the hierarchy.
+        internal void TakePlaceOf(Transform old)
+        {
+            CopyLocal(old);
+            parentT = old.parentT;
+            if (parentT != null) parentT.children[parentT.children.IndexOf(old)] = this;
+            foreach (var c in old.children) { c.parentT = this; children.Add(c); }
+            old.children.Clear(); old.parentT = null; old.destroyed = true;
+        }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }

@@ -124,6 +124,7 @@ public class ShopEntriesMaster {
 	public enum ShopCostType {
 		None,
 		ManaStone,
-		TicketBill
+		TicketBill,
+		Cash
 	}
 }

@@ -12,6 +12,8 @@ public class HSDWoodBoxEntry : ItemBaseInterface, HCServerProvidedItem, ItemValu
 	public bool isBoost;
 	public bool isNormal;
 	private bool isNewDropGroup;
+	public int ServerIndex;
+	private BCEDFixedEntry originalData;
 
 	public string HCObjectId;
 
@@ -95,6 +97,27 @@ public class HSDWoodBoxEntry : ItemBaseInterface, HCServerProvidedItem, ItemValu
 
 	public int BoxGrade { get { return 0; } }
 
+	public int BoxGradeForDisplay
+	{
+		get
+		{
+			if (AbstractItemId == 400)
+				return 3;
+			return BoxGrade;
+		}
+	}
+
+	public int ServerItemIndex
+	{
+		get { return ServerIndex; }
+	}
+
+	public BCEDFixedEntry OriginalData
+	{
+		get { return originalData; }
+		set { originalData = value; }
+	}
+
 	public int MoneyForSell { get { return 0; } }
 
 	public string ItemIconAssetBundlePath { get { return string.Empty; } }
@@ -104,6 +127,10 @@ public class HSDWoodBoxEntry : ItemBaseInterface, HCServerProvidedItem, ItemValu
 	public float MainValue { get { return 0f; } }
 
 	public float SubValue { get { return 0f; } }
+
+	public void SetValues(float Main, float Sub)
+	{
+	}
 
 	#region HoneyCombDefines
 

@@ -104,7 +104,7 @@ public class HPGaugeComponent : LocalMono
 		MainSprite.SetForceStopUpdateAlwaysAtEndFrame();
 	}
 
-	public void SetHP(VELROLIXLocalDocuments doc, MainGameData main, VELROLIXCharaEntry c, int maxHP)
+	public void SetHP(HSDLocalDocuments doc, MainGameData main, HSDCharaEntry c, int maxHP)
 	{
 		// 回復してるかもしれないから計算
 
@@ -143,7 +143,7 @@ public class HPGaugeComponent : LocalMono
 	/// HPゲージの表示更新（キャラ切り替え時のみ）
 	/// </summary>
 	/// <param name="c">char object.</param>
-	public void SetHPByChangeChara(VELROLIXCharaEntry c, int maxHP)
+	public void SetHPByChangeChara(HSDCharaEntry c, int maxHP)
 	{
 		// HPゲージを更新
 		int currentHp=c.CurrentHP>=0?c.CurrentHP:0;

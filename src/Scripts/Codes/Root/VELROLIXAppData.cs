@@ -7,22 +7,22 @@ using System.IO;
 /// <summary>
 /// Global デバイスデータアクセサクラス。
 /// </summary>
-public class VELROLIXAppData : AppDataBase
+public class HSDAppData : AppDataBase
 {
 	// インスタンス
-	private static VELROLIXAppData thisInstance;
+	private static HSDAppData thisInstance;
 	
 	public MainGameData data;
 	
 	// コンストラクタ
-	public VELROLIXAppData()
+	public HSDAppData()
 	{
 	}
 	
-	// クラスのインスタンス生成用（VELROLIXAppData）
-	public static   VELROLIXAppData InitInstance()
+	// クラスのインスタンス生成用（HSDAppData）
+	public static   HSDAppData InitInstance()
 	{      
-		thisInstance = new VELROLIXAppData();
+		thisInstance = new HSDAppData();
 
 		// MainGameData
 		thisInstance.data		= new MainGameData();
@@ -32,8 +32,8 @@ public class VELROLIXAppData : AppDataBase
 	
 	// 既にインスタンスがあればそれを返し、
 	// なければ新規にインスタンス生成
-	// （VELROLIXAppData）
-	public static VELROLIXAppData CreateInstance(string path)
+	// （HSDAppData）
+	public static HSDAppData CreateInstance(string path)
 	{
 		if( thisInstance != null )
 			return thisInstance;
@@ -65,7 +65,7 @@ public class VELROLIXAppData : AppDataBase
 	{
 	}
 	
-	// VELROLIXAppData
+	// HSDAppData
 	protected override void Save( System.IO.BinaryWriter bw )
 	{
 	}

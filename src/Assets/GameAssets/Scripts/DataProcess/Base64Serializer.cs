@@ -1,3 +1,4 @@
+#pragma warning disable SYSLIB0011 // BinaryFormatter: the game serializes with it (package System.Runtime.Serialization.Formatters)
 using System;
 using System.IO;
 using System.Reflection;

@@ -4,7 +4,7 @@ using System;
 
 public static class GameObjectExt {
 
-    public static GameObject InstantiateGameObject(UnityEngine.Object source) {
+    public static GameObject InstantiateGameObject(this UnityEngine.Object source) {
         return UnityEngine.Object.Instantiate(source) as GameObject;
     }
 

@@ -1,0 +1,143 @@
+// The player: does Unity's part for the game. It registers which root script each scene holds, loads the first
+// scene (InitialScene), and runs frames until Application.Quit() or the frame limit, feeding the steps of a script:
+//   [Scene] [+N] tap PATH          touch the object at PATH (its path from the scene's root object) at its screen point
+//   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH
+//   [Scene] [+N] key KEY           press a key (e.g. Escape)
+// Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
+// Steps come from the arguments (one step an argument) or from a file (--script FILE, one step a line).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Player
+{
+    // Scene name (as ScenesDefinition gives it) -> the class of the script on the scene's root object.
+    public static readonly Dictionary<string, string> Scenes = new Dictionary<string, string>
+    {
+        { "InitialScene", "InitialSceneScript" },
+        { "InitialFlow", "InitialFlowScene" },
+        { "UserNameEntryScene", "UserNameEntryScene" },
+        { "Loading", "WaitingScene" },
+        { "Op", "OpSceneScript" },
+        { "Title", "TitleScene" },
+        { "GlobalError", "GlobalErrorScene" },
+        { "Caravan", "CaravanScene" },
+        { "DungeonMain", "StageDemoMaster" },
+        { "CharaSentaku", "CharaSelectScene" },
+        { "ShopMain", "ShopScene" },
+        { "ShopChara", "ShopCharaScene" },
+        { "ShopItem", "ShopItemScene" },
+        { "ShopMoney", "ShopMoneyScene" },
+        { "Others", "OthersMenuScene" },
+        { "Option", "SoundMenuScene" },
+        { "DungeonSelect", "DungeonSelectScene" },
+        { "EquipMenu", "EquipMenuScene" },
+        { "ChangeEquipScene", "ChangeEquipScene" },
+        { "NewItemGousei", "NewItemGouseiScene" },
+        { "ItemShoji", "ItemShojiScene" },
+        { "DungeonResultScene", "DungeonResultScene" },
+        { "DebugRoot", "DebugScene" },
+    };
+
+    /// Registers every scene whose script is in the build; returns the names of those that are not.
+    public static List<string> RegisterScenes()
+    {
+        var game = typeof(LocalMono).Assembly;
+        var missing = new List<string>();
+        foreach (var kv in Scenes)
+        {
+            var t = game.GetType(kv.Value);
+            if (t == null) missing.Add(kv.Key); else SceneManager.Register(kv.Key, t);
+        }
+        return missing;
+    }
+
+    public class Step { public string Scene; public int Frames = 30; public string Action; public string Path; public string Text; }
+
+    public static Step ParseStep(string line)
+    {
+        var parts = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+        var s = new Step();
+        if (parts.Count > 0 && !parts[0].StartsWith("+") && !IsAction(parts[0])) { s.Scene = parts[0]; parts.RemoveAt(0); }
+        if (parts.Count > 0 && parts[0].StartsWith("+")) { s.Frames = int.Parse(parts[0].Substring(1)); parts.RemoveAt(0); }
+        s.Action = parts[0];
+        if (parts.Count > 1) s.Path = parts[1];
+        if (parts.Count > 2) s.Text = string.Join(" ", parts.Skip(2));
+        return s;
+    }
+    static bool IsAction(string w) { return w == "tap" || w == "type" || w == "key" || w == "wait"; }
+
+    /// The object at a path from the active scene's root object, or from any root object.
+    public static GameObject FindPath(string path)
+    {
+        var root = GameObject.Find(SceneManager.GetActiveScene().name);
+        var t = root != null ? root.transform.Find(path) : null;
+        return t != null ? t.gameObject : GameObject.Find(path);
+    }
+
+    public static bool Do(Step s)
+    {
+        var go = s.Path != null && s.Action != "key" ? FindPath(s.Path) : null;
+        if (s.Path != null && s.Action != "key" && go == null) { Debug.LogWarning("[player] no object " + s.Path); return false; }
+        switch (s.Action)
+        {
+            case "tap":
+                Input.Tap(Camera.main.WorldToScreenPoint(go.transform.position));
+                Debug.Log("[player] tap " + s.Path);
+                return true;
+            case "type":
+                var field = go.GetComponent<UnityEngine.UI.InputField>();
+                field.text = s.Text ?? "";
+                field.onEndEdit.Invoke(field.text);
+                Debug.Log("[player] type '" + s.Text + "' into " + s.Path);
+                return true;
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), s.Path));
+                return true;
+        }
+        return true;
+    }
+
+    /// Runs the game from its first scene; returns the number of frames run.
+    public static int Run(IEnumerable<Step> steps, int frameLimit)
+    {
+        var queue = new Queue<Step>(steps);
+        SceneManager.LoadNow("InitialScene");
+        int waited = 0, frame = 0;
+        for (; frame < frameLimit && !Application.isQuitRequested; frame++)
+        {
+            if (queue.Count > 0)
+            {
+                var s = queue.Peek();
+                if (s.Scene == null || SceneManager.GetActiveScene().name == s.Scene)
+                {
+                    if (++waited >= s.Frames) { queue.Dequeue(); Do(s); waited = 0; }
+                }
+                else waited = 0;
+            }
+            Frames.Step();
+        }
+        return frame;
+    }
+
+    public static int Main(string[] args)
+    {
+        int limit = 36000;
+        var steps = new List<Step>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--frames") limit = int.Parse(args[++i]);
+            else if (args[i] == "--script") steps.AddRange(File.ReadAllLines(args[++i]).Where(l => l.Trim().Length > 0 && !l.TrimStart().StartsWith("#")).Select(ParseStep));
+            else steps.Add(ParseStep(args[i]));
+        }
+        var missing = RegisterScenes();
+        if (missing.Count > 0) Console.WriteLine("[player] scenes not in the build yet: " + string.Join(", ", missing));
+        if (missing.Contains("InitialScene")) { Console.WriteLine("[player] InitialScene is not in the build yet: nothing to start"); return 1; }
+        int frames = Run(steps, limit);
+        Console.WriteLine("[player] stopped after " + frames + " frames" + (Application.isQuitRequested ? " (Application.Quit)" : ""));
+        return 0;
+    }
+}

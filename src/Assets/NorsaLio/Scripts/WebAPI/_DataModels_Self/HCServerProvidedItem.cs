@@ -1,0 +1,6 @@
+/// <summary>
+/// Honeycombサーバーから提供される（サーバーのオブジェクトになる）アイテムの印です。
+/// </summary>
+public interface HCServerProvidedItem
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 売却できるアイテムです。
+/// </summary>
+public interface ItemSellableEntry
+{
+	int MoneyForSell { get; }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// 攻撃判定の形です（AttackingParts）。
+/// </summary>
+public enum AttackingType
+{
+	None,
+	Field,
+	Point,
+}

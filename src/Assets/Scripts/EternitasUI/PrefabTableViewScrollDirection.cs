@@ -1,0 +1,5 @@
+public enum PrefabTableViewScrollDirection {
+	None,
+	Vertical,
+	Horizontal,
+}

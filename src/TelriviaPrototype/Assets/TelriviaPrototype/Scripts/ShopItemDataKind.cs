@@ -1,0 +1,9 @@
+/// <summary>
+/// ショップ・メッセージのリストの項目の種類です（ShopItemDataEntry.EntryType）。
+/// </summary>
+public enum ShopItemDataKind
+{
+	ShopItem,
+	ShopMoney,
+	Message,
+}

@@ -1,0 +1,54 @@
+// Stand-in for UnityEngine.UI's graphics and controls: each keeps the state the game sets and reads (colour,
+// text, interactable, isOn, value); nothing is drawn. A Graphic is a raycast target for the EventSystem
+// (EventSystem.cs), which sends a tap on it to its IPointerClickHandler.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : MonoBehaviour
+    {
+        protected Graphic() { EventSystem.Ensure(); }
+
+        [SerializeField] Color m_Color = Color.white;
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+    }
+
+    public class Image : MaskableGraphic { }
+
+    public class RawImage : MaskableGraphic { }
+
+    public class Selectable : MonoBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+    }
+
+    public class Button : Selectable { }
+
+    public class InputField : Selectable
+    {
+        [SerializeField] string m_Text = "";
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+    }
+
+    public class Toggle : Selectable
+    {
+        [SerializeField] bool m_IsOn;
+        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [SerializeField] int m_Value;
+        public int value { get { return m_Value; } set { m_Value = value; } }
+    }
+}
