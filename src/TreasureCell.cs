@@ -14,6 +14,12 @@ public class TreasureCell : LocalSinglePolygonColored , FrameAction {
 		Box02,// 箱
 		Box03,// 箱
 		Box04,// 箱
+
+		// 箱のグレード(BoxGradeForDisplay)での呼び名
+		BoxWood = Box01,// 0
+		BoxGold = Box02,// 1
+		BoxRed = Box03,// 2
+		NoBox = Box04,// 3 (箱でない特別なもの)
 	}
 	public SsSprite ResultRareTreasure;
 	public ParticleSystem RareTreasure;

@@ -117,7 +117,7 @@ public class DebugScene : HSDLocalScene
 
     public void OnIAPTest(int no1to5)
     {
-        Purchaser vm = Purchaser.GetInstance();
+        BCIAP.Purchaser vm = BCIAP.Purchaser.GetInstance();
         vm.OnPurchaseCompleted = (product) => {
 
             JsonData k1 = JsonMapper.ToObject(product.receipt);
@@ -150,7 +150,7 @@ public class DebugScene : HSDLocalScene
 
         string userId = PlayerPrefs.GetString(BCPPKeys.UUID,string.Empty).GetSHA256Hash();
 
-        vm.BuyConsumable(Purchaser.ConsumableIds[no1to5 - 1],userId);
+        vm.BuyConsumable(BCIAP.Purchaser.ConsumableIds[no1to5 - 1],userId);
     }
 
     protected override void OnAwake()

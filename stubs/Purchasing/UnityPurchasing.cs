@@ -62,6 +62,7 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
+        void InitiatePurchase(Product product, string payload);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -118,6 +119,8 @@ namespace UnityEngine.Purchasing
             public Controller(IStoreListener l, ProductCollection p) { listener = l; products = p; }
 
             public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
+            // the developer payload (the game passes the user's id) changes nothing here: still unpaid
+            public void InitiatePurchase(Product product, string payload) { InitiatePurchase(product); }
             public void InitiatePurchase(Product product)
             {
                 if (product == null) { listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable); return; }

@@ -201,7 +201,7 @@ namespace HsdServer
                 var id = it?["obj_id"]?.ToString();
                 var store = new Store(user.State);
                 if (id != null) answers.Add(RecordAnswer(store, table, id) ?? new JsonObject());
-                else if (it?["list"]?.GetValue<bool>() == true) answers.Add(ListAnswer(store, table, it["limit"]?.GetValue<int>() ?? 1000, "asc"));
+                else if (Store.Bool(it?["list"])) answers.Add(ListAnswer(store, table, it["limit"] == null ? 1000 : (int)Store.Dbl(it["limit"]), "asc"));
                 else answers.Add(TableAnswer(store, table));
             }
             return Json(200, new JsonObject { ["items"] = answers });

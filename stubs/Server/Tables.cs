@@ -37,6 +37,45 @@ namespace HsdServer
             return lines;
         }
 
+        /// The value in column `column` (named in the header line) of the line whose `key` column is `id`, in the
+        /// comma-separated table whose file name starts with `name` (e.g. the equip_master price of an item).
+        public string CsvValue(string name, string key, string id, string column)
+        {
+            if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) return null;
+            var file = Directory.GetFiles(folder, name + "*.txt", SearchOption.AllDirectories).OrderBy(f => f).FirstOrDefault();
+            if (file == null) return null;
+            int k = -1, c = -1;
+            foreach (var raw in File.ReadLines(file))
+            {
+                var cells = SplitCsv(raw);
+                if (k < 0) { k = cells.IndexOf(key); c = cells.IndexOf(column); if (k < 0 || c < 0) return null; continue; }
+                if (cells.Count > Math.Max(k, c) && cells[k] == id) return cells[c];
+            }
+            return null;
+        }
+
+        static List<string> SplitCsv(string line)
+        {
+            var cells = new List<string>();
+            var cur = new System.Text.StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char ch = line[i];
+                if (quoted)
+                {
+                    if (ch == '"' && i + 1 < line.Length && line[i + 1] == '"') { cur.Append('"'); i++; }
+                    else if (ch == '"') quoted = false;
+                    else cur.Append(ch);
+                }
+                else if (ch == '"') quoted = true;
+                else if (ch == ',') { cells.Add(cur.ToString()); cur.Clear(); }
+                else cur.Append(ch);
+            }
+            cells.Add(cur.ToString());
+            return cells;
+        }
+
         /// The line whose cell `col` is `id`, or null.
         public List<string> Find(string name, int col, string id)
         {

@@ -65,6 +65,11 @@ public static class SystemExt
         return l;
     }
 
+    public static DateTime CreateDateTime(this long unixEpoch)
+    {
+        return UnixEpochTimeLogic.CreateDateTime(unixEpoch);
+    }
+
     public static float ToFlaotOr(this string str, float defVal)
     {
         float result = 0.0f;

@@ -8,7 +8,7 @@ public class LocalLogTest : MonoBehaviour {
 	}
 	
 	void Update () {
-        LocalLogManager.log("hogera", i.ToString(), i, "tag");
+        LocalStoredLogManager.Log("hogera", i.ToString(), i, "tag");
         ++i;
 	}
 }

@@ -84,16 +84,16 @@ public class TacticsCellDisplayRootComponent : LocalMonoPrefabCellBase
 		TacticsDataSource ds = this.Source;
 		if(Source == null)
 		{
-			SetGameObjectActive(false);
+			this.SetGameObjectActive(false);
 			return;
 		}
 		if(ElementIndex < 0 || ElementIndex >= Source.Count)
 		{
-			SetGameObjectActive(false);
+			this.SetGameObjectActive(false);
 			return;
 		}
 		
-		SetGameObjectActive(true);
+		this.SetGameObjectActive(true);
 		
 		TacticsDataEntry ent = ds[ElementIndex];
 		

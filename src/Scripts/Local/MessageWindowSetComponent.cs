@@ -33,7 +33,7 @@ public class MessageWindowSetComponent : LocalMono
     {
         base.OnStart();
         this.HeaderBanner.SetPictAreaTemporary("title", 0, 624);
-		this.CaravanScene.SetCaravanLvDisplay(this.CaravanLvForMessageBanner);
+		CaravanScene.SetCaravanLvDisplay(this.CaravanLvForMessageBanner);
 
 		this.DetailWindow.InitComponent();
         Root.ResetAll();

@@ -357,7 +357,7 @@ public class BuyCharaDetailComponent : LocalMono {
 						procAfterJoin();
 
 					}, e => {
-						GlobalErrorScene.LoadErrorScene<SceneNameCode>(
+						GlobalErrorScene.LoadErrorScene(
 							SceneNameCode.BuyCharaDetailComponentMedal, e);
 					});
 
@@ -395,7 +395,7 @@ public class BuyCharaDetailComponent : LocalMono {
 							procAfterJoin();
 						}, e => {
 
-							GlobalErrorScene.LoadErrorScene<SceneNameCode>(
+							GlobalErrorScene.LoadErrorScene(
 								SceneNameCode.BuyCharaDetailComponentStone, e);
 						});
 

@@ -434,6 +434,9 @@ public class HSDLocalDocuments
 		}
 		if (!isNew && c.CharObjId != objId) {
 			HCCharaCache.Remove(c.CharObjId);
+			if (HCCurrentSelectedCharObjId == c.CharObjId) {
+				HCCurrentSelectedCharObjId = objId;
+			}
 		}
 
 		c.CharaId = charaId;
@@ -511,7 +514,7 @@ public class HSDLocalDocuments
 		if (!BCEquipCache.TryGetValue(objId, out e)) {
 			e = new BCEquipEntry();
 			e.HoneyCombObjectId = objId;
-			e.SetSkills(new List<HSDItemActiveAttr>(), new List<HSDItemPassiveSkill>());
+			e.SetSkills(padAttrs(new List<HSDItemActiveAttr>()), padSkills(new List<HSDItemPassiveSkill>()));
 			e.SetValues(0f, 0f);
 			equips.Add(e);
 			BCEquipCache[objId] = e;
@@ -838,6 +841,7 @@ public class HSDLocalDocuments
 
 	public List<AwakeSkillMaster.SAInfo> GetCurrentSAIDs()
 	{
+		CalclateAvailableEntries();
 		return AwakeSkillMaster.GetAvailableSAIDs(CurrentCharId, workCurrentAwakeLevel);
 	}
 
@@ -856,14 +860,11 @@ public class HSDLocalDocuments
 		e.Count++;
 	}
 
+	/// 確定した累計（ダンジョン内の分は ApplyWorkValues で入る）
 	int totalBeatCount(int monsterId, int charaId)
 	{
-		int n = 0;
 		HSDTotalMonsterBeatCountByChar e;
-		var key = UniRx.Tuple.Create(charaId, monsterId);
-		if (totalBeatCountByChar.TryGetValue(key, out e)) { n += e.Count; }
-		if (workBeatCountByChar.TryGetValue(key, out e)) { n += e.Count; }
-		return n;
+		return totalBeatCountByChar.TryGetValue(UniRx.Tuple.Create(charaId, monsterId), out e) ? e.Count : 0;
 	}
 
 	public bool CheckTotalBeatEnemyCount(int monsterId, int count, int charaId)
@@ -955,8 +956,8 @@ public class HSDLocalDocuments
 		int sid = CurrentTryingStageId;
 		var stages = progressPart("stages");
 		var key = sid.ToString();
-		bool already = Has(stages, key) && stages[key].IsObject;
-		if (!already) {
+		bool already = Has(stages, key);
+		if (!already || !stages[key].IsObject) {
 			stages[key] = NewObject();
 		}
 		var ent = stages[key];
@@ -1116,6 +1117,9 @@ public class HSDLocalDocuments
 		EnterData = new BCEnterDungeon(response);
 		reservedDropItems.Clear();
 		try {
+			if (System.IO.File.Exists(enterDataPath)) {
+				System.IO.File.Delete(enterDataPath);
+			}
 			MetaBinary.WriteOnce(enterDataPath, EnterDataVersion, EnterData);
 		} catch (System.IO.IOException e) {
 			UnityEngine.Debug.LogWarning(e.Message);

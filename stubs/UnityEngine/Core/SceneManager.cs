@@ -60,6 +60,7 @@ namespace UnityEngine.SceneManagement
             cam.transform.position = new Vector3(0, 0, -10);
             var root = new GameObject(sceneName, false);
             var script = root.AddComponentRaw(scenes[sceneName]);
+            Frames.CallByName((MonoBehaviour)script, "Reset", null);
             Placeholders.Fill(script, 3);
             cam.Activate();
             root.Activate();
@@ -86,6 +87,10 @@ namespace UnityEngine
     {
         internal static int slot;
 
+        /// How many entries a serialized array holds in the scene ("Type.field" -> count), as the player knows
+        /// its scenes; an array not named here is empty, Unity's default.
+        public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
+
         public static void Fill(object target, int depth)
         {
             var owner = target as Component;
@@ -102,7 +107,7 @@ namespace UnityEngine
                 }
                 else if (cur != null) continue;
                 else if (t == typeof(string)) f.SetValue(target, "");
-                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsArray) f.SetValue(target, MakeArray(t.GetElementType(), f, owner, depth));
                 else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
                 else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
                 {
@@ -111,6 +116,25 @@ namespace UnityEngine
                     if (depth > 0) Fill(v, depth - 1);
                 }
             }
+        }
+
+        static Array MakeArray(Type e, System.Reflection.FieldInfo f, Component owner, int depth)
+        {
+            int n;
+            ArraySizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n);
+            var a = Array.CreateInstance(e, n);
+            for (int i = 0; i < n; i++)
+            {
+                if (typeof(Object).IsAssignableFrom(e)) { if (owner != null && depth > 0) a.SetValue(Make(e, f.Name + i, owner.transform, depth - 1), i); }
+                else if (e.IsClass && e.GetConstructor(Type.EmptyTypes) != null && e != typeof(string))
+                {
+                    var v = Activator.CreateInstance(e);
+                    if (depth > 0) Fill(v, depth - 1);
+                    a.SetValue(v, i);
+                }
+                else if (e == typeof(string)) a.SetValue("", i);
+            }
+            return a;
         }
 
         static Object Make(Type t, string name, Transform parent, int depth)
@@ -128,6 +152,7 @@ namespace UnityEngine
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(MonoBehaviour)) return null;
                 var c = go.AddComponentRaw(t);
                 if (go.transform is RectTransform rt) rt.sizeDelta = Vector2.one;   // the placeholder's cell
+                if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);       // as the editor does when it adds a component
                 Fill(c, depth);
                 return c;
             }

@@ -767,7 +767,7 @@ public class EnemyScript : DEGameObject
         return Vector2.Distance(pos2d, this.transform.position);
     }
 
-    public T CreateBullet<T>(int poolId, System.Action<T> onCreated) where T : BulletBaseScript
+    public T CreateBullet<T>(int poolId, System.Action<T> onCreated = null) where T : BulletBaseScript
     {
         SsPart pt = ThisSprite.GetPart( "muzzle" );
         Vector3 sPos;
@@ -901,13 +901,45 @@ public class EnemyScript : DEGameObject
 
     public virtual void SetPause( bool b )
     {
-       
+        isFrozen = b;
         foreach( var pair in ParticleList )
         {
             pair.Value.SetParticlePause( b );
         }
     }
     
+    /// <summary>
+    /// ポーズ(SetPause)で止められている
+    /// </summary>
+    protected bool IsFrozen
+    {
+        get { return isFrozen; }
+    }
+    bool isFrozen;
+
+    /// <summary>
+    /// 種族 (Monsters.MonsterMasterEntry.CheckRaceFlag に渡す番号)
+    /// </summary>
+    public static class Race
+    {
+        public const int Dragon = 0;
+        public const int Human = 1;
+        public const int Undead = 2;
+        public const int FlyingFish = 3;
+    }
+
+    /// <summary>
+    /// 属性 (Monsters.MonsterImplEntry.GetIsWeakAttr に渡す番号)
+    /// </summary>
+    public static class Attr
+    {
+        public const int Fire = 0;
+        public const int Water = 1;
+        public const int Wood = 2;
+        public const int Light = 3;
+        public const int Dark = 4;
+    }
+
     public System.Collections.Generic.Dictionary<string, ParticleControllerBase> ParticleList = new System.Collections.Generic.Dictionary<string, ParticleControllerBase>();
     
     protected int CurrentHP;

@@ -10,7 +10,7 @@ public static class StringExt
         return string.Join(sep, vals.Map(e=>e.ToString()));
     }
 
-    public static string[] JoinToArray(string[] array, string str)
+    public static string[] JoinToArray(this string[] array, string str)
     {
         var res = new string[array.Length + 1];
         Array.Copy(array, res, array.Length);

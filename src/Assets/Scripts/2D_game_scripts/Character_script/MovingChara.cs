@@ -237,7 +237,7 @@ public class MovingChara : DEGameObject
 		operationLockFlag = true;
 	}
 
-	public void UISetPushing(bool inputFlag, bool forceFlag)
+	public void UISetPushing(bool inputFlag, bool forceFlag = false)
 	{
         if (operationLockFlag) return;
 

@@ -120,6 +120,10 @@ public static class Ext {
 		c.transform.position = p;
 	}
 
+	public static void SetPosition2D(this Component c, float x, float y) {
+		SetPosition2D(c, new Vector2(x, y));
+	}
+
 	/// <summary>
 	/// moves in the local x-y plane.
 	/// </summary>

@@ -45,7 +45,7 @@ public static class TouchProcessEventExt {
 
 public static class InputExt {
 
-    public static bool MouseProcessIfDown(Camera c, Func <Vector3, bool> callWhenDown) {
+    public static bool MouseProcessIfDown(this Camera c, Func <Vector3, bool> callWhenDown) {
 
         if (Input.touchCount == 0) {
             return false;

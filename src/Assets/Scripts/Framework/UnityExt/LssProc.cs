@@ -98,11 +98,13 @@ public static class LssProc
 	/// <summary>
 	/// アニメーションを差し替える(null、同一アニメーションなら何もしない)
 	/// </summary>
-	public static void SetAnimeSafety(SsSprite target, SsAnimation anime)
+	/// <returns>アニメーションを差し替えたか</returns>
+	public static bool SetAnimeSafety(SsSprite target, SsAnimation anime)
 	{
-		if (target == null || anime == null) { return; }
-		if (target.Animation == anime) { return; }
+		if (target == null || anime == null) { return false; }
+		if (target.Animation == anime) { return false; }
 		target.Animation = anime;
+		return true;
 	}
 
 	/// <summary>
@@ -124,7 +126,7 @@ public static class LssProc
 	/// <summary>
 	/// 再生終了時のコールバックを外す
 	/// </summary>
-	public static void ReleaseOnfinished(SsSprite target)
+	public static void ReleaseOnfinished(this SsSprite target)
 	{
 		if (target == null) { return; }
 		target.AnimationFinished = null;
@@ -345,12 +347,12 @@ public static class LssProc
 	/// partが空ならセル画全体を点滅させる
 	/// forceUpdate: 停止中のセル画でも表示を更新する
 	/// </summary>
-	public static void BlinkSprite(SsSprite target, MonoBehaviour host, string part, bool forceUpdate, Action onFinished)
+	public static void BlinkSprite(this SsSprite target, MonoBehaviour host, string part, bool forceUpdate, Action onFinished)
 	{
 		startBlink(target, host, new string[] { part }, forceUpdate, BlinkTimes, BlinkFrames, onFinished, null);
 	}
 
-	public static void BlinkWholeSprite(SsSprite target, MonoBehaviour host, bool forceUpdate, Action onFinished)
+	public static void BlinkWholeSprite(this SsSprite target, MonoBehaviour host, bool forceUpdate, Action onFinished)
 	{
 		startBlink(target, host, null, forceUpdate, BlinkTimes, BlinkFrames, onFinished, null);
 	}

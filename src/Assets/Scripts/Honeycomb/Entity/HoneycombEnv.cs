@@ -3,6 +3,12 @@ using UnityEngine;
 public class HoneycombEnv
 {
     public static readonly string AlterMode = "1";
+    // X-Honeycomb-App / oauth の client_id
+    public static readonly string ClientId = "YOUR_CLIENT_ID";
+    // X-Honeycomb-App (アプリを識別し署名するキー)
+    public static readonly string SignatureKey = ClientId;
+    // activation / oauth token の Authorization (Basic client_id:client_secret)
+    public static readonly string AuthBasic = "Basic YOUR_CLIENT_CREDENTIALS";
     private static string uaForHeader = string.Empty;
     public static string UserAgent {
         get {

@@ -2236,7 +2236,7 @@ public class StageDemoMaster : HSDLocalScene, FrameAction
         return CreateEnemy(ent, position, OnEnemyCreated);
     }
     
-    public T CreateEnemy<T>(Monsters.MonsterImplEntry e, float position, System.Action<T> onEnemyCreated) where T : EnemyScript
+    public T CreateEnemy<T>(Monsters.MonsterImplEntry e, float position, System.Action<T> onEnemyCreated = null) where T : EnemyScript
     {
         return InstantiatePooledGameObject<T>(TypeToInnerPrefabID[e.GetEnemyType()], s =>
             {

@@ -25,6 +25,8 @@ public class SkitScenarioMaster
         OnInvited=1,
         OnCaravanBeforeInvitation=2,
         OnCaravanAfterInbitation=3,
+        Echi=4,
+        Lock06=6,
     }
 
     public static void InitInstance (string str)

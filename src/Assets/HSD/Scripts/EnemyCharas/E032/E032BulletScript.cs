@@ -1,7 +1,6 @@
 using System.Collections;
 
 using UnityEngine;
-using UnityEngine.Profiling;
 
 using Random = UnityEngine.Random;
 

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.Profiling;
 
 using Random = UnityEngine.Random;
 
