@@ -1,6 +1,7 @@
 // The player: does Unity's part for the game. It registers which root script each scene holds, loads the first
 // scene (InitialScene), and runs frames until Application.Quit() or the frame limit, feeding the steps of a script:
-//   [Scene] [+N] tap PATH          touch the object at PATH (its path from the scene's root object) at its screen point
+//   [Scene] [+N] tap PATH[#PART]   touch the object at PATH (its path from the scene's root object) at its screen
+//                                  point, or at the centre of the sprite part PART
 //   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
 // Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
@@ -38,13 +39,28 @@ public static class Player
         { "ChangeEquipScene", "ChangeEquipScene" },
         { "NewItemGousei", "NewItemGouseiScene" },
         { "ItemShoji", "ItemShojiScene" },
+        { "ItemBaikyaku", "ItemBaikyakuScene" },
         { "DungeonResultScene", "DungeonResultScene" },
         { "DebugRoot", "DebugScene" },
     };
 
+    // What the scenes hold beyond their root script's references, as far as the game's code needs it: how many
+    // entries a serialized array has, which references sit on the referring object itself, and which script a
+    // prefab reference carries. (The scenes and their art are not here; everything else is a blank placeholder.)
+    static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>
+    {
+        { "AudioMaster.Groups", 4 }, { "AudioGroup.Sources", 40 }, { "AudioGroup.Priority", 40 },
+        { "OpSceneScript.TelvoTro", 3 }, { "OpSceneScript.Phase01Texts", 1 }, { "OpSceneScript.Phase02Texts", 1 },
+        { "SsItemStatsEffectLayer.Cells", 15 }, { "WindowCompoAfterComponent.SucccessAnimes", 3 },
+        { "StageClearUI.TreasureCells", 10 }, { "StaticPool.Prefabs", 6 },
+    };
+    static readonly string[] OnOwnObject = { "CommonFader.FadePlane" };
+
     /// Registers every scene whose script is in the build; returns the names of those that are not.
     public static List<string> RegisterScenes()
     {
+        foreach (var kv in ArraySizes) Placeholders.ArraySizes[kv.Key] = kv.Value;
+        foreach (var k in OnOwnObject) Placeholders.OnOwnObject.Add(k);
         var game = typeof(LocalMono).Assembly;
         var missing = new List<string>();
         foreach (var kv in Scenes)
@@ -55,7 +71,7 @@ public static class Player
         return missing;
     }
 
-    public class Step { public string Scene; public int Frames = 30; public string Action; public string Path; public string Text; }
+    public class Step { public string Scene; public int Frames = 30; public string Action; public string Path; public string Part; public string Text; }
 
     public static Step ParseStep(string line)
     {
@@ -64,8 +80,9 @@ public static class Player
         if (parts.Count > 0 && !parts[0].StartsWith("+") && !IsAction(parts[0])) { s.Scene = parts[0]; parts.RemoveAt(0); }
         if (parts.Count > 0 && parts[0].StartsWith("+")) { s.Frames = int.Parse(parts[0].Substring(1)); parts.RemoveAt(0); }
         s.Action = parts[0];
-        if (parts.Count > 1) s.Path = parts[1];
+        if (parts.Count > 1) { var p = parts[1].Split('#'); s.Path = p[0]; if (p.Length > 1) s.Part = p[1]; }
         if (parts.Count > 2) s.Text = string.Join(" ", parts.Skip(2));
+        if (s.Action == "tap" && s.Part != null && s.Text != null) { s.Part += " " + s.Text; s.Text = null; }   // "part 1"
         return s;
     }
     static bool IsAction(string w) { return w == "tap" || w == "type" || w == "key" || w == "wait"; }
@@ -85,13 +102,15 @@ public static class Player
         switch (s.Action)
         {
             case "tap":
-                Input.Tap(Camera.main.WorldToScreenPoint(go.transform.position));
-                Debug.Log("[player] tap " + s.Path);
+                var at = go.transform.position;
+                var sprite = go.GetComponent<SsSprite>();
+                if (s.Part != null && sprite != null) at = sprite.GetCenterOfPart(s.Part);
+                Input.Tap(Camera.main.WorldToScreenPoint(at));
+                Debug.Log("[player] tap " + s.Path + (s.Part != null ? "#" + s.Part : ""));
                 return true;
             case "type":
                 var field = go.GetComponent<UnityEngine.UI.InputField>();
                 field.text = s.Text ?? "";
-                field.onEndEdit.Invoke(field.text);
                 Debug.Log("[player] type '" + s.Text + "' into " + s.Path);
                 return true;
             case "key":

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -87,7 +88,7 @@ namespace HsdServer
                 if (p == "/v1/messages.json") return Json(200, Messages.List(user.State));
                 if (p.StartsWith("/v1/messages/", StringComparison.Ordinal)) return Message(user, req);
                 if (p.StartsWith("/v1/achivements/", StringComparison.Ordinal)) return Achivement(user, req);
-                if (p == "/v1/migrate.json" || p == "/v1/migrate/key.json") return Migrate(user, req);
+                if (p == "/v1/migrate.json" || p == "/v1/migrate/key.json" || p == "/v1/migrate/accept.json") return Migrate(user, req);
                 return Error(404, "not_found", "no such endpoint");
             }
         }
@@ -99,7 +100,7 @@ namespace HsdServer
                 Uuid = Guid.NewGuid().ToString(),
                 Secret = NewSecret(16),
                 ContactId = (100000000 + RandomNumberGenerator.GetInt32(900000000)).ToString(),
-                State = new JsonObject { ["next_id"] = 1, ["objects"] = new JsonArray(), ["messages"] = new JsonArray(), ["achivements"] = new JsonArray() },
+                State = NewState(),
             };
             users[u.Uuid] = u;
             return Json(200, new JsonObject { ["user"] = new JsonObject { ["uuid"] = u.Uuid, ["contact_id"] = u.ContactId, ["secret"] = u.Secret } },
@@ -207,7 +208,7 @@ namespace HsdServer
             return Json(200, new JsonObject { ["items"] = answers });
         }
 
-        //   /v1/objects/<table>.json            -> {"item": first, "items": [...]}   ({} when the table is empty)
+        //   /v1/objects/<table>.json            -> {"item": first, "items": [...]}   (see TableAnswer when empty)
         //   /v1/objects/<table>/list.json?...   -> {"items": [...], "count": n}
         //   /v1/objects/<table>/<obj_id>.json   -> {"item": obj} or 404
         Reply Objects(User user, Request req)
@@ -219,7 +220,7 @@ namespace HsdServer
             var table = Store.TableName(parts[0]);
             string noUser;
             bool global = req.Query.TryGetValue("no_user_table", out noUser) && noUser == "1";
-            if (parts.Length == 1) return Json(200, global ? new JsonObject() : TableAnswer(store, table));
+            if (parts.Length == 1) return Json(200, global ? new JsonObject { ["item"] = null, ["items"] = new JsonArray() } : TableAnswer(store, table));
             if (parts.Length == 2 && parts[1] == "list")
             {
                 string l, order;
@@ -236,14 +237,18 @@ namespace HsdServer
             return Error(404, "not_found", "no such endpoint");
         }
 
+        // {"item": first, "items": [all]}. An empty table answers {"item": null, "items": []} (the client reads
+        // stock["item"] without looking), except the root user: {} without "item", which TitleScene takes as
+        // "no user data" (EC107).
         static JsonObject TableAnswer(Store store, string table)
         {
             var all = store.All(table);
-            var a = new JsonObject();
-            if (all.Count == 0) return a;
-            a["item"] = all[0].DeepClone();
-            a["items"] = new JsonArray(all.Select(o => o.DeepClone()).ToArray());
-            return a;
+            if (all.Count == 0) return table == Store.RootUser ? new JsonObject() : new JsonObject { ["item"] = null, ["items"] = new JsonArray() };
+            return new JsonObject
+            {
+                ["item"] = all[0].DeepClone(),
+                ["items"] = new JsonArray(all.Select(o => o.DeepClone()).ToArray()),
+            };
         }
 
         static JsonObject ListAnswer(Store store, string table, int limit, string order)
@@ -291,10 +296,18 @@ namespace HsdServer
             return Json(200, new JsonObject { ["achivement"] = a.DeepClone() }, "(achivement " + id + ")");
         }
 
-        //   GET    /v1/migrate.json     -> {"is_migrate": 1 while a migration code is out, else 0}
-        //   POST   /v1/migrate/key.json -> {"key": k}   (any method)
-        //   POST   /v1/migrate.json     -> {"migrate_code": code, "is_migrate": 1}
-        //   DELETE /v1/migrate.json     -> {"is_migrate": 0}
+        // Migration (moving an account to another device), as the client's HCMigrate* calls use it:
+        //   GET    /v1/migrate/key.json    -> {"key": k}  (a new key for this user, used once)
+        //   POST   /v1/migrate.json (hash) -> {"migrate_code": PASS, "is_migrate": 1}; the PASS is good for 14 days
+        //   GET    /v1/migrate.json        -> {"is_migrate": 1 while a PASS is out, else 0}
+        //   DELETE /v1/migrate.json        -> {"is_migrate": 0}  (the PASS is withdrawn)
+        //   POST   /v1/migrate/accept.json (hash, contact_id, migrate_code) -> the account of that ID and PASS moves
+        //          to the caller (its objects and messages replace the caller's; the old account is left empty):
+        //          {"result": "ok", "contact_id": the old ID}
+        // hash is sha512hex(sha256hex(the caller's secret) + the caller's key). A wrong hash, ID or PASS answers
+        // status 200 with {"error": ...} (the accept call reads "error" as EC102).
+        const long MigrateSeconds = 14L * 24 * 3600;
+
         Reply Migrate(User user, Request req)
         {
             var s = user.State;
@@ -303,13 +316,54 @@ namespace HsdServer
                 s["migrate_key"] = NewSecret(8);
                 return Json(200, new JsonObject { ["key"] = s["migrate_key"].ToString() });
             }
+            string hash;
+            req.Form.TryGetValue("hash", out hash);
+            if (req.Path == "/v1/migrate/accept.json")
+            {
+                string contactId, code;
+                req.Form.TryGetValue("contact_id", out contactId);
+                req.Form.TryGetValue("migrate_code", out code);
+                if (!HashOk(user, hash)) return Json(200, new JsonObject { ["error"] = "invalid_hash", ["error_description"] = "the hash does not match the key" }, "(migrate: bad hash)");
+                var old = users.Values.FirstOrDefault(u => u != user && u.ContactId == contactId && MigrateOpen(u) && u.State["migrate_code"]?.ToString() == code);
+                if (old == null) return Json(200, new JsonObject { ["error"] = "invalid_migrate_code", ["error_description"] = "no account with this ID and PASS" }, "(migrate: no match)");
+                var moved = old.State;
+                moved.Remove("migrate_code");
+                moved.Remove("migrate_until");
+                moved.Remove("migrate_key");
+                user.State = moved;
+                old.State = NewState();
+                return Json(200, new JsonObject { ["result"] = "ok", ["contact_id"] = old.ContactId }, "(migrated " + old.ContactId + " -> " + user.ContactId + ")");
+            }
             if (req.Method == "POST" || req.Method == "PUT")
             {
+                if (!HashOk(user, hash)) return Json(200, new JsonObject { ["error"] = "invalid_hash", ["error_description"] = "the hash does not match the key" }, "(migrate: bad hash)");
                 s["migrate_code"] = NewSecret(4);
+                s["migrate_until"] = Now + MigrateSeconds;
                 return Json(200, new JsonObject { ["migrate_code"] = s["migrate_code"].ToString(), ["is_migrate"] = 1 });
             }
-            if (req.Method == "DELETE") s.Remove("migrate_code");
-            return Json(200, new JsonObject { ["is_migrate"] = s.ContainsKey("migrate_code") ? 1 : 0 });
+            if (req.Method == "DELETE") { s.Remove("migrate_code"); s.Remove("migrate_until"); }
+            return Json(200, new JsonObject { ["is_migrate"] = MigrateOpen(user) ? 1 : 0 });
+        }
+
+        static bool MigrateOpen(User u)
+        {
+            return u.State["migrate_code"] != null && Store.Num(u.State, "migrate_until") > Now;
+        }
+
+        // The key is used up by the check, right or wrong.
+        static bool HashOk(User u, string hash)
+        {
+            var key = u.State["migrate_key"]?.ToString();
+            u.State.Remove("migrate_key");
+            if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(hash)) return false;
+            return string.Equals(Hex(SHA512.HashData(Encoding.UTF8.GetBytes(Hex(SHA256.HashData(Encoding.UTF8.GetBytes(u.Secret))) + key))), hash.Trim(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        static string Hex(byte[] b) { return Convert.ToHexString(b).ToLowerInvariant(); }
+
+        static JsonObject NewState()
+        {
+            return new JsonObject { ["next_id"] = 1, ["objects"] = new JsonArray(), ["messages"] = new JsonArray(), ["achivements"] = new JsonArray() };
         }
     }
 }

@@ -76,13 +76,13 @@ namespace HsdServer
                 case "EXCHAR": ExchangeChara(); break;
                 case "UPDATE_USER_STATE": UpdateUserState(); break;
                 case "FAV": Fav(); break;
-                case "UPDATE_CURRENCY": Stock["last_currency_code"] = Str(bc["cc"]); break;
+                case "UPDATE_CURRENCY": Root["currency_code"] = Str(bc["cc"]); Touch(Root); break;
                 case "USE_CONSUMABLE": UseConsumable(); break;
                 case "EXRECOVER": Recover(() => Store.SpendStones(Stock, 100), "not_enough_stone"); break;
                 case "USE_NORMAL_ITEM": Recover(UseLimitedItem, "not_enough_item"); break;
                 case "USE_MOVIE": Recover(() => { Store.Spend(Stock, "movie_ad_count", Math.Min(1, Store.Num(Stock, "movie_ad_count"))); return true; }, null); break;
-                case "USE_FREE": Recover(() => Store.Spend(Stock, "free_potion_remain", 1), "no_free_potion"); break;
-                case "UNLOCK_DUNGEON": Progress("dungeons")[Str(bc["did"])] = Now; Touch(Root); break;
+                case "USE_FREE": Recover(() => Store.Spend(Stock, "free_recover", 1), "no_free_potion"); break;
+                case "UNLOCK_DUNGEON": UnlockDungeon(); break;
                 case "UNLOCK_SHUREN": UnlockShuren(); break;
                 case "ReplayShuren": ReplayShuren(); break;
                 case "ExchangeTactics": ExchangeTactics(); break;
@@ -90,24 +90,25 @@ namespace HsdServer
                 case "ADD_FLAG": AddFlag(Str(bc["fid"])); break;
                 case "ADD_FLAG_TUT_G": AddFlag("TutorialGousei"); break;
                 case "ProcessReview": Review(); break;
-                case "DEBUG_FULL_STONE": Stock["free_mahouseki"] = 99999; Store.Total(Stock); break;
+                case "DEBUG_FULL_STONE": Stock["mahouseki"] = 99999; break;
                 case "DEBUG_FULL_TICKET": Stock["ticket_bill"] = 9999; break;
                 case "DEBUG_FULL_KEY": Stock["keys"] = 99; break;
                 case "DEBUG_FULL_GOLD": Stock["gold"] = 9999999; break;
                 case "DEBUG_CREATE_EQUIP":
-                    created.Add(store.Add(Store.Equip, Equip(new JsonObject { ["item_id"] = Int(bc["itemid"]), ["values"] = bc["values"]?.DeepClone(), ["attrs"] = bc["attrs"]?.DeepClone(), ["pasvs"] = bc["pasvs"]?.DeepClone() })));
+                    created.Add(store.Add(Store.Equip, Equip(new JsonObject { ["bc_user_equip"] = Int(bc["itemid"]), ["values"] = bc["values"]?.DeepClone(), ["attrs"] = bc["attrs"]?.DeepClone(), ["skills"] = bc["pasvs"]?.DeepClone() })));
                     break;
-                case "DEBUG_STAGE_CLEAR": ClearStage(Str(bc["sid"]), 0, null); break;
+                case "DEBUG_STAGE_CLEAR": ClearStage(Str(bc["sid"]), 3, 0); break;
                 case "DEBUG_CITEM_AMOUNT": SetArray(Stock, "consumables", (int)Int(bc["ciid"]), Int(bc["amount"])); break;
-                case "DEBUG_REWIND_LOGIN": Root["last_login_day"] = ""; Touch(Root); break;
-                case "DEBUG_RESET_SHUREN": Progress("shuren").Clear(); Touch(Root); break;
+                case "DEBUG_REWIND_LOGIN": foreach (var ev in Obj(Root, "login_bonus")) (ev.Value as JsonObject)?.Remove("last_day"); Touch(Root); break;
+                case "DEBUG_RESET_SHUREN": Obj(Stock, "shuren_dungeon_states").Clear(); break;
                 default: return false;
             }
             return true;
         }
 
         // C001 {"username"}: the user's starting objects from start.json; create_models lists every object of the
-        // user (root user, stock, equipment, characters, items) so UserNameEntryScene.ParseInitialJson reads them.
+        // user (root user, stock, equipment, characters, items) so UserNameEntryScene.ParseInitialJson (and
+        // TitleScene's) read them.
         void CreateUser()
         {
             var name = bc["username"]?.ToString();
@@ -115,8 +116,8 @@ namespace HsdServer
             {
                 var root = store.Add(Store.RootUser, (JsonObject)start["user"].DeepClone());
                 root["user_name"] = name ?? "";
-                var stock = store.Add(Store.Stock, (JsonObject)start["stock"].DeepClone());
-                Store.Total(stock);
+                root["last_char_id"] = "";
+                store.Add(Store.Stock, (JsonObject)start["stock"].DeepClone());
                 var equips = ((JsonArray)start["equips"]).Select(e => store.Add(Store.Equip, Equip((JsonObject)e.DeepClone()))).ToList();
                 foreach (var c in (JsonArray)start["charas"])
                 {
@@ -126,12 +127,22 @@ namespace HsdServer
                     var chara = store.Add(Store.Chara, Chara(ch));
                     if (string.IsNullOrEmpty(root["last_char_id"]?.ToString())) root["last_char_id"] = chara["obj_id"].ToString();
                 }
-                foreach (var it in (JsonArray)start["items"]) store.Add(Store.Item, (JsonObject)it.DeepClone());
+                foreach (var it in (JsonArray)start["items"]) AddItem((JsonObject)it.DeepClone());
                 foreach (var m in (JsonArray)start["messages"])
                     Messages.Add(store.State, m["title"]?.ToString(), m["body"]?.ToString(), m["presents"]?.DeepClone() as JsonObject);
             }
             else if (!string.IsNullOrEmpty(name)) Root["user_name"] = name;
             foreach (var t in new[] { Store.RootUser, Store.Stock, Store.Equip, Store.Chara, Store.Item }) created.AddRange(store.All(t));
+        }
+
+        // A limited item {"basic_item": item id, "expires_in_days": n} (0: none) as the object {"basic_item",
+        // "expired_at": unix or 0}: one object per item, as ReadItemInfo reads it.
+        JsonObject AddItem(JsonObject it)
+        {
+            long days = Store.Num(it, "expires_in_days");
+            it.Remove("expires_in_days");
+            if (it["expired_at"] == null) it["expired_at"] = days > 0 ? Now + days * 86400 : 0;
+            return store.Add(Store.Item, it);
         }
 
         // X1 {"creates": [{"table": T, ...fields}]}: creates the objects listed (the client's own test call).
@@ -145,41 +156,116 @@ namespace HsdServer
             }
         }
 
+        // An equipment object as ReadEquipInfo reads it: "bc_user_equip" (the item id), "values" [main, sub],
+        // "attrs" [[attr type, level, exp]], "skills" [[skill id, [params]]] (params are doubles: the client reads
+        // them with GetDoubleArray), "box_type", "fav".
         static JsonObject Equip(JsonObject e)
         {
-            e["bc_user_equip"] = 1;
+            e["bc_user_equip"] = Int(e["bc_user_equip"]);
             if (!(e["values"] is JsonArray)) e["values"] = new JsonArray(0, 0);
             if (!(e["attrs"] is JsonArray)) e["attrs"] = new JsonArray();
-            if (!(e["pasvs"] is JsonArray)) e["pasvs"] = new JsonArray();
-            if (e["grade"] == null) e["grade"] = 1;
+            e["skills"] = Skills(e["skills"]);
+            if (e["box_type"] == null) e["box_type"] = 0;
             if (e["fav"] == null) e["fav"] = false;
             return e;
         }
 
+        // [[id, [params]]] with each param a double written with a decimal point ("2.0"), so the client's
+        // GetDoubleArray finds doubles and not ints.
+        static JsonArray Skills(JsonNode src)
+        {
+            var r = new JsonArray();
+            foreach (var s in (src as JsonArray ?? new JsonArray()).OfType<JsonArray>())
+            {
+                if (s.Count < 1) continue;
+                var ps = new JsonArray((s.Count > 1 ? s[1] as JsonArray ?? new JsonArray() : new JsonArray())
+                    .Select(p => (JsonNode)JsonValue.Create((decimal)Store.Dbl(p) + 0.0m)).ToArray());
+                r.Add(new JsonArray(Int(s[0]), ps));
+            }
+            return r;
+        }
+
+        // A character object as ReadCharInfo reads it: "chara_id", "level", "total_exp", "hp_percent",
+        // "last_update" (unix), "equips" [weapon, shield, accessory obj ids, "" for none], "beat_counts"
+        // [[monster, count]].
         static JsonObject Chara(JsonObject c)
         {
             if (c["level"] == null) c["level"] = 1;
-            if (c["exp"] == null) c["exp"] = 0;
-            if (c["hp"] == null) c["hp"] = 100;
-            c["hp_updated_at"] = Now;
+            if (c["total_exp"] == null) c["total_exp"] = 0;
+            if (c["hp_percent"] == null) c["hp_percent"] = 100;
+            c["last_update"] = Now;
             var eq = c["equips"] as JsonArray ?? new JsonArray();
             while (eq.Count < 3) eq.Add("");
             c["equips"] = eq;
+            if (!(c["beat_counts"] is JsonArray)) c["beat_counts"] = new JsonArray();
             return c;
         }
 
-        // LOGIN_BONUS: counts the day's login; no bonus event is known here, so info.login_bonus is empty.
+        // LOGIN_BONUS: for each login bonus event of the lb_all table whose period holds today (its second line's
+        // first cell is the start, its third line's the end, "yyyy/MM/dd"), the first login of the day counts one
+        // more day (after the last day it starts again) and that day's bonus goes to the mailbox as a message
+        // (the client says "ログインボーナスをメッセージに送りました"); info.login_bonus = [{"event_id", "count"}] for
+        // the events counted now, [] on a second login the same day. The bonus is the consumable whose icon the
+        // day's line names (comsumable_items table), times the line's amount.
         void LoginBonus()
         {
-            var today = DateTime.UtcNow.ToString("yyyyMMdd");
-            if (Root["last_login_day"]?.ToString() != today)
+            var today = DateTime.UtcNow.AddHours(9).ToString("yyyyMMdd");
+            var result = new JsonArray();
+            var done = Obj(Root, "login_bonus");
+            foreach (var ev in LoginBonusEvents())
             {
-                Root["last_login_day"] = today;
-                Root["login_days"] = Store.Num(Root, "login_days") + 1;
+                var rec = Obj(done, ev.Item1);
+                if (rec["last_day"]?.ToString() == today) continue;
+                if (!InPeriod(ev.Item2, ev.Item3, today)) continue;
+                var days = ev.Item4;
+                if (days.Count == 0) continue;
+                long count = Store.Num(rec, "count") % days.Count + 1;
+                rec["count"] = count;
+                rec["last_day"] = today;
+                var day = days[(int)count - 1];
+                long amount;
+                if (!long.TryParse(Cell(day, 4), out amount) || amount <= 0) amount = 1;
+                var item = tables.Lines("comsumable_items").FirstOrDefault(l => l.Count > 1 && l[1] == Cell(day, 2));
+                Messages.Add(store.State, "ログインボーナス\n" + Cell(day, 3) + "\n" + count + "日目のログインボーナスです。",
+                    "((" + Cell(day, 2) + ",×," + amount + "))" + count + "日目のログインボーナスをお届けします。",
+                    item == null ? null : Store.Reward(item[0], amount));
+                result.Add(new JsonObject { ["event_id"] = ev.Item1, ["count"] = count });
             }
-            info["login_bonus"] = new JsonArray();
+            info["login_bonus"] = result;
             Touch(Root);
         }
+
+        // The lb_all events as LoginBonusMaster reads them: (id after "LB:", start, end, the day lines).
+        List<Tuple<string, string, string, List<List<string>>>> LoginBonusEvents()
+        {
+            var r = new List<Tuple<string, string, string, List<List<string>>>>();
+            string id = null, begin = "", end = "";
+            List<List<string>> days = null;
+            int state = -1;
+            foreach (var line in tables.Lines("lb_all"))
+            {
+                if (Cell(line, 0).StartsWith("LB:", StringComparison.Ordinal))
+                {
+                    if (id != null) r.Add(Tuple.Create(id, begin, end, days));
+                    id = Cell(line, 0).Substring(3); begin = ""; end = ""; days = new List<List<string>>(); state = 1;
+                }
+                else if (state < 0) continue;
+                if (state == 2) begin = Cell(line, 0);
+                if (state == 3) end = Cell(line, 0);
+                if (new[] { 1, 2, 3, 5, 6 }.All(i => Cell(line, i).Length > 0)) days.Add(line);
+                state++;
+            }
+            if (id != null) r.Add(Tuple.Create(id, begin, end, days));
+            return r;
+        }
+
+        static bool InPeriod(string begin, string end, string today)
+        {
+            string b = begin.Replace("/", ""), e = end.Replace("/", "");
+            return (b.Length != 8 || string.CompareOrdinal(b, today) <= 0) && (e.Length != 8 || string.CompareOrdinal(today, e) <= 0);
+        }
+
+        static string Cell(List<string> l, int i) { return i < l.Count ? l[i] : ""; }
 
         // REFRESH_CHARAS {"changes": [[chara_obj_id, hp_percent], ...]}: info.charas = every character.
         void RefreshCharas()
@@ -188,8 +274,8 @@ namespace HsdServer
             {
                 var c = CharaById(Str(ch.Count > 0 ? ch[0] : null));
                 if (c == null || ch.Count < 2) continue;
-                c["hp"] = Math.Max(0, Math.Min(100, Store.Dbl(ch[1])));
-                c["hp_updated_at"] = Now;
+                c["hp_percent"] = Math.Max(0, Math.Min(100, Store.Dbl(ch[1])));
+                c["last_update"] = Now;
             }
             var all = store.All(Store.Chara);
             info["charas"] = new JsonArray(all.Select(c => c.DeepClone()).ToArray());
@@ -197,17 +283,22 @@ namespace HsdServer
         }
 
         // D001 {"sid", "cid", "items": [consumable indexes used as boosts]}: a reservation object
-        // {"sid", "cid", "reserved_info": {}} (no drops are rolled ahead here); info.ri = the server time as a
-        // string, or "can_not_enter_dungeon" for a character the user does not have.
+        // {"sid", "cid", "items", "reserved_info": {}} (BCEnterDungeon reads it from create_models; no floors are
+        // reserved here, so no drops, gold or exp are rolled ahead); each boost used is one consumable less and
+        // its time in boost_item_time. info.ri = the server time as a string, or "can_not_enter_dungeon" for a
+        // character the user does not have or a training dungeon already cleared.
         void EnterDungeon()
         {
             var chara = CharaById(Str(bc["cid"]));
-            if (chara == null) { info["ri"] = "can_not_enter_dungeon"; return; }
+            var did = tables.DungeonOfStage(Str(bc["sid"]));
+            if (chara == null || (did != null && Store.Num(Stock["shuren_dungeon_states"] as JsonObject, did) == 2)) { info["ri"] = "can_not_enter_dungeon"; return; }
             foreach (var i in bc["items"] as JsonArray ?? new JsonArray())
             {
                 int idx = (int)Int(i);
                 var arr = Stock["consumables"] as JsonArray;
-                if (arr != null && idx >= 0 && idx < arr.Count && Store.Dbl(arr[idx]) > 0) arr[idx] = (long)Store.Dbl(arr[idx]) - 1;
+                if (arr == null || idx < 0 || idx >= arr.Count || Store.Dbl(arr[idx]) <= 0) continue;
+                arr[idx] = (long)Store.Dbl(arr[idx]) - 1;
+                SetArray(Stock, "boost_item_time", idx, Now);
             }
             foreach (var old in store.All(Store.Dungeon)) { store.Remove(old); deleted.Add(old); }
             created.Add(store.Add(Store.Dungeon, new JsonObject
@@ -222,10 +313,17 @@ namespace HsdServer
         }
 
         // D002 {"cleared": [floor ids], "found": [box indexes], "progress": [sid], "chp", "protect", "allcleared",
-        // "score", "cleared_quest_no": [...], "counter": {"mbc": [[monster, count]...]}}: equipment for each found
-        // box the reservation holds (create_models, with info.ri = their box indexes in the same order), the
-        // reserved gold and exp of the cleared floors, the character's HP, the stage's clear in the root user's
-        // progress, and the reservation deleted.
+        // "score", "cleared_quest_no": [quest nos achieved], "counter": {"mbc": [[monster, count]...]}}:
+        // - equipment for each found box the reservation holds: create_models holds only these, and info.ri their
+        //   box indexes in the same order (the client pairs them by position);
+        // - the reserved gold of the cleared floors and boxes; the reserved exp to the character, whose level
+        //   follows char_tables as the client counts it (CharactorMaster.GetMaxEntry, capped at 40, never lower);
+        //   its HP; the kills to its beat_counts and to the root user's quest_beat_counts of the dungeon;
+        // - when all cleared: the stage's stars (1, 2 at 100000, 3 at 135000 points, as the client scores) and
+        //   score in the root user's progress, the dungeon's clear count, and each quest of cleared_quest_no not
+        //   rewarded before gets its quest_master reward in the stock and its mark in dungeon_clear_states;
+        //   a training dungeon becomes cleared (2);
+        // - the reservation is deleted; the character and the stock are in update_models.
         void DungeonResult()
         {
             var res = store.One(Store.Dungeon);
@@ -251,50 +349,96 @@ namespace HsdServer
                     .Select(a => (JsonNode)new JsonArray(Store.Num(a, "attr_id"), Store.Num(a, "lv"), Store.Num(a, "exp"))).ToArray());
                 created.Add(store.Add(Store.Equip, Equip(new JsonObject
                 {
-                    ["item_id"] = Store.Num(box, "item_id"),
+                    ["bc_user_equip"] = Store.Num(box, "item_id"),
                     ["attrs"] = attrs,
-                    ["pasvs"] = box["skill"]?.DeepClone() ?? new JsonArray(),
-                    ["grade"] = Store.Num(box, "box_type"),
+                    ["skills"] = box["skill"]?.DeepClone(),
+                    ["box_type"] = Store.Num(box, "box_type"),
                 })));
                 ri.Add(idx);
             }
             info["ri"] = ri;
             Stock["gold"] = Store.Num(Stock, "gold") + gold;
-            if (Int(bc["protect"]) == 1) Store.Spend(Stock, "free_reserve_remain", Math.Min(1, Store.Num(Stock, "free_reserve_remain")));
+            if (Int(bc["protect"]) == 1) Store.Spend(Stock, "free_reserve", Math.Min(1, Store.Num(Stock, "free_reserve")));
+            var sid = Str((bc["progress"] as JsonArray)?.FirstOrDefault()) ?? Str(res?["sid"]);
+            var did = string.IsNullOrEmpty(sid) ? null : tables.DungeonOfStage(sid);
+            var mbc = (bc["counter"]?["mbc"] as JsonArray ?? new JsonArray()).OfType<JsonArray>().Where(a => a.Count >= 2).ToList();
             var chara = CharaById(res?["cid"]?.ToString()) ?? CharaById(Root["last_char_id"]?.ToString());
             if (chara != null)
             {
-                chara["exp"] = Store.Num(chara, "exp") + exp;
-                chara["hp"] = Math.Max(0, Math.Min(100, Store.Dbl(bc["chp"])));
-                chara["hp_updated_at"] = Now;
+                chara["total_exp"] = Store.Num(chara, "total_exp") + exp;
+                int lv = tables.LevelForExp(Store.Num(chara, "chara_id"), Store.Num(chara, "total_exp"));
+                chara["level"] = Math.Min(40, Math.Max(Store.Num(chara, "level"), lv));
+                chara["hp_percent"] = Math.Max(0, Math.Min(100, Store.Dbl(bc["chp"])));
+                chara["last_update"] = Now;
+                foreach (var pair in mbc) AddCount(chara, "beat_counts", new[] { Int(pair[0]) }, Int(pair[1]));
                 updated.Add(chara);
             }
-            var sid = Str((bc["progress"] as JsonArray)?.FirstOrDefault()) ?? Str(res?["sid"]);
-            if (Int(bc["allcleared"]) == 1 && !string.IsNullOrEmpty(sid)) ClearStage(sid, Int(bc["score"]), bc["cleared_quest_no"] as JsonArray);
-            var mbc = bc["counter"]?["mbc"] as JsonArray;
-            if (mbc != null && mbc.Count > 0 && !string.IsNullOrEmpty(sid))
+            if (did != null)
+                foreach (var pair in mbc) AddCount(Root, "quest_beat_counts", new[] { Int(did), Int(pair[0]) }, Int(pair[1]));
+            if (Int(bc["allcleared"]) == 1 && !string.IsNullOrEmpty(sid))
             {
-                var counts = Obj(Obj(Root, "beat_counts"), sid);
-                foreach (var pair in mbc.OfType<JsonArray>().Where(a => a.Count >= 2))
-                    counts[Str(pair[0])] = Store.Num(counts, Str(pair[0])) + Int(pair[1]);
+                long score = Int(bc["score"]);
+                ClearStage(sid, 1 + (score >= 100000 ? 1 : 0) + (score >= 135000 ? 1 : 0), score);
+                if (did != null) ClearDungeon(did, (bc["cleared_quest_no"] as JsonArray ?? new JsonArray()).Select(n => (int)Int(n)));
             }
             if (res != null) { store.Remove(res); deleted.Add(res); }
             Touch(Root);
         }
 
-        void ClearStage(string sid, long score, JsonArray quests)
+        // Adds n to the count of the entry [key..., count] of the list o[list] whose leading cells are `key`.
+        static void AddCount(JsonObject o, string list, long[] key, long n)
+        {
+            var arr = o[list] as JsonArray ?? new JsonArray();
+            o[list] = arr;
+            var e = arr.OfType<JsonArray>().FirstOrDefault(a => a.Count > key.Length && key.Select((k, i) => Int(a[i]) == k).All(x => x));
+            if (e == null)
+            {
+                e = new JsonArray(key.Select(k => (JsonNode)k).ToArray());
+                e.Add(0);
+                arr.Add(e);
+            }
+            e[key.Length] = Int(e[key.Length]) + n;
+        }
+
+        // The stage is cleared: progress {"stages": {sid: {"stars"}}, "scores": {sid: best score}} of the root user.
+        void ClearStage(string sid, long stars, long score)
         {
             var st = Obj(Progress("stages"), sid);
-            st["clear"] = Store.Num(st, "clear") + 1;
-            st["score"] = Math.Max(Store.Num(st, "score"), score);
-            var q = st["quests"] as JsonArray ?? new JsonArray();
-            foreach (var n in quests ?? new JsonArray())
-                if (!q.Any(x => Str(x) == Str(n))) q.Add(n?.DeepClone());
-            st["quests"] = q;
+            st["stars"] = Math.Max(Store.Num(st, "stars"), stars);
+            var scores = Progress("scores");
+            scores[sid] = Math.Max(Store.Num(scores, sid), score);
             Touch(Root);
         }
 
-        // S001 {"targets": [equip ids]}: sells them for the item's equip_master "price" (else item_id / 100);
+        // The dungeon's entry of dungeon_clear_states [{"did", "clear_count", "rewards": [b, b, b]}] counts one
+        // more clear; each achieved quest not rewarded before gives its reward (quest_master reward code and
+        // amount) to the stock. A training dungeon (one of shuren_dungeon_states) becomes cleared (2).
+        void ClearDungeon(string did, IEnumerable<int> questNos)
+        {
+            var list = Root["dungeon_clear_states"] as JsonArray ?? new JsonArray();
+            Root["dungeon_clear_states"] = list;
+            var e = list.OfType<JsonObject>().FirstOrDefault(x => Str(x["did"]) == did);
+            if (e == null) { e = new JsonObject { ["did"] = Int(did), ["clear_count"] = 0, ["rewards"] = new JsonArray(false, false, false) }; list.Add(e); }
+            e["clear_count"] = Store.Num(e, "clear_count") + 1;
+            var rewards = e["rewards"] as JsonArray ?? new JsonArray(false, false, false);
+            e["rewards"] = rewards;
+            var given = new JsonArray();
+            foreach (var no in questNos.Distinct())
+            {
+                if (no < 1 || no > 3) continue;
+                while (rewards.Count < no) rewards.Add(false);
+                if (Store.Bool(rewards[no - 1])) continue;
+                rewards[no - 1] = true;
+                var r = tables.QuestReward(did, no);
+                if (r != null) Store.Give(Stock, Store.Reward(r.Item1, r.Item2));
+                given.Add(no);
+            }
+            info["quest_rewards"] = given;
+            var shuren = Stock["shuren_dungeon_states"] as JsonObject;
+            if (shuren != null && shuren[did] != null) shuren[did] = 2;
+        }
+
+        // S001 {"targets": [equip ids]}: sells them for the item's equip_master "price" (else item id / 100);
         // info.ri "equipped" when one is worn, "not_found" when one is missing.
         void Sell()
         {
@@ -306,7 +450,7 @@ namespace HsdServer
             foreach (var e in equips)
             {
                 long price;
-                if (!long.TryParse(tables.CsvValue("equip_master", "item_id", Str(e["item_id"]), "price"), out price)) price = Store.Num(e, "item_id") / 100;
+                if (!long.TryParse(tables.CsvValue("equip_master", "item_id", Str(e["bc_user_equip"]), "price"), out price)) price = Store.Num(e, "bc_user_equip") / 100;
                 gold += price;
                 store.Remove(e);
                 deleted.Add(e);
@@ -345,8 +489,9 @@ namespace HsdServer
         }
 
         // EXITEM {"exchange": shop id}: item_a (bought with money) is never paid; item_e costs tickets
-        // ("ticket_bill"), the others mana stones. The entry's "gives" go to the stock; past its "max", info.ri is
-        // its "full" code ("max_storage", "max_recover", "max_reserve"). Too little to pay: "payment_failed".
+        // ("ticket_bill"), the others mana stones (free first). The entry's "gives" go to the stock; past its
+        // "max", info.ri is its "full" code ("max_storage", "max_recover", "max_reserve"). Too little to pay:
+        // "payment_failed".
         void ExchangeItem()
         {
             var id = Str(bc["exchange"]) ?? "";
@@ -354,13 +499,12 @@ namespace HsdServer
             var entry = ShopEntry(id);
             if (entry == null) { info["ri"] = "entry_not_found"; return; }
             var gives = entry["gives"] as JsonObject;
-            var max = entry["max"] as JsonObject;
-            if (gives != null && max != null && gives.Any(g => max[g.Key] != null && Store.Num(Stock, g.Key) + Store.Num(gives, g.Key) > Store.Num(max, g.Key)))
+            if (Store.Exceeds(Stock, gives, entry["max"] as JsonObject))
             {
                 info["ri"] = entry["full"]?.ToString() ?? "max_storage";
                 return;
             }
-            if (!Store.Spend(Stock, id.StartsWith("item_e") ? "ticket_bill" : "mahouseki", Store.Num(entry, "cost"))) { info["ri"] = "payment_failed"; return; }
+            if (!Store.Spend(Stock, id.StartsWith("item_e") ? "ticket_bill" : "stones", Store.Num(entry, "cost"))) { info["ri"] = "payment_failed"; return; }
             Store.Give(Stock, gives);
             var bought = Obj(Stock, "shop_bought");
             bought[id] = Store.Num(bought, id) + 1;
@@ -448,16 +592,23 @@ namespace HsdServer
             }, "not_enough_item");
         }
 
-        // USE_NORMAL_ITEM {"source": item obj id or basic_item id}: one of that item is used up.
+        // USE_NORMAL_ITEM {"source": item obj id (else a basic_item id)}: that limited item is used up (one
+        // object is one item; an expired one cannot be used).
         bool UseLimitedItem()
         {
             var src = Str(bc["source"]);
-            var item = store.ById(src) ?? store.All(Store.Item).FirstOrDefault(i => Str(i["basic_item"]) == src);
-            if (item == null || item["basic_item"] == null || Store.Num(item, "amount") <= 0) return false;
-            item["amount"] = Store.Num(item, "amount") - 1;
-            if (Store.Num(item, "amount") == 0) { store.Remove(item); deleted.Add(item); }
-            else updated.Add(item);
+            var item = store.ById(src) ?? store.All(Store.Item).Where(i => Str(i["basic_item"]) == src && !Expired(i))
+                .OrderBy(i => Store.Num(i, "expired_at")).FirstOrDefault();
+            if (item == null || item["basic_item"] == null || Expired(item)) return false;
+            store.Remove(item);
+            deleted.Add(item);
             return true;
+        }
+
+        static bool Expired(JsonObject item)
+        {
+            long at = Store.Num(item, "expired_at");
+            return at > 0 && at <= Now;
         }
 
         // The recover rules: pay, then the target character (else the current one) is at full HP.
@@ -466,25 +617,34 @@ namespace HsdServer
             var chara = CharaById(Str(bc["target"])) ?? CharaById(Root["last_char_id"]?.ToString());
             if (chara == null) { info["ri"] = "chara_not_found"; return; }
             if (!pay()) { info["ri"] = failure; return; }
-            chara["hp"] = 100;
-            chara["hp_updated_at"] = Now;
+            chara["hp_percent"] = 100;
+            chara["last_update"] = Now;
             updated.Add(chara);
         }
 
-        // UNLOCK_SHUREN {"did"}: one key ("keys") opens the training dungeon.
-        void UnlockShuren()
+        // UNLOCK_DUNGEON {"did"}: the time-limited dungeon is open from now (stock dungeon_unlocked {did: unix}).
+        void UnlockDungeon()
         {
-            if (!Store.Spend(Stock, "keys", 1)) { info["ri"] = "not enough keys"; return; }
-            Progress("shuren")[Str(bc["did"])] = 1;
-            Touch(Root);
+            Obj(Stock, "dungeon_unlocked")[Str(bc["did"])] = Now;
         }
 
-        // ReplayShuren: 300 mana stones reset the training dungeons and give 10 keys (the client's offer).
+        // UNLOCK_SHUREN {"did"}: the training dungeon's keys (dungeon_stage_master, else one) open it
+        // (stock shuren_dungeon_states {did: 1}).
+        void UnlockShuren()
+        {
+            var did = Str(bc["did"]);
+            int keys = tables.ShurenKeys(did);
+            if (!Store.Spend(Stock, "keys", keys < 0 ? 1 : keys)) { info["ri"] = "not enough keys"; return; }
+            Obj(Stock, "shuren_dungeon_states")[did] = 1;
+        }
+
+        // ReplayShuren: 300 mana stones close the training dungeons again (0) and give 10 keys (the client's offer).
         void ReplayShuren()
         {
             if (!Store.SpendStones(Stock, 300)) { info["ri"] = "not_enough_stone"; return; }
             Stock["keys"] = Store.Num(Stock, "keys") + 10;
-            Progress("shuren").Clear();
+            var states = Obj(Stock, "shuren_dungeon_states");
+            foreach (var k in states.Select(kv => kv.Key).ToList()) states[k] = 0;
             Touch(Root);
         }
 
@@ -510,14 +670,16 @@ namespace HsdServer
             }
             else { info["ri"] = "entry_not_found"; return; }
             if (Store.Num(Stock, "tactics_develop_finish") >= 0) { info["ri"] = "caravan_in_develop"; return; }
-            if (Store.Num(Root, "caravan_level") < level) { info["ri"] = "not_enough_level"; return; }
+            if (Store.Num(Stock, "caravan_level") < level) { info["ri"] = "not_enough_level"; return; }
             if (!Store.Spend(Stock, "gold", cost)) { info["ri"] = "not_enough_coin"; return; }
             Stock["in_develop_tactics_name"] = id;
             Stock["tactics_develop_finish"] = Now + minutes * 60;
         }
 
         // FinishTactics {"force"}: ends the development; before its time only with force, paying one mana stone per
-        // minute left (the client's price). info.devid, info.consumed.
+        // minute left (the client's price). The tactics is developed (stock tactics_states {id: 1}); a
+        // develop_caravan line with a reward (code at column 7, amount at 12) gives it to the stock.
+        // info.devid, info.consumed.
         void FinishTactics()
         {
             long finish = Store.Num(Stock, "tactics_develop_finish");
@@ -530,9 +692,13 @@ namespace HsdServer
                 stones = (left + 59) / 60;
                 if (!Store.SpendStones(Stock, stones)) { info["ri"] = "not_enough_stone"; return; }
             }
-            Obj(Stock, "tactics")[id] = 1;
+            Obj(Stock, "tactics_states")[id] = 1;
             Stock["in_develop_tactics_name"] = "";
             Stock["tactics_develop_finish"] = -1;
+            var line = tables.Find("develop_caravan", 1, id);
+            long amount;
+            if (line != null && Cell(line, 7).Length > 0)
+                Store.Give(Stock, Store.Reward(Cell(line, 7), long.TryParse(Cell(line, 12), out amount) && amount > 0 ? amount : 1));
             info["devid"] = id;
             info["consumed"] = stones;
         }
@@ -548,10 +714,10 @@ namespace HsdServer
         // ProcessReview: once, a message with 100 mana stones (the client then reads its messages).
         void Review()
         {
-            if (Store.Num(Root, "reviewed") != 0) { info["ri"] = "already_reviewed"; return; }
-            Root["reviewed"] = 1;
-            Messages.Add(store.State, "レビューのお礼", "((運営より))レビューありがとうございます。お礼のマナストーンです。",
-                new JsonObject { ["free_mahouseki"] = 100 });
+            if (Store.Bool(Root["reviewed"])) { info["ri"] = "already_reviewed"; return; }
+            Root["reviewed"] = true;
+            Messages.Add(store.State, "レビューのお礼\nマナストーン100個\nレビューありがとうございます。",
+                "((,×,100))レビューありがとうございます。お礼のマナストーンです。", new JsonObject { ["mahouseki"] = 100 });
             Touch(Root);
         }
 

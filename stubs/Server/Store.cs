@@ -1,7 +1,8 @@
-// Stand-in for the game server (Honeycomb): one user's objects and messages, kept as JSON as the client reads them.
+// Stand-in for the game server (Honeycomb): one user's objects and messages, kept as JSON in the shapes the game's
+// reading code (HSDLocalDocuments.Read*, UserNameEntryScene.ParseInitialJson, BCJsonDataExt) reads them.
 // Every object carries "obj_id", "table" and "created_at"; the client tells them apart by a key of their own
 // ("user_name"/"last_char_id" root user, "mahouseki" stock, "chara_id" character, "bc_user_equip" equipment,
-// "basic_item" item, "reserved_info" dungeon reservation).
+// "basic_item" item, "reserved_info" dungeon reservation), so no object holds another kind's key.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +57,9 @@ namespace HsdServer
         {
             int n = (int)Dbl(State["next_id"]);
             State["next_id"] = n + 1;
-            var o = new JsonObject { ["obj_id"] = Prefix(table) + n, ["table"] = table, ["created_at"] = Honeycomb.Now };
+            // An equipment id is "<item id>_<created>_<n>": BCEquipEntry reads the item id from it.
+            string id = table == Equip ? string.Format("{0}_{1}_{2}", Num(fields, "bc_user_equip"), Honeycomb.Now, n) : Prefix(table) + n;
+            var o = new JsonObject { ["obj_id"] = id, ["table"] = table, ["created_at"] = Honeycomb.Now };
             foreach (var kv in fields.ToList())
             {
                 fields.Remove(kv.Key);
@@ -101,41 +104,36 @@ namespace HsdServer
             return n is JsonValue && n.GetValueKind() == System.Text.Json.JsonValueKind.True;
         }
 
-        /// The stock's total of mana stones ("mahouseki") is the free and the paid ones.
-        public static void Total(JsonObject stock)
-        {
-            stock["mahouseki"] = Num(stock, "free_mahouseki") + Num(stock, "money_mahouseki");
-        }
-
-        /// Spends mana stones, free ones first; false (and nothing spent) when there are too few.
+        /// Spends mana stones, free ones ("mahouseki") first, then paid ones ("money_mahouseki"); false (and nothing
+        /// spent) when there are too few.
         public static bool SpendStones(JsonObject stock, long n)
         {
-            long free = Num(stock, "free_mahouseki"), paid = Num(stock, "money_mahouseki");
+            long free = Num(stock, "mahouseki"), paid = Num(stock, "money_mahouseki");
             if (free + paid < n) return false;
             long fromFree = Math.Min(free, n);
-            stock["free_mahouseki"] = free - fromFree;
+            stock["mahouseki"] = free - fromFree;
             stock["money_mahouseki"] = paid - (n - fromFree);
-            Total(stock);
             return true;
         }
 
-        /// Spends a counted field of the stock (gold, ticket_bill, keys...); false when there is too little.
+        /// Spends a counted field of the stock (gold, ticket_bill, keys...; "stones" are free then paid mana
+        /// stones); false when there is too little.
         public static bool Spend(JsonObject stock, string key, long n)
         {
-            if (key == "mahouseki") return SpendStones(stock, n);
+            if (key == "stones") return SpendStones(stock, n);
             long have = Num(stock, key);
             if (have < n) return false;
             stock[key] = have - n;
             return true;
         }
 
-        /// Adds gifts to the stock: numbers to numbers, arrays element by element ("specials", "consumables").
+        /// Adds gifts to the stock: numbers to numbers ("mahouseki" are free stones), arrays element by element
+        /// ("consumables", "specials", "crystals").
         public static void Give(JsonObject stock, JsonObject gifts)
         {
             if (gifts == null) return;
             foreach (var kv in gifts)
             {
-                if (kv.Key == "mahouseki") { stock["free_mahouseki"] = Num(stock, "free_mahouseki") + Num(gifts, kv.Key); continue; }
                 var arr = kv.Value as JsonArray;
                 if (arr != null)
                 {
@@ -147,12 +145,50 @@ namespace HsdServer
                 }
                 else stock[kv.Key] = Num(stock, kv.Key) + Num(gifts, kv.Key);
             }
-            Total(stock);
+        }
+
+        /// True when giving `gifts` would take a field past its `max` (numbers, or arrays element by element).
+        public static bool Exceeds(JsonObject stock, JsonObject gifts, JsonObject max)
+        {
+            if (gifts == null || max == null) return false;
+            foreach (var kv in gifts)
+            {
+                var limit = max[kv.Key];
+                if (limit == null) continue;
+                var arr = kv.Value as JsonArray;
+                if (arr == null) { if (Num(stock, kv.Key) + Num(gifts, kv.Key) > (long)Dbl(limit)) return true; continue; }
+                var have = stock[kv.Key] as JsonArray ?? new JsonArray();
+                var lim = limit as JsonArray ?? new JsonArray();
+                for (int i = 0; i < arr.Count && i < lim.Count; i++)
+                    if ((i < have.Count ? (long)Dbl(have[i]) : 0) + (long)Dbl(arr[i]) > (long)Dbl(lim[i])) return true;
+            }
+            return false;
+        }
+
+        /// The stock gifts of a reward code of the tables: "item_NNN" is consumable NNN (0 potion, 1-3 boosts; the
+        /// stock's "consumables" index) or, from 100, medal NNN-100 ("specials"); another name is a counted field of
+        /// the stock ("gold", "mahouseki", "ticket_bill"...). Null for an empty code.
+        public static JsonObject Reward(string code, long amount)
+        {
+            if (string.IsNullOrEmpty(code)) return null;
+            int id;
+            if (code.StartsWith("item_", StringComparison.Ordinal) && int.TryParse(code.Substring(5), out id) && id >= 0)
+            {
+                string key = id >= 100 ? "specials" : "consumables";
+                int idx = id >= 100 ? id - 100 : id;
+                var arr = new JsonArray();
+                for (int i = 0; i < idx; i++) arr.Add(0);
+                arr.Add(amount);
+                return new JsonObject { [key] = arr };
+            }
+            return new JsonObject { [code] = amount };
         }
     }
 
-    /// The user's messages (the mailbox): each {"id", "title", "body" ("((header))text"), "is_opened",
-    /// "is_deleted", "created_at", "updated_at", "started_at", "ended_at", "presents": {stock gifts}}.
+    /// The user's messages (the mailbox), as HCMessagesEntry and MessageItemDataSouce read them: each {"id",
+    /// "title" ("title\nitem name\ncontents"), "body" ("((icon,formula,amount))text"), "is_opened", "is_deleted",
+    /// "created_at", "updated_at", "started_at", "ended_at" (unix seconds: the list parses created_at as a number),
+    /// "presents": {stock gifts, given when the message is opened}}.
     public static class Messages
     {
         public static string Iso(long unix) { return DateTimeOffset.FromUnixTimeSeconds(unix).UtcDateTime.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"); }
@@ -170,10 +206,10 @@ namespace HsdServer
                 ["body"] = body ?? "",
                 ["is_opened"] = false,
                 ["is_deleted"] = false,
-                ["created_at"] = Iso(now),
-                ["updated_at"] = Iso(now),
-                ["started_at"] = Iso(now),
-                ["ended_at"] = Iso(now + 30L * 24 * 3600),
+                ["created_at"] = now,
+                ["updated_at"] = now,
+                ["started_at"] = now,
+                ["ended_at"] = now + 30L * 24 * 3600,
                 ["presents"] = presents ?? new JsonObject(),
             };
             list.Add(m);
@@ -198,7 +234,7 @@ namespace HsdServer
             if (method == "PUT" && !Store.Bool(m["is_opened"]))
             {
                 m["is_opened"] = true;
-                m["updated_at"] = Iso(Honeycomb.Now);
+                m["updated_at"] = Honeycomb.Now;
                 var stock = new Store(state).One(Store.Stock);
                 var gifts = m["presents"] as JsonObject;
                 if (stock != null && gifts != null && gifts.Count > 0)
@@ -210,7 +246,7 @@ namespace HsdServer
             else if (method == "DELETE")
             {
                 m["is_deleted"] = true;
-                m["updated_at"] = Iso(Honeycomb.Now);
+                m["updated_at"] = Honeycomb.Now;
             }
             answer["message"] = m.DeepClone();
             answer["update_models"] = updates;

@@ -1,7 +1,10 @@
-// Stand-in for the game server's copy of the master tables: the server reads the prices and times it charges from
-// the same table files the download server bundles (so the game and the server agree), when they are there.
-// A table here is a ScriptableObject file "<name>.asset.json" ({"$type": "SOTable", "SourceLines":
-// [{"SourceCells": [...]}, ...]}), the way the game reads shop_entries and develop_caravan.
+// Stand-in for the game server's copy of the master tables: the server reads the prices, times and rewards it
+// gives from the same table files the download server bundles (so the game and the server agree), when they are
+// there. Two kinds of file, read as the game reads them:
+// - a ScriptableObject "<name>.asset.json" ({"$type": "SOTable", "SourceLines": [{"SourceCells": [...]}, ...]}),
+//   the way the game reads shop_entries, develop_caravan, lb_all and comsumable_items;
+// - a CSV text "<name>.txt" (quoted cells may hold commas and line breaks), the way CSVReader.ParseCSV reads
+//   equip_master, quest_master, dungeon_stage_master and char_tables.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,12 +19,17 @@ namespace HsdServer
 
         public Tables(string folder) { this.folder = folder; }
 
-        /// The lines of the table whose file name starts with `name` (e.g. "shop_entries"); empty when absent.
+        string File1(string pattern)
+        {
+            if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) return null;
+            return Directory.GetFiles(folder, pattern, SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+        }
+
+        /// The lines of the SOTable whose file name starts with `name` (e.g. "shop_entries"); empty when absent.
         public List<List<string>> Lines(string name)
         {
             var lines = new List<List<string>>();
-            if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) return lines;
-            var file = Directory.GetFiles(folder, name + "*.asset.json", SearchOption.AllDirectories).OrderBy(f => f).FirstOrDefault();
+            var file = File1(name + "*.asset.json");
             if (file == null) return lines;
             try
             {
@@ -37,49 +45,129 @@ namespace HsdServer
             return lines;
         }
 
-        /// The value in column `column` (named in the header line) of the line whose `key` column is `id`, in the
-        /// comma-separated table whose file name starts with `name` (e.g. the equip_master price of an item).
+        /// The rows of the CSV text table whose file name starts with `name` (e.g. "quest_master"), header rows
+        /// included; empty when absent.
+        public List<List<string>> Csv(string name)
+        {
+            var file = File1(name + "*.txt");
+            return file == null ? new List<List<string>>() : ParseCsv(File.ReadAllText(file));
+        }
+
+        /// The value in column `column` (named in the header row) of the row whose `key` column is `id`, in the CSV
+        /// table `name` (e.g. the equip_master price of an item).
         public string CsvValue(string name, string key, string id, string column)
         {
-            if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) return null;
-            var file = Directory.GetFiles(folder, name + "*.txt", SearchOption.AllDirectories).OrderBy(f => f).FirstOrDefault();
-            if (file == null) return null;
             int k = -1, c = -1;
-            foreach (var raw in File.ReadLines(file))
+            foreach (var cells in Csv(name))
             {
-                var cells = SplitCsv(raw);
                 if (k < 0) { k = cells.IndexOf(key); c = cells.IndexOf(column); if (k < 0 || c < 0) return null; continue; }
                 if (cells.Count > Math.Max(k, c) && cells[k] == id) return cells[c];
             }
             return null;
         }
 
-        static List<string> SplitCsv(string line)
+        static List<List<string>> ParseCsv(string text)
         {
-            var cells = new List<string>();
+            var rows = new List<List<string>>();
+            var row = new List<string>();
             var cur = new System.Text.StringBuilder();
-            bool quoted = false;
-            for (int i = 0; i < line.Length; i++)
+            bool quoted = false, any = false;
+            for (int i = 0; i < text.Length; i++)
             {
-                char ch = line[i];
+                char ch = text[i];
                 if (quoted)
                 {
-                    if (ch == '"' && i + 1 < line.Length && line[i + 1] == '"') { cur.Append('"'); i++; }
+                    if (ch == '"' && i + 1 < text.Length && text[i + 1] == '"') { cur.Append('"'); i++; }
                     else if (ch == '"') quoted = false;
                     else cur.Append(ch);
+                    continue;
                 }
-                else if (ch == '"') quoted = true;
-                else if (ch == ',') { cells.Add(cur.ToString()); cur.Clear(); }
-                else cur.Append(ch);
+                if (ch == '"') { quoted = true; any = true; }
+                else if (ch == ',') { row.Add(cur.ToString()); cur.Clear(); any = true; }
+                else if (ch == '\r') { }
+                else if (ch == '\n')
+                {
+                    if (any || cur.Length > 0) { row.Add(cur.ToString()); rows.Add(row); }
+                    row = new List<string>(); cur.Clear(); any = false;
+                }
+                else { cur.Append(ch); any = true; }
             }
-            cells.Add(cur.ToString());
-            return cells;
+            if (any || cur.Length > 0) { row.Add(cur.ToString()); rows.Add(row); }
+            return rows;
         }
 
-        /// The line whose cell `col` is `id`, or null.
+        /// The SOTable line whose cell `col` is `id`, or null.
         public List<string> Find(string name, int col, string id)
         {
             return Lines(name).FirstOrDefault(l => l.Count > col && l[col] == id);
+        }
+
+        static string Cell(List<string> row, int i) { return i < row.Count ? row[i] : ""; }
+
+        /// dungeon_stage_master: the dungeon a stage belongs to (a row with an empty dungeon cell goes on the last
+        /// dungeon, as DungeonStage.InitInstance reads it), or null.
+        public string DungeonOfStage(string sid)
+        {
+            string did = null;
+            foreach (var row in Csv("dungeon_stage_master"))
+            {
+                if (Cell(row, 3).Length == 0) continue;
+                if (Cell(row, 0).Length > 0) did = Cell(row, 0);
+                if (Cell(row, 6) == sid) return did;
+            }
+            return null;
+        }
+
+        /// dungeon_stage_master: the keys a training dungeon needs (its first stage's extra flag "name:N",
+        /// DungeonStage.GetRequiredShurenKeys), or -1 when the table does not say.
+        public int ShurenKeys(string did)
+        {
+            foreach (var row in Csv("dungeon_stage_master"))
+            {
+                if (Cell(row, 3).Length == 0 || Cell(row, 0) != did) continue;
+                var t = Cell(row, 15).Split(':');
+                int n;
+                return t.Length > 1 && int.TryParse(t[1], out n) ? n : -1;
+            }
+            return -1;
+        }
+
+        /// quest_master: quest `no` of dungeon `did` as (reward code, amount), or null (QuestMaster.InitInstance:
+        /// did, no, ..., amount at 8, reward code at 10; rows whose first cell is not a number are skipped).
+        public Tuple<string, long> QuestReward(string did, int no)
+        {
+            foreach (var row in Csv("quest_master"))
+            {
+                int d, n;
+                if (!int.TryParse(Cell(row, 0), out d) || d.ToString() != did || !int.TryParse(Cell(row, 1), out n) || n != no) continue;
+                long amount;
+                if (!long.TryParse(Cell(row, 8), out amount)) amount = 1;
+                return Tuple.Create(Cell(row, 10), amount);
+            }
+            return null;
+        }
+
+        /// char_tables: the level a character of `charaId` reaches with `totalExp`, as CharactorMaster.GetMaxEntry
+        /// counts it (each level's required exp at column 5), or 0 when the table lacks the character.
+        public int LevelForExp(long charaId, long totalExp)
+        {
+            var req = new SortedDictionary<int, long>();
+            foreach (var row in Csv("char_tables"))
+            {
+                int c, lv;
+                long r;
+                if (int.TryParse(Cell(row, 0), out c) && c == charaId && int.TryParse(Cell(row, 1), out lv) && long.TryParse(Cell(row, 5), out r)) req[lv] = r;
+            }
+            if (req.Count == 0) return 0;
+            long cur = totalExp;
+            for (int i = 1; i < req.Count; i++)
+            {
+                long need;
+                if (!req.TryGetValue(i, out need)) break;
+                if (cur < need) return i;
+                cur -= need;
+            }
+            return 1;
         }
     }
 }

@@ -399,7 +399,6 @@ public class ItemBaikyakuScene : HSDLocalScene
     enum LocalState
     {
         None,
-        FadeIn,
         Playing,
         ConfirmSale,
         Selling,

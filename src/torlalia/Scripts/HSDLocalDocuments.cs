@@ -520,9 +520,9 @@ public class HSDLocalDocuments
 			BCEquipCache[objId] = e;
 		}
 
-		if (Has(src, "attrs") || Has(src, "skills")) {
+		if (Has(src, "attrs") || Has(src, "pasvs")) {
 			var al = Has(src, "attrs") ? HSDItemActiveAttr.ReadEntryFromList(src["attrs"]) : e.ActiveAttrs;
-			var pl = Has(src, "skills") ? HSDItemPassiveSkill.ReadEntry(src["skills"]) : e.PassiveSkills;
+			var pl = Has(src, "pasvs") ? HSDItemPassiveSkill.ReadEntry(src["pasvs"]) : e.PassiveSkills;
 			e.SetSkills(padAttrs(al), padSkills(pl));
 		}
 		if (Has(src, "values") && src["values"].IsArray) {
@@ -1830,6 +1830,18 @@ public class HSDLocalDocuments
 			}
 		}
 		return res;
+	}
+
+	/// 売却などで手放した装備を持ち物から除く
+	public void RemoveEquips(string[] objIds)
+	{
+		foreach (var id in objIds) {
+			BCEquipEntry e;
+			if (id != null && BCEquipCache.TryGetValue(id, out e)) {
+				equips.Remove(e);
+				BCEquipCache.Remove(id);
+			}
+		}
 	}
 
 	#endregion

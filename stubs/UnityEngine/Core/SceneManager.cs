@@ -90,6 +90,10 @@ namespace UnityEngine
         /// How many entries a serialized array holds in the scene ("Type.field" -> count), as the player knows
         /// its scenes; an array not named here is empty, Unity's default.
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
+        /// References ("Type.field") whose component sits on the referring object itself in the scene.
+        public static readonly HashSet<string> OnOwnObject = new HashSet<string>();
+        /// GameObject references ("Type.field", e.g. a prefab to pool) and the script their object carries.
+        public static readonly Dictionary<string, Type> ObjectScripts = new Dictionary<string, Type>();
 
         public static void Fill(object target, int depth)
         {
@@ -103,7 +107,24 @@ namespace UnityEngine
                 {
                     if (cur is Object o && o) continue;
                     if (depth <= 0 || owner == null) continue;
-                    f.SetValue(target, Make(t, f.Name, owner.transform, depth - 1));
+                    var key = f.DeclaringType.Name + "." + f.Name;
+                    Type script;
+                    if (OnOwnObject.Contains(key) && typeof(Component).IsAssignableFrom(t))
+                    {
+                        var c = owner.GetComponent(t) ?? owner.gameObject.AddComponentRaw(t);
+                        f.SetValue(target, c);
+                        if (c != owner) Fill(c, depth - 1);
+                    }
+                    else if (t == typeof(GameObject) && ObjectScripts.TryGetValue(key, out script))
+                    {
+                        // a prefab: a template outside the scene that never wakes; Instantiate copies it
+                        var go = new GameObject(f.Name, false);
+                        var c = go.AddComponentRaw(script);
+                        if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
+                        Fill(c, depth - 1);
+                        f.SetValue(target, go);
+                    }
+                    else f.SetValue(target, Make(t, f.Name, owner.transform, depth - 1));
                 }
                 else if (cur != null) continue;
                 else if (t == typeof(string)) f.SetValue(target, "");
