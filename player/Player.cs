@@ -6,6 +6,8 @@
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
 // Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
 // Steps come from the arguments (one step an argument) or from a file (--script FILE, one step a line).
+// --frames N stops after N frames; --fps N paces the frames in real time (default 60, 0 = unpaced); --start SCENE
+// starts at another scene, as the editor can (e.g. DebugRoot, the debug menu).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -120,14 +122,22 @@ public static class Player
         return true;
     }
 
-    /// Runs the game from its first scene; returns the number of frames run.
-    public static int Run(IEnumerable<Step> steps, int frameLimit)
+    /// Runs the game from its first scene (or the one named) at fps frames a second of real time, as a device does,
+    /// so that the server's answers arrive after as many frames as they would (0: as fast as it can); returns the
+    /// number of frames run.
+    public static int Run(IEnumerable<Step> steps, int frameLimit, int fps = 60, string firstScene = "InitialScene")
     {
         var queue = new Queue<Step>(steps);
-        SceneManager.LoadNow("InitialScene");
+        SceneManager.LoadNow(firstScene);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
         int waited = 0, frame = 0;
         for (; frame < frameLimit && !Application.isQuitRequested; frame++)
         {
+            if (fps > 0)
+            {
+                var ahead = TimeSpan.FromSeconds((double)frame / fps) - clock.Elapsed;
+                if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
+            }
             if (queue.Count > 0)
             {
                 var s = queue.Peek();
@@ -144,18 +154,21 @@ public static class Player
 
     public static int Main(string[] args)
     {
-        int limit = 36000;
+        int limit = 36000, fps = 60;
+        string first = "InitialScene";
         var steps = new List<Step>();
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--frames") limit = int.Parse(args[++i]);
+            else if (args[i] == "--fps") fps = int.Parse(args[++i]);
+            else if (args[i] == "--start") first = args[++i];
             else if (args[i] == "--script") steps.AddRange(File.ReadAllLines(args[++i]).Where(l => l.Trim().Length > 0 && !l.TrimStart().StartsWith("#")).Select(ParseStep));
             else steps.Add(ParseStep(args[i]));
         }
         var missing = RegisterScenes();
         if (missing.Count > 0) Console.WriteLine("[player] scenes not in the build yet: " + string.Join(", ", missing));
-        if (missing.Contains("InitialScene")) { Console.WriteLine("[player] InitialScene is not in the build yet: nothing to start"); return 1; }
-        int frames = Run(steps, limit);
+        if (missing.Contains(first)) { Console.WriteLine("[player] " + first + " is not in the build yet: nothing to start"); return 1; }
+        int frames = Run(steps, limit, fps, first);
         Console.WriteLine("[player] stopped after " + frames + " frames" + (Application.isQuitRequested ? " (Application.Quit)" : ""));
         return 0;
     }

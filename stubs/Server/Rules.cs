@@ -95,7 +95,7 @@ namespace HsdServer
                 case "DEBUG_FULL_KEY": Stock["keys"] = 99; break;
                 case "DEBUG_FULL_GOLD": Stock["gold"] = 9999999; break;
                 case "DEBUG_CREATE_EQUIP":
-                    created.Add(store.Add(Store.Equip, Equip(new JsonObject { ["bc_user_equip"] = Int(bc["itemid"]), ["values"] = bc["values"]?.DeepClone(), ["attrs"] = bc["attrs"]?.DeepClone(), ["skills"] = bc["pasvs"]?.DeepClone() })));
+                    created.Add(store.Add(Store.Equip, Equip(new JsonObject { ["bc_user_equip"] = Int(bc["itemid"]), ["values"] = bc["values"]?.DeepClone(), ["attrs"] = bc["attrs"]?.DeepClone(), ["pasvs"] = bc["pasvs"]?.DeepClone() })));
                     break;
                 case "DEBUG_STAGE_CLEAR": ClearStage(Str(bc["sid"]), 3, 0); break;
                 case "DEBUG_CITEM_AMOUNT": SetArray(Stock, "consumables", (int)Int(bc["ciid"]), Int(bc["amount"])); break;
@@ -157,14 +157,14 @@ namespace HsdServer
         }
 
         // An equipment object as ReadEquipInfo reads it: "bc_user_equip" (the item id), "values" [main, sub],
-        // "attrs" [[attr type, level, exp]], "skills" [[skill id, [params]]] (params are doubles: the client reads
-        // them with GetDoubleArray), "box_type", "fav".
+        // "attrs" [[attr type, level, exp]], "pasvs" [[passive skill id, [params]]] (params are doubles: the client
+        // reads them with GetDoubleArray), "box_type", "fav".
         static JsonObject Equip(JsonObject e)
         {
             e["bc_user_equip"] = Int(e["bc_user_equip"]);
             if (!(e["values"] is JsonArray)) e["values"] = new JsonArray(0, 0);
             if (!(e["attrs"] is JsonArray)) e["attrs"] = new JsonArray();
-            e["skills"] = Skills(e["skills"]);
+            e["pasvs"] = Skills(e["pasvs"]);
             if (e["box_type"] == null) e["box_type"] = 0;
             if (e["fav"] == null) e["fav"] = false;
             return e;
@@ -209,7 +209,7 @@ namespace HsdServer
         // day's line names (comsumable_items table), times the line's amount.
         void LoginBonus()
         {
-            var today = DateTime.UtcNow.AddHours(9).ToString("yyyyMMdd");
+            var today = DateTime.UtcNow.AddHours(9 - 4).ToString("yyyyMMdd");   // the day changes at 4:00 JST
             var result = new JsonArray();
             var done = Obj(Root, "login_bonus");
             foreach (var ev in LoginBonusEvents())
@@ -351,7 +351,7 @@ namespace HsdServer
                 {
                     ["bc_user_equip"] = Store.Num(box, "item_id"),
                     ["attrs"] = attrs,
-                    ["skills"] = box["skill"]?.DeepClone(),
+                    ["pasvs"] = box["skill"]?.DeepClone(),
                     ["box_type"] = Store.Num(box, "box_type"),
                 })));
                 ri.Add(idx);
