@@ -1726,7 +1726,7 @@ public class DungeonSelectScene : HSDLocalScene
     {
         MainGameData mgd = GetMainGameData();
         Dictionary<DungeonStage.DungeonType, int> latestIds = mgd.LatestDungeonIds;
-        if (latestIds.Count == 0)
+        if (!latestIds.ContainsKey(doc.CurrentDungeonType))
         {
             return -1;
         }
@@ -1740,7 +1740,7 @@ public class DungeonSelectScene : HSDLocalScene
     {
         MainGameData mgd = GetMainGameData();
         Dictionary<DungeonStage.DungeonType, int> latestIds = mgd.LatestStageIds;
-        if (latestIds.Count == 0)
+        if (!latestIds.ContainsKey(doc.CurrentDungeonType))
         {
             return -1;
         }
