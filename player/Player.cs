@@ -46,23 +46,12 @@ public static class Player
         { "DebugRoot", "DebugScene" },
     };
 
-    // What the scenes hold beyond their root script's references, as far as the game's code needs it: how many
-    // entries a serialized array has, which references sit on the referring object itself, and which script a
-    // prefab reference carries. (The scenes and their art are not here; everything else is a blank placeholder.)
-    static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>
-    {
-        { "AudioMaster.Groups", 4 }, { "AudioGroup.Sources", 40 }, { "AudioGroup.Priority", 40 },
-        { "OpSceneScript.TelvoTro", 3 }, { "OpSceneScript.Phase01Texts", 1 }, { "OpSceneScript.Phase02Texts", 1 },
-        { "SsItemStatsEffectLayer.Cells", 15 }, { "WindowCompoAfterComponent.SucccessAnimes", 3 },
-        { "StageClearUI.TreasureCells", 10 }, { "StaticPool.Prefabs", 6 },
-    };
-    static readonly string[] OnOwnObject = { "CommonFader.FadePlane" };
-
     /// Registers every scene whose script is in the build; returns the names of those that are not.
     public static List<string> RegisterScenes()
     {
-        foreach (var kv in ArraySizes) Placeholders.ArraySizes[kv.Key] = kv.Value;
-        foreach (var k in OnOwnObject) Placeholders.OnOwnObject.Add(k);
+        // what the scenes hold beyond their root scripts' references (player/Content: one class an area)
+        foreach (var t in typeof(Player).Assembly.GetTypes())
+            if (t.Namespace == "PlayerContent") t.GetMethod("Register").Invoke(null, null);
         var game = typeof(LocalMono).Assembly;
         var missing = new List<string>();
         foreach (var kv in Scenes)

@@ -61,7 +61,7 @@ namespace UnityEngine.SceneManagement
             var root = new GameObject(sceneName, false);
             var script = root.AddComponentRaw(scenes[sceneName]);
             Frames.CallByName((MonoBehaviour)script, "Reset", null);
-            Placeholders.Fill(script, 3);
+            Placeholders.Fill(script, Placeholders.Depth);
             cam.Activate();
             root.Activate();
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
@@ -87,44 +87,78 @@ namespace UnityEngine
     {
         internal static int slot;
 
-        /// How many entries a serialized array holds in the scene ("Type.field" -> count), as the player knows
-        /// its scenes; an array not named here is empty, Unity's default.
+        // What the player knows of its scenes beyond their root scripts, each keyed "Type.field" (the type is the
+        // referring object's own type or one of its base types):
+        /// How many entries a serialized array holds (an array not named here is empty, Unity's default).
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
-        /// References ("Type.field") whose component sits on the referring object itself in the scene.
+        /// References whose component sits on the referring object itself.
         public static readonly HashSet<string> OnOwnObject = new HashSet<string>();
-        /// GameObject references ("Type.field", e.g. a prefab to pool) and the script their object carries.
+        /// References to an object up the scene: the nearest one above (or the scene's root) carrying that type.
+        public static readonly HashSet<string> UpLinks = new HashSet<string>();
+        /// GameObject references (e.g. a prefab to pool) and the script their object carries.
         public static readonly Dictionary<string, Type> ObjectScripts = new Dictionary<string, Type>();
+        /// Values set in the scene: "Type.field" on the object itself, "Type.field.member" on the object it refers to.
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+        /// Referenced objects that carry a 2D collider of that size (what a touch reaches through Physics2D).
+        public static readonly Dictionary<string, Vector2> Colliders = new Dictionary<string, Vector2>();
+        /// How deep references are followed from the scene's root script.
+        public static int Depth = 3;
+
+        static bool Find<T>(Dictionary<string, T> d, Type owner, string field, out T v)
+        {
+            for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
+                if (d.TryGetValue(t.Name + "." + field, out v)) return true;
+            v = default(T);
+            return false;
+        }
+        static bool Has(HashSet<string> set, Type owner, string field)
+        {
+            for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
+                if (set.Contains(t.Name + "." + field)) return true;
+            return false;
+        }
 
         public static void Fill(object target, int depth)
         {
             var owner = target as Component;
-            foreach (var f in Object.InstanceFields(target.GetType()))
+            var ot = target.GetType();
+            foreach (var f in Object.InstanceFields(ot))
             {
                 if (!Object.IsSerialized(f)) continue;
                 var t = f.FieldType;
                 var cur = f.GetValue(target);
+                object value;
+                if (Find(Values, ot, f.Name, out value)) { f.SetValue(target, value); continue; }
                 if (typeof(Object).IsAssignableFrom(t))
                 {
                     if (cur is Object o && o) continue;
                     if (depth <= 0 || owner == null) continue;
-                    var key = f.DeclaringType.Name + "." + f.Name;
                     Type script;
-                    if (OnOwnObject.Contains(key) && typeof(Component).IsAssignableFrom(t))
+                    Object made;
+                    if (Has(OnOwnObject, ot, f.Name) && typeof(Component).IsAssignableFrom(t))
                     {
                         var c = owner.GetComponent(t) ?? owner.gameObject.AddComponentRaw(t);
-                        f.SetValue(target, c);
+                        made = c;
                         if (c != owner) Fill(c, depth - 1);
                     }
-                    else if (t == typeof(GameObject) && ObjectScripts.TryGetValue(key, out script))
+                    else if (Has(UpLinks, ot, f.Name) && typeof(Component).IsAssignableFrom(t))
+                    {
+                        Component c = null;
+                        for (var p = owner.transform; p != null && c == null; p = p.parent) c = p.gameObject.GetComponent(t);
+                        made = c;
+                    }
+                    else if (t == typeof(GameObject) && Find(ObjectScripts, ot, f.Name, out script))
                     {
                         // a prefab: a template outside the scene that never wakes; Instantiate copies it
                         var go = new GameObject(f.Name, false);
                         var c = go.AddComponentRaw(script);
                         if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
                         Fill(c, depth - 1);
-                        f.SetValue(target, go);
+                        made = go;
                     }
-                    else f.SetValue(target, Make(t, f.Name, owner.transform, depth - 1));
+                    else made = Make(t, f.Name, owner.transform, depth - 1);
+                    f.SetValue(target, made);
+                    Decorate(made, ot, f.Name);
                 }
                 else if (cur != null) continue;
                 else if (t == typeof(string)) f.SetValue(target, "");
@@ -135,6 +169,26 @@ namespace UnityEngine
                     var v = Activator.CreateInstance(t);
                     f.SetValue(target, v);
                     if (depth > 0) Fill(v, depth - 1);
+                }
+            }
+        }
+
+        // The scene's values on the object a reference holds ("Type.field.member") and its collider.
+        static void Decorate(Object made, Type owner, string field)
+        {
+            if (made == null) return;
+            var go = made as GameObject ?? (made as Component)?.gameObject;
+            Vector2 size;
+            if (go != null && Find(Colliders, owner, field, out size)) ((BoxCollider2D)go.AddComponentRaw(typeof(BoxCollider2D))).size = size;
+            for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
+            {
+                var prefix = t.Name + "." + field + ".";
+                foreach (var kv in Values)
+                {
+                    if (!kv.Key.StartsWith(prefix)) continue;
+                    var name = kv.Key.Substring(prefix.Length);
+                    foreach (var mf in Object.InstanceFields(made.GetType()))
+                        if (mf.Name == name) mf.SetValue(made, kv.Value);
                 }
             }
         }

@@ -25,8 +25,9 @@ public class SkitScenarioMaster
         OnInvited=1,
         OnCaravanBeforeInvitation=2,
         OnCaravanAfterInbitation=3,
-        Echi=4,
-        Lock06=6,
+        // キャラバンにいるキャラの会話（CaravanScene）: 仲間にした後 / まだ仲間にしていない
+        Echi=OnCaravanAfterInbitation,
+        Lock06=OnCaravanBeforeInvitation,
     }
 
     public static void InitInstance (string str)
