@@ -176,19 +176,19 @@ public class SsSprite : MonoBehaviour
     }
 
     /// The part of that name in the animation, or null. A blank sprite (no parts: its art is missing) makes a
-    /// blank part for each name asked for, each in a cell of its own within the sprite's square (an 8 x 8 grid),
+    /// blank part for each name asked for, each in a cell of its own within the sprite's square (a 16 x 16 grid),
     /// so that the game's part hit tests find the part that was tapped (the player aims at GetCenterOfPart).
     public SsPart GetPart(string name)
     {
         foreach (var p in CurrentParts()) if (p.Name == name) return p;
         if (parts.Count > 0 || string.IsNullOrEmpty(name)) return null;
         foreach (var p in blankParts) if (p.Name == name) return p;
-        int n = blankParts.Count % 64;
+        int n = blankParts.Count % 256;
         var res = new SsPartRes
         {
-            Name = name, Size = new Vector2(0.125f, 0.125f),
-            PosXValues = new[] { new SsKeyFrame { Value = -0.4375f + (n % 8) * 0.125f } },
-            PosYValues = new[] { new SsKeyFrame { Value = 0.4375f - (n / 8) * 0.125f } },
+            Name = name, Size = new Vector2(1f / 16, 1f / 16),
+            PosXValues = new[] { new SsKeyFrame { Value = -0.5f + (n % 16 + 0.5f) / 16 } },
+            PosYValues = new[] { new SsKeyFrame { Value = 0.5f - (n / 16 + 0.5f) / 16 } },
         };
         var part = new SsPart(this, res);
         blankParts.Add(part);

@@ -56,7 +56,8 @@ namespace UnityEngine.SceneManagement
             Debug.Log("[scene] " + sceneName);
             Placeholders.slot = 0;
             var cam = new GameObject("Main Camera", false) { tag = "MainCamera" };
-            cam.AddComponentRaw(typeof(Camera));
+            // the game's scenes use a pixel camera: one unit a pixel, the screen's height in view
+            ((Camera)cam.AddComponentRaw(typeof(Camera))).orthographicSize = Screen.height / 2f;
             cam.transform.position = new Vector3(0, 0, -10);
             var root = new GameObject(sceneName, false);
             var script = root.AddComponentRaw(scenes[sceneName]);
