@@ -96,6 +96,8 @@ namespace UnityEngine
         public static readonly HashSet<string> OnOwnObject = new HashSet<string>();
         /// References to an object up the scene: the nearest one above (or the scene's root) carrying that type.
         public static readonly HashSet<string> UpLinks = new HashSet<string>();
+        /// References whose object in the scene is of a type derived from the field's type.
+        public static readonly Dictionary<string, Type> FieldTypes = new Dictionary<string, Type>();
         /// GameObject references (e.g. a prefab to pool) and the script their object carries.
         public static readonly Dictionary<string, Type> ObjectScripts = new Dictionary<string, Type>();
         /// Values set in the scene: "Type.field" on the object itself, "Type.field.member" on the object it refers to.
@@ -157,7 +159,11 @@ namespace UnityEngine
                         Fill(c, depth - 1);
                         made = go;
                     }
-                    else made = Make(t, f.Name, owner.transform, depth - 1);
+                    else
+                    {
+                        Type derived;
+                        made = Make(Find(FieldTypes, ot, f.Name, out derived) ? derived : t, f.Name, owner.transform, depth - 1);
+                    }
                     f.SetValue(target, made);
                     Decorate(made, ot, f.Name);
                 }
