@@ -1328,7 +1328,8 @@ public class HSDLocalDocuments
 	{
 		long now = UnixEpochTimeLogic.GetUnixEpochTime(DateTime.UtcNow);
 		var l = kigenItems.FindAll(k => k.ExpiredAt <= 0 || k.ExpiredAt > now);
-		l.Sort((a, b) => a.ExpiredAt.CompareTo(b.ExpiredAt));
+		// 期限の近いものから。期限の無いもの(0)は最後
+		l.Sort((a, b) => (a.ExpiredAt <= 0 ? long.MaxValue : a.ExpiredAt).CompareTo(b.ExpiredAt <= 0 ? long.MaxValue : b.ExpiredAt));
 		return l;
 	}
 
