@@ -52,4 +52,21 @@ public class FrameworkTests : EngineRun
         Assert.Same(first, again);
         Assert.True(again.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void DroppedCoinBouncesToRestOnTheGround()
+    {
+        // the motion DunCoinScript and Treasure give a drop: it falls, bounces lower each time and stops on the ground
+        var coin = new ReboundGravity2DNumber(0.5f, 40f);
+        bool stopped = false;
+        coin.OnMoveStoped = () => stopped = true;
+        coin.SetParameters(new Vector3(0, 200, 0), new Vector3(3, 10, 0));
+        int frames = 0;
+        for (; coin.IsMoving && frames < 1000; frames++) coin.OnFrame();
+        Assert.True(stopped);
+        Assert.Equal(40f, coin.CurrentValue.y);
+        Assert.True(coin.CurrentValue.x > 0);
+        Assert.True(frames > 20);
+    }
 }
+
