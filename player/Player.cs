@@ -1,7 +1,7 @@
 // The player: does Unity's part for the game. It registers which root script each scene holds, loads the first
 // scene (InitialScene), and runs frames until Application.Quit() or the frame limit, feeding the steps of a script:
-//   [Scene] [+N] tap PATH[#PART]   touch the object at PATH (its path from the scene's root object) at its screen
-//                                  point, or at the centre of the sprite part PART
+//   [Scene] [+N] tap PATH[#PART]   touch the object at PATH (its path from the scene's root object; NAME[k] is the
+//                                  k-th child of that name) at its screen point, or at the centre of the sprite part PART
 //   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
 // Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
@@ -78,12 +78,26 @@ public static class Player
     }
     static bool IsAction(string w) { return w == "tap" || w == "type" || w == "key" || w == "wait"; }
 
-    /// The object at a path from the active scene's root object, or from any root object.
+    /// The object at a path from the active scene's root object, or from any root object. A name "NAME[k]" in the
+    /// path is the k-th child of that name (0 first): the cells of a list are copies of one prefab.
     public static GameObject FindPath(string path)
     {
         var root = GameObject.Find(SceneManager.GetActiveScene().name);
-        var t = root != null ? root.transform.Find(path) : null;
+        var t = root == null ? null : path.Contains("[") ? Walk(root.transform, path) : root.transform.Find(path);
         return t != null ? t.gameObject : GameObject.Find(path);
+    }
+    static Transform Walk(Transform t, string path)
+    {
+        foreach (var name in path.Split('/'))
+        {
+            int k = 0, open = name.LastIndexOf('[');
+            bool indexed = open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out k);
+            var n = indexed ? name.Substring(0, open) : name;
+            Transform next = null;
+            foreach (Transform c in t) if (c.name == n && k-- == 0) { next = c; break; }
+            if ((t = next) == null) return null;
+        }
+        return t;
     }
 
     public static bool Do(Step s)

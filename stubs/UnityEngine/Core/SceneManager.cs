@@ -104,6 +104,8 @@ namespace UnityEngine
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
         /// Referenced objects that carry a 2D collider of that size (what a touch reaches through Physics2D).
         public static readonly Dictionary<string, Vector2> Colliders = new Dictionary<string, Vector2>();
+        /// Referenced objects that are inactive in the scene: they wake when the game activates them.
+        public static readonly HashSet<string> Inactive = new HashSet<string>();
         /// How deep references are followed from the scene's root script.
         public static int Depth = 3;
 
@@ -187,6 +189,7 @@ namespace UnityEngine
             var go = made as GameObject ?? (made as Component)?.gameObject;
             Vector2 size;
             if (go != null && Find(Colliders, owner, field, out size)) ((BoxCollider2D)go.AddComponentRaw(typeof(BoxCollider2D))).size = size;
+            if (go != null && Has(Inactive, owner, field)) go.activeSelfFlag = false;
             for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
             {
                 var prefix = t.Name + "." + field + ".";
