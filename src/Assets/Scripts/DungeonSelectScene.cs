@@ -786,6 +786,7 @@ public class DungeonSelectScene : HSDLocalScene
         var hcoj = doc.CurrentChara.CharObjId;
 
         Debug.Log(string.Format("objId = {0}", hcoj));
+        hc.ChangeUserLastSelectedChar(PersistentSingleton, hcoj, (bo, he) => { }, (err) => { });
 
         Fader.PushPlayHalfBlack(-90f);
         ScrollCharaSelect.SetMouseRelease();
