@@ -287,7 +287,8 @@ public class HSDLocalScene : LocalScene {
     /// <param name="onFinished"></param>
     protected void StartReservedDownload(Action onFinished)
     {
-        this.StartCoroutine(this.downloadProcess(onFinished));
+        Action start = () => this.StartCoroutine(this.downloadProcess(onFinished));
+        masterListManager.StartLoadMasterIfNotLoaded(this, start, start);
     }
 
     private ABResult GetDownloadedResult(string relPath)
