@@ -2,7 +2,8 @@
 // - AndroidJavaClass/AndroidJavaObject: there is no Android (nor Java) here. A call answers its type's default
 //   value, or a plain object for a Java object; of android.os.Build the stand-in knows only what SystemInfo
 //   tells of this machine (MODEL, VERSION.RELEASE).
-// - Network.player: this machine's own IPv4 address.
+// - Network.player: the device's IPv4 address on its network: the setting HSD_DEVICE_IP when set (e.g. 192.168.0.10,
+//   a device on a local network), else this machine's own address.
 // - Analytics: records nothing. GUI: draws nothing (a slider keeps the value it is given, a button is never pressed).
 using System;
 using System.Collections.Generic;
@@ -56,6 +57,8 @@ namespace UnityEngine
 
         static string OwnAddress()
         {
+            var set = Environment.GetEnvironmentVariable("HSD_DEVICE_IP");
+            if (!string.IsNullOrEmpty(set)) return set;
             try
             {
                 var a = NetworkInterface.GetAllNetworkInterfaces()

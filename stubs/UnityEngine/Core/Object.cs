@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Object: names, instance ids, Destroy at the end of the frame, Instantiate that
-// copies an object tree, and Unity's rule that a destroyed object compares equal to null.
+// Stand-in for UnityEngine.Object: names, instance ids, Destroy at the end of the frame, DontDestroyOnLoad,
+// Instantiate that copies an object tree, and Unity's rule that a destroyed object compares equal to null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,10 +36,13 @@ namespace UnityEngine
         public static void Destroy(Object obj) { if (!IsNull(obj)) Frames.QueueDestroy(obj); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Frames.QueueDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
+        // Unity keeps only root objects, and the game's persistent objects are roots in its scenes; here a scene's
+        // objects are placeholders under its root object, so an object kept from under a root is taken out to the
+        // root when the next scene loads (SceneManager), and the rest of its scene goes.
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.keptOnLoad = true;
+            if (go != null) go.keptOnLoad = true;
         }
 
         internal virtual void DestroyNow() { destroyed = true; }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's scene loading. Scenes are engine assets and are not here: the player registers which
 // root script each scene holds. LoadScene (carried out at the end of the frame, as Unity does) destroys what is
-// not kept with DontDestroyOnLoad, adds a main camera and the root object with its script, and fills the
-// script's serialized references with blank placeholders, as a scene whose art is missing would load.
+// not kept with DontDestroyOnLoad (an object kept from under a root becomes a root), adds a main camera and the
+// root object with its script (and the scene's other root objects the player names), and fills the scripts'
+// serialized references with blank placeholders, as a scene whose art is missing would load.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +52,7 @@ namespace UnityEngine.SceneManagement
         /// Loads a scene at once (the player's first scene).
         public static GameObject LoadNow(string sceneName)
         {
-            foreach (var g in GameObject.Roots()) if (!g.keptOnLoad) g.DestroyNow();
+            foreach (var g in GameObject.Roots()) if (!g.keptOnLoad) { TakeOutKept(g.transform); g.DestroyNow(); }
             active = new Scene { name = sceneName, buildIndex = buildOrder.IndexOf(sceneName) };
             Debug.Log("[scene] " + sceneName);
             Placeholders.slot = 0;
@@ -63,12 +64,32 @@ namespace UnityEngine.SceneManagement
             var script = root.AddComponentRaw(scenes[sceneName]);
             Frames.CallByName((MonoBehaviour)script, "Reset", null);
             Placeholders.Fill(script, Placeholders.Depth);
+            // the scene's other root objects (ones its root script does not refer to)
+            Type[] others;
+            var more = new List<GameObject>();
+            if (Placeholders.SceneObjects.TryGetValue(sceneName, out others))
+                foreach (var t in others)
+                {
+                    var go = new GameObject(t.Name, false);
+                    var c = go.AddComponentRaw(t);
+                    if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
+                    Placeholders.Fill(c, Placeholders.Depth);
+                    more.Add(go);
+                }
             cam.Activate();
             root.Activate();
+            foreach (var go in more) go.Activate();
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             return root;
         }
         static void Load(string sceneName) { LoadNow(sceneName); }
+
+        // Objects kept with DontDestroyOnLoad from under a scene's root become roots (see Object.DontDestroyOnLoad).
+        static void TakeOutKept(Transform t)
+        {
+            foreach (Transform c in t)
+                if (c.gameObject.keptOnLoad) c.SetParent(null, true); else TakeOutKept(c);
+        }
 
         internal static void Reset() { active = default(Scene); }
     }
@@ -106,6 +127,13 @@ namespace UnityEngine
         public static readonly Dictionary<string, Vector2> Colliders = new Dictionary<string, Vector2>();
         /// Referenced objects that are inactive in the scene: they wake when the game activates them.
         public static readonly HashSet<string> Inactive = new HashSet<string>();
+        /// GameObject references in the scene (an array entry: "Type.field[i]") and the script their object carries.
+        public static readonly Dictionary<string, Type> SceneObjectScripts = new Dictionary<string, Type>();
+        /// Buttons (an array entry: "Type.field[i]") whose onClick the scene wires to a method (no arguments) of the
+        /// referring object; the button is drawn by an Image of its placeholder's size, which a tap hits.
+        public static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>();
+        /// A scene's root objects besides the one with its root script (ones nothing refers to), by their scripts.
+        public static readonly Dictionary<string, Type[]> SceneObjects = new Dictionary<string, Type[]>();
         /// How deep references are followed from the scene's root script.
         public static int Depth = 3;
 
@@ -161,17 +189,19 @@ namespace UnityEngine
                         Fill(c, depth - 1);
                         made = go;
                     }
+                    else if (t == typeof(GameObject) && Find(SceneObjectScripts, ot, f.Name, out script))
+                        made = ((Component)Make(script, f.Name, owner.transform, depth - 1)).gameObject;
                     else
                     {
                         Type derived;
                         made = Make(Find(FieldTypes, ot, f.Name, out derived) ? derived : t, f.Name, owner.transform, depth - 1);
                     }
                     f.SetValue(target, made);
-                    Decorate(made, ot, f.Name);
+                    Decorate(made, target, f.Name);
                 }
                 else if (cur != null) continue;
                 else if (t == typeof(string)) f.SetValue(target, "");
-                else if (t.IsArray) f.SetValue(target, MakeArray(t.GetElementType(), f, owner, depth));
+                else if (t.IsArray) f.SetValue(target, MakeArray(t.GetElementType(), f, target, depth));
                 else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
                 else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
                 {
@@ -182,14 +212,24 @@ namespace UnityEngine
             }
         }
 
-        // The scene's values on the object a reference holds ("Type.field.member") and its collider.
-        static void Decorate(Object made, Type owner, string field)
+        // The scene's values on the object a reference holds ("Type.field.member"), its collider and its wiring.
+        static void Decorate(Object made, object target, string field)
         {
             if (made == null) return;
+            var owner = target.GetType();
             var go = made as GameObject ?? (made as Component)?.gameObject;
             Vector2 size;
             if (go != null && Find(Colliders, owner, field, out size)) ((BoxCollider2D)go.AddComponentRaw(typeof(BoxCollider2D))).size = size;
             if (go != null && Has(Inactive, owner, field)) go.activeSelfFlag = false;
+            string method;
+            if (made is UI.Button button && Find(Clicks, owner, field, out method))
+            {
+                var call = owner.GetMethod(method, Type.EmptyTypes);
+                if (call == null) throw new MissingMethodException(owner.Name, method);
+                button.onClick.AddListener(() => call.Invoke(target, null));
+                if (go.GetComponent<UI.Graphic>() == null) go.AddComponentRaw(typeof(UI.Image));
+                ((RectTransform)go.transform).sizeDelta = Vector2.one;
+            }
             for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
             {
                 var prefix = t.Name + "." + field + ".";
@@ -203,14 +243,25 @@ namespace UnityEngine
             }
         }
 
-        static Array MakeArray(Type e, System.Reflection.FieldInfo f, Component owner, int depth)
+        static Array MakeArray(Type e, System.Reflection.FieldInfo f, object target, int depth)
         {
+            var owner = target as Component;
             int n;
             ArraySizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out n);
             var a = Array.CreateInstance(e, n);
             for (int i = 0; i < n; i++)
             {
-                if (typeof(Object).IsAssignableFrom(e)) { if (owner != null && depth > 0) a.SetValue(Make(e, f.Name + i, owner.transform, depth - 1), i); }
+                if (typeof(Object).IsAssignableFrom(e))
+                {
+                    if (owner == null || depth <= 0) continue;
+                    var entry = f.Name + "[" + i + "]";
+                    Type script;
+                    var made = e == typeof(GameObject) && Find(SceneObjectScripts, target.GetType(), entry, out script)
+                        ? ((Component)Make(script, f.Name + i, owner.transform, depth - 1)).gameObject
+                        : Make(e, f.Name + i, owner.transform, depth - 1);
+                    a.SetValue(made, i);
+                    Decorate(made, target, entry);
+                }
                 else if (e.IsClass && e.GetConstructor(Type.EmptyTypes) != null && e != typeof(string))
                 {
                     var v = Activator.CreateInstance(e);

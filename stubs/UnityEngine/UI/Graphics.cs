@@ -1,6 +1,10 @@
 // Stand-in for UnityEngine.UI's graphics and controls: each keeps the state the game sets and reads (colour,
 // text, interactable, isOn, value); nothing is drawn. A Graphic is a raycast target for the EventSystem
-// (EventSystem.cs), which sends a tap on it to its IPointerClickHandler.
+// (EventSystem.cs), which sends a tap on it to its IPointerClickHandler: a Button's click calls its onClick
+// listeners when it is interactable, as Unity's does (a scene's wiring of onClick: Placeholders.Clicks).
+// UnityEvent (UnityEngine.Events): the listeners a scene wires to a control.
+using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -32,7 +36,18 @@ namespace UnityEngine.UI
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) m_OnClick.Invoke();
+        }
+    }
 
     public class InputField : Selectable
     {
@@ -50,5 +65,17 @@ namespace UnityEngine.UI
     {
         [SerializeField] int m_Value;
         public int value { get { return m_Value; } set { m_Value = value; } }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) { calls.Add(call); }
+        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
 }
