@@ -44,6 +44,9 @@ public static class Player
         { "ItemBaikyaku", "ItemBaikyakuScene" },
         { "DungeonResultScene", "DungeonResultScene" },
         { "DebugRoot", "DebugScene" },
+        // the stored-log samples (src/Assets/SampleScripts), started with --start
+        { "StoredLogTest", "StoredLogTest" },
+        { "LocalLogTest", "LocalLogTest" },
     };
 
     /// Registers every scene whose script is in the build; returns the names of those that are not.
