@@ -363,11 +363,11 @@ public class SsSprite : MonoBehaviour
         order = 0;
         return false;
     }
-    /// The name of the first shown part under the point, or null.
+    /// The name of the first shown part under the point (a blank sprite's square: its object's name), or null.
     public string GetFirstHitForInput(Vector3 pos)
     {
-        var p = GetSsPartContainsPointForPartsIgnoreZ(pos);
-        return p != null ? p.Name : null;
+        foreach (var a in InputAreas()) if (a.Contains(pos)) return a.Name;
+        return null;
     }
     public SsPart GetSsPartContainsPointForPartsIgnoreZ(Vector3 pos)
     {
