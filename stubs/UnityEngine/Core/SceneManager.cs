@@ -117,6 +117,9 @@ namespace UnityEngine
         public static readonly HashSet<string> OnOwnObject = new HashSet<string>();
         /// References to an object up the scene: the nearest one above (or the scene's root) carrying that type.
         public static readonly HashSet<string> UpLinks = new HashSet<string>();
+        /// References whose component sits on the object of another reference of the same referrer (the field
+        /// named, filled before it), e.g. a button's script and its sprite on one object.
+        public static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>();
         /// References whose object in the scene is of a type derived from the field's type.
         public static readonly Dictionary<string, Type> FieldTypes = new Dictionary<string, Type>();
         /// GameObject references (e.g. a prefab to pool) and the script their object carries.
@@ -134,6 +137,9 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> Clicks = new Dictionary<string, string>();
         /// A scene's root objects besides the one with its root script (ones nothing refers to), by their scripts.
         public static readonly Dictionary<string, Type[]> SceneObjects = new Dictionary<string, Type[]>();
+        /// Where a referenced object sits in the scene (its local position, its placeholders moving with it), where
+        /// the game tells touched things apart by their distance from the touch rather than by their areas.
+        public static readonly Dictionary<string, Vector3> Positions = new Dictionary<string, Vector3>();
         /// How deep references are followed from the scene's root script.
         public static int Depth = 3;
 
@@ -168,7 +174,17 @@ namespace UnityEngine
                     if (depth <= 0 || owner == null) continue;
                     Type script;
                     Object made;
-                    if (Has(OnOwnObject, ot, f.Name) && typeof(Component).IsAssignableFrom(t))
+                    string other;
+                    Component sibling = null;
+                    if (Find(SameObject, ot, f.Name, out other) && typeof(Component).IsAssignableFrom(t))
+                        sibling = Object.InstanceFields(ot).FirstOrDefault(x => x.Name == other)?.GetValue(target) as Component;
+                    if (sibling)
+                    {
+                        var c = sibling.GetComponent(t);
+                        if (c == null) { c = sibling.gameObject.AddComponentRaw(t); Fill(c, depth - 1); }
+                        made = c;
+                    }
+                    else if (Has(OnOwnObject, ot, f.Name) && typeof(Component).IsAssignableFrom(t))
                     {
                         var c = owner.GetComponent(t) ?? owner.gameObject.AddComponentRaw(t);
                         made = c;
@@ -212,7 +228,7 @@ namespace UnityEngine
             }
         }
 
-        // The scene's values on the object a reference holds ("Type.field.member"), its collider and its wiring.
+        // The scene's values on the object a reference holds ("Type.field.member"), its collider, its wiring and its position.
         static void Decorate(Object made, object target, string field)
         {
             if (made == null) return;
@@ -230,6 +246,8 @@ namespace UnityEngine
                 if (go.GetComponent<UI.Graphic>() == null) go.AddComponentRaw(typeof(UI.Image));
                 ((RectTransform)go.transform).sizeDelta = Vector2.one;
             }
+            Vector3 at;
+            if (go != null && Find(Positions, owner, field, out at)) go.transform.localPosition = at;
             for (var t = owner; t != null && t != typeof(object); t = t.BaseType)
             {
                 var prefix = t.Name + "." + field + ".";

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.TextMesh and TextAlignment: the text, colour and alignment the game sets and reads.
-// Nothing is drawn.
+// Stand-in for UnityEngine.TextMesh and TextAlignment: the text, colour and alignment the game sets and reads; as in
+// Unity, a TextMesh brings its MeshRenderer. Nothing is drawn.
 namespace UnityEngine
 {
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         [SerializeField] string m_Text = "";
