@@ -122,7 +122,8 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>();
         /// References whose object in the scene is of a type derived from the field's type.
         public static readonly Dictionary<string, Type> FieldTypes = new Dictionary<string, Type>();
-        /// GameObject references (e.g. a prefab to pool) and the script their object carries.
+        /// GameObject references (e.g. a prefab to pool) and the script their object carries: "Type.field", or
+        /// "Type.field.member" for a member of the object that a reference holds (where that reference decides it).
         public static readonly Dictionary<string, Type> ObjectScripts = new Dictionary<string, Type>();
         /// Values set in the scene: "Type.field" on the object itself, "Type.field.member" on the object it refers to.
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
@@ -198,12 +199,7 @@ namespace UnityEngine
                     }
                     else if (t == typeof(GameObject) && Find(ObjectScripts, ot, f.Name, out script))
                     {
-                        // a prefab: a template outside the scene that never wakes; Instantiate copies it
-                        var go = new GameObject(f.Name, false);
-                        var c = go.AddComponentRaw(script);
-                        if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
-                        Fill(c, depth - 1);
-                        made = go;
+                        made = Prefab(script, f.Name, depth - 1);
                     }
                     else if (t == typeof(GameObject) && Find(SceneObjectScripts, ot, f.Name, out script))
                         made = ((Component)Make(script, f.Name, owner.transform, depth - 1)).gameObject;
@@ -213,7 +209,7 @@ namespace UnityEngine
                         made = Make(Find(FieldTypes, ot, f.Name, out derived) ? derived : t, f.Name, owner.transform, depth - 1);
                     }
                     f.SetValue(target, made);
-                    Decorate(made, target, f.Name);
+                    Decorate(made, target, f.Name, depth - 1);
                 }
                 else if (cur != null) continue;
                 else if (t == typeof(string)) f.SetValue(target, "");
@@ -228,8 +224,19 @@ namespace UnityEngine
             }
         }
 
-        // The scene's values on the object a reference holds ("Type.field.member"), its collider, its wiring and its position.
-        static void Decorate(Object made, object target, string field)
+        // A prefab: a template outside the scene that never wakes; Instantiate copies it.
+        static GameObject Prefab(Type script, string name, int depth)
+        {
+            var go = new GameObject(name, false);
+            var c = go.AddComponentRaw(script);
+            if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
+            Fill(c, depth);
+            return go;
+        }
+
+        // The scene's values and prefabs on the object a reference holds ("Type.field.member"), its collider, whether
+        // it is active, its wiring and its position.
+        static void Decorate(Object made, object target, string field, int depth = 0)
         {
             if (made == null) return;
             var owner = target.GetType();
@@ -257,6 +264,17 @@ namespace UnityEngine
                     var name = kv.Key.Substring(prefix.Length);
                     foreach (var mf in Object.InstanceFields(made.GetType()))
                         if (mf.Name == name) mf.SetValue(made, kv.Value);
+                }
+                foreach (var kv in ObjectScripts)
+                {
+                    if (!kv.Key.StartsWith(prefix)) continue;
+                    var name = kv.Key.Substring(prefix.Length);
+                    foreach (var mf in Object.InstanceFields(made.GetType()))
+                        if (mf.Name == name && mf.FieldType == typeof(GameObject))
+                        {
+                            (mf.GetValue(made) as GameObject)?.DestroyNow();   // the blank one filled before
+                            mf.SetValue(made, Prefab(kv.Value, name, depth - 1));
+                        }
                 }
             }
         }
