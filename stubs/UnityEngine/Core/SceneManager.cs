@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
             var root = new GameObject(sceneName, false);
             var script = root.AddComponentRaw(scenes[sceneName]);
             Frames.CallByName((MonoBehaviour)script, "Reset", null);
-            Placeholders.Fill(script, Placeholders.Depth);
+            Placeholders.FillScene(script, Placeholders.Depth);
             // the scene's other root objects (ones its root script does not refer to)
             Type[] others;
             var more = new List<GameObject>();
@@ -141,8 +141,25 @@ namespace UnityEngine
         /// Where a referenced object sits in the scene (its local position, its placeholders moving with it), where
         /// the game tells touched things apart by their distance from the touch rather than by their areas.
         public static readonly Dictionary<string, Vector3> Positions = new Dictionary<string, Vector3>();
+        /// References to an object the scene holds elsewhere (one object referred to from several fields): its path
+        /// from the scene's root object, e.g. "TacticsSet" (linked once the scene is filled; not there: a placeholder).
+        public static readonly Dictionary<string, string> ScenePaths = new Dictionary<string, string>();
         /// How deep references are followed from the scene's root script.
         public static int Depth = 3;
+
+        static List<Action<Transform>> links;
+
+        /// Fills a scene's root script, then links the references that ScenePaths names.
+        public static void FillScene(Component root, int depth)
+        {
+            links = new List<Action<Transform>>();
+            try
+            {
+                Fill(root, depth);
+                for (int i = 0; i < links.Count; i++) links[i](root.transform);
+            }
+            finally { links = null; }
+        }
 
         static bool Find<T>(Dictionary<string, T> d, Type owner, string field, out T v)
         {
@@ -173,6 +190,19 @@ namespace UnityEngine
                 {
                     if (cur is Object o && o) continue;
                     if (depth <= 0 || owner == null) continue;
+                    string path;
+                    if (links != null && Find(ScenePaths, ot, f.Name, out path) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+                    {
+                        var field = f; var d = depth;
+                        links.Add(root =>
+                        {
+                            var at = root.Find(path);
+                            Object linked = at == null ? null : t == typeof(GameObject) ? (Object)at.gameObject : at.GetComponent(t);
+                            if (linked == null) { linked = Make(t, field.Name, owner.transform, d - 1); Decorate(linked, target, field.Name, d - 1); }
+                            field.SetValue(target, linked);
+                        });
+                        continue;
+                    }
                     Type script;
                     Object made;
                     string other;
@@ -224,13 +254,17 @@ namespace UnityEngine
             }
         }
 
-        // A prefab: a template outside the scene that never wakes; Instantiate copies it.
+        // A prefab: a template outside the scene that never wakes; Instantiate copies it. Its placeholders are laid
+        // out as a scene's are, around its own origin (a copy's parts sit by the copy, wherever the game puts it).
         static GameObject Prefab(Type script, string name, int depth)
         {
             var go = new GameObject(name, false);
             var c = go.AddComponentRaw(script);
             if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
-            Fill(c, depth);
+            int sceneSlot = slot;
+            slot = 0;
+            try { Fill(c, depth); }
+            finally { slot = sceneSlot; }
             return go;
         }
 
