@@ -438,8 +438,9 @@ namespace HsdServer
             if (shuren != null && shuren[did] != null) shuren[did] = 2;
         }
 
-        // S001 {"targets": [equip ids]}: sells them for the item's equip_master "price" (else item id / 100);
-        // info.ri "equipped" when one is worn, "not_found" when one is missing.
+        // S001 {"targets": [equip ids]}: sells them for the price the client shows (BCEquipEntry.MoneyForSell): the
+        // item's equip_master "price" (else item id / 100), 100 a level of each attribute, and the weapon_skill_master
+        // "price" of each passive skill; info.gold. info.ri "equipped" when one is worn, "not_found" when one is missing.
         void Sell()
         {
             var targets = (bc["targets"] as JsonArray ?? new JsonArray()).Select(Str).ToList();
@@ -449,9 +450,7 @@ namespace HsdServer
             long gold = 0;
             foreach (var e in equips)
             {
-                long price;
-                if (!long.TryParse(tables.CsvValue("equip_master", "item_id", Str(e["bc_user_equip"]), "price"), out price)) price = Store.Num(e, "bc_user_equip") / 100;
-                gold += price;
+                gold += SellPrice(e);
                 store.Remove(e);
                 deleted.Add(e);
             }
@@ -459,18 +458,90 @@ namespace HsdServer
             info["gold"] = gold;
         }
 
-        // S002 {"dst": equip id, "src": [equip ids]}: the sources are used up; info.result = 0 (a plain success:
-        // the client works out the growth itself).
+        long SellPrice(JsonObject e)
+        {
+            var id = Str(e["bc_user_equip"]);
+            long price;
+            if (!long.TryParse(tables.CsvValue("equip_master", "item_id", id, "price"), out price)) price = Store.Num(e, "bc_user_equip") / 100;
+            foreach (var a in (e["attrs"] as JsonArray ?? new JsonArray()).OfType<JsonArray>())
+                if (a.Count > 1) price += 100 * Int(a[1]);
+            var type = EquipType(id);
+            foreach (var p in (e["pasvs"] as JsonArray ?? new JsonArray()).OfType<JsonArray>())
+            {
+                if (p.Count == 0) continue;
+                var row = tables.Csv("weapon_skill_master").FirstOrDefault(r => r.Count > 18 && SkillType(r[0]) == type && r[2] == Str(p[0]));
+                long skill;
+                if (row != null && long.TryParse(row[18], out skill)) price += skill;
+            }
+            return price;
+        }
+
+        // The kind of an equip_master item, from the section it stands in (as ItemsMaster reads it).
+        string EquipType(string id)
+        {
+            string section = "";
+            foreach (var row in tables.Csv("equip_master"))
+            {
+                var first = row.Count > 0 ? row[0].Trim().ToLowerInvariant() : "";
+                if (first == "weapons") section = "weapon";
+                else if (first == "shields") section = "shield";
+                else if (first == "accessories") section = "accessory";
+                else if (row.Count > 1 && row[1] == id) return section;
+            }
+            return "";
+        }
+        static string SkillType(string cell)
+        {
+            var t = cell.Trim().ToLowerInvariant();
+            return t == "ring" ? "accessory" : t;
+        }
+
+        // S002 {"dst": equip id, "src": [equip ids]}: the synthesis as the client works it out
+        // (HSDLocalDocuments.Gousei with the plain success this server always answers, info.result = 0): each
+        // attribute of a source that the target has too gives the target's attribute its exp (BCGameLogic
+        // GetGainedExp of the source's level) and costs its gold (GetRequiredGold); the target levels up while its
+        // exp reaches GetRequiredExp(level + 1), to level 30 at most; the sources are used up. info.ri
+        // "not_found", "equipped" (a source is worn), "not_enough_coin".
         void Gousei()
         {
+            info["result"] = 0;
             var dst = store.ById(Str(bc["dst"]));
             var src = (bc["src"] as JsonArray ?? new JsonArray()).Select(Str).ToList();
-            if (dst == null || src.Any(s => store.ById(s) == null || s == Str(bc["dst"]))) { info["ri"] = "not_found"; info["result"] = 0; return; }
-            if (src.Any(Worn)) { info["ri"] = "equipped"; info["result"] = 0; return; }
+            if (dst == null || src.Any(s => store.ById(s) == null || s == Str(bc["dst"]))) { info["ri"] = "not_found"; return; }
+            if (src.Any(Worn)) { info["ri"] = "equipped"; return; }
+            var attrs = (dst["attrs"] as JsonArray ?? new JsonArray()).OfType<JsonArray>().Where(a => a.Count > 2).ToList();
+            var gained = new long[attrs.Count];
+            long gold = 0;
+            foreach (var s in src)
+                foreach (var a in (store.ById(s)["attrs"] as JsonArray ?? new JsonArray()).OfType<JsonArray>())
+                {
+                    if (a.Count < 2 || Int(a[0]) < 0) continue;
+                    int i = attrs.FindIndex(t => Int(t[0]) == Int(a[0]));
+                    if (i < 0) continue;
+                    gained[i] += GainedExp[Level(Int(a[1]))];
+                    gold += RequiredGold[Level(Int(a[1]))];
+                }
+            if (!Store.Spend(Stock, "gold", gold)) { info["ri"] = "not_enough_coin"; return; }
+            for (int i = 0; i < attrs.Count; i++)
+            {
+                if (gained[i] == 0) continue;
+                long level = Int(attrs[i][1]), exp = Int(attrs[i][2]) + gained[i];
+                while (level + 1 <= 30 && exp >= RequiredExp[level + 1]) { exp -= RequiredExp[level + 1]; level++; }
+                attrs[i][1] = level;
+                attrs[i][2] = exp;
+            }
             foreach (var s in src) { var e = store.ById(s); store.Remove(e); deleted.Add(e); }
             updated.Add(dst);
-            info["result"] = 0;
         }
+
+        // BCGameLogic's tables by attribute level (1..30).
+        static int Level(long l) { return (int)Math.Max(0, Math.Min(30, l)); }
+        static readonly long[] RequiredExp = { 0, 0, 10, 35, 75, 135, 225, 345, 495, 695, 945, 1445, 2445, 4445, 7445, 11445, 16445,
+            22445, 29445, 37445, 46445, 61445, 79445, 100445, 124445, 151445, 181445, 214445, 250445, 289445, 331445 };
+        static readonly long[] GainedExp = { 0, 10, 20, 30, 60, 100, 150, 210, 280, 360, 450, 900, 1800, 2700, 3600, 4500, 5400,
+            6300, 7200, 8100, 9000, 10000, 20000, 30000, 40000, 50000, 60000, 70000, 80000, 90000, 100000 };
+        static readonly long[] RequiredGold = { 0, 10, 14, 21, 42, 70, 105, 147, 196, 252, 315, 450, 900, 1350, 1800, 2250, 2700,
+            3150, 3600, 4050, 4500, 5000, 10000, 15000, 20000, 25000, 30000, 35000, 40000, 45000, 50000 };
 
         // The price of a shop entry: its line in the shop_entries table when the tables have it (id, name, cost,
         // medals...), else start.json "shop". Null when neither knows it.
