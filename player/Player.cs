@@ -6,6 +6,7 @@
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
 // Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
 // Steps come from the arguments (one step an argument) or from a file (--script FILE, one step a line).
+// The game's text resources come from data/resources (unless the setting HSD_RESOURCES names another folder).
 // --frames N stops after N frames; --fps N paces the frames in real time (default 60, 0 = unpaced); --start SCENE
 // starts at another scene, as the editor can (e.g. DebugRoot, the debug menu).
 using System;
@@ -52,6 +53,8 @@ public static class Player
     /// Registers every scene whose script is in the build; returns the names of those that are not.
     public static List<string> RegisterScenes()
     {
+        // the game's text resources (data/resources in the repository), unless HSD_RESOURCES names another folder
+        if (string.IsNullOrEmpty(Resources.Folder)) Resources.Folder = RepoFolder("data/resources");
         // what the scenes hold beyond their root scripts' references (player/Content: one class an area)
         foreach (var t in typeof(Player).Assembly.GetTypes())
             if (t.Namespace == "PlayerContent") t.GetMethod("Register").Invoke(null, null);
@@ -63,6 +66,17 @@ public static class Player
             if (t == null) missing.Add(kv.Key); else SceneManager.Register(kv.Key, t);
         }
         return missing;
+    }
+
+    /// A folder of the repository (found up from the program's own folder), or null.
+    static string RepoFolder(string relative)
+    {
+        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            var p = Path.Combine(d.FullName, relative);
+            if (Directory.Exists(p)) return p;
+        }
+        return null;
     }
 
     public class Step { public string Scene; public int Frames = 30; public string Action; public string Path; public string Part; public string Text; }
