@@ -4,7 +4,10 @@
 //                                  k-th child of that name) at its screen point, or at the centre of the sprite part PART
 //   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
-// Each step waits until Scene (if given) is the active scene, then N frames more (default 30).
+//   [Scene] [+N] press PATH[#PART] touch the object and keep the finger down (a hold)
+//   [Scene] [+N] release [PATH[#PART]]  lift the finger (after sliding it onto PATH, if given)
+// Each step waits until Scene (if given) is the active scene and the object at PATH is active, then N frames more
+// (default 30).
 // Steps come from the arguments (one step an argument) or from a file (--script FILE, one step a line).
 // The game's text resources come from data/resources (unless the setting HSD_RESOURCES names another folder).
 // --frames N stops after N frames; --fps N paces the frames in real time (default 60, 0 = unpaced); --start SCENE
@@ -57,7 +60,7 @@ public static class Player
         if (string.IsNullOrEmpty(Resources.Folder)) Resources.Folder = RepoFolder("data/resources");
         // what the scenes hold beyond their root scripts' references (player/Content: one class an area)
         foreach (var t in typeof(Player).Assembly.GetTypes())
-            if (t.Namespace == "PlayerContent") t.GetMethod("Register").Invoke(null, null);
+            if (t.Namespace == "PlayerContent" && !t.IsNested) t.GetMethod("Register").Invoke(null, null);
         var game = typeof(LocalMono).Assembly;
         var missing = new List<string>();
         foreach (var kv in Scenes)
@@ -90,10 +93,10 @@ public static class Player
         s.Action = parts[0];
         if (parts.Count > 1) { var p = parts[1].Split('#'); s.Path = p[0]; if (p.Length > 1) s.Part = p[1]; }
         if (parts.Count > 2) s.Text = string.Join(" ", parts.Skip(2));
-        if (s.Action == "tap" && s.Part != null && s.Text != null) { s.Part += " " + s.Text; s.Text = null; }   // "part 1"
+        if ((s.Action == "tap" || s.Action == "press" || s.Action == "release") && s.Part != null && s.Text != null) { s.Part += " " + s.Text; s.Text = null; }   // "part 1"
         return s;
     }
-    static bool IsAction(string w) { return w == "tap" || w == "type" || w == "key" || w == "wait"; }
+    static bool IsAction(string w) { return w == "tap" || w == "type" || w == "key" || w == "wait" || w == "press" || w == "release"; }
 
     /// The object at a path from the active scene's root object, or from any root object. A name "NAME[k]" in the
     /// path is the k-th child of that name (0 first): the cells of a list are copies of one prefab.
@@ -117,18 +120,44 @@ public static class Player
         return t;
     }
 
+    static Vector2 held;
+
+    /// Where the object (or its sprite's part) is on the screen: through the topmost camera (the highest depth; the
+    /// main camera first of equal ones) that has it in view, as the screen shows it.
+    static Vector2 ScreenPointOf(GameObject go, string part)
+    {
+        Vector3 at = go.transform.position;
+        var sprite = go.GetComponent<SsSprite>();
+        if (part != null && sprite != null) at = sprite.GetCenterOfPart(part);
+        var main = Camera.main;
+        foreach (var cam in UnityEngine.Object.FindObjectsOfType<Camera>().OrderByDescending(c => c.depth).ThenBy(c => c == main ? 0 : 1))
+        {
+            var v = cam.WorldToViewportPoint(at);
+            if (v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1) return cam.WorldToScreenPoint(at);
+        }
+        return Camera.main.WorldToScreenPoint(at);
+    }
+
     public static bool Do(Step s)
     {
         var go = s.Path != null && s.Action != "key" ? FindPath(s.Path) : null;
         if (s.Path != null && s.Action != "key" && go == null) { Debug.LogWarning("[player] no object " + s.Path); return false; }
+        var named = s.Path + (s.Part != null ? "#" + s.Part : "");
         switch (s.Action)
         {
             case "tap":
-                var at = go.transform.position;
-                var sprite = go.GetComponent<SsSprite>();
-                if (s.Part != null && sprite != null) at = sprite.GetCenterOfPart(s.Part);
-                Input.Tap(Camera.main.WorldToScreenPoint(at));
-                Debug.Log("[player] tap " + s.Path + (s.Part != null ? "#" + s.Part : ""));
+                Input.Tap(ScreenPointOf(go, s.Part));
+                Debug.Log("[player] tap " + named);
+                return true;
+            case "press":
+                held = ScreenPointOf(go, s.Part);
+                Input.SetTouch(held, TouchPhase.Began);
+                Debug.Log("[player] press " + named);
+                return true;
+            case "release":
+                if (go != null) { held = ScreenPointOf(go, s.Part); Input.SetTouch(held, TouchPhase.Moved); }
+                Input.SetTouch(held, TouchPhase.Ended);
+                Debug.Log("[player] release" + (go != null ? " on " + named : ""));
                 return true;
             case "type":
                 var field = go.GetComponent<UnityEngine.UI.InputField>();
@@ -140,6 +169,14 @@ public static class Player
                 return true;
         }
         return true;
+    }
+
+    // Whether the step's object is there to touch (an object that is not active takes no touch).
+    static bool Shown(Step s)
+    {
+        if (s.Path == null || s.Action == "key") return true;
+        var go = FindPath(s.Path);
+        return go != null && go.activeInHierarchy;
     }
 
     /// Runs the game from its first scene (or the one named) at fps frames a second of real time, as a device does,
@@ -161,7 +198,7 @@ public static class Player
             if (queue.Count > 0)
             {
                 var s = queue.Peek();
-                if (s.Scene == null || SceneManager.GetActiveScene().name == s.Scene)
+                if ((s.Scene == null || SceneManager.GetActiveScene().name == s.Scene) && Shown(s))
                 {
                     if (++waited >= s.Frames) { queue.Dequeue(); Do(s); waited = 0; }
                 }

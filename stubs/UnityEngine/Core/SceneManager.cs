@@ -63,6 +63,8 @@ namespace UnityEngine.SceneManagement
             var root = new GameObject(sceneName, false);
             var script = root.AddComponentRaw(scenes[sceneName]);
             Frames.CallByName((MonoBehaviour)script, "Reset", null);
+            Placeholders.sceneCamera = cam;
+            Placeholders.sceneRoot = root;
             Placeholders.FillScene(script, Placeholders.Depth);
             // the scene's other root objects (ones its root script does not refer to)
             Type[] others;
@@ -76,6 +78,7 @@ namespace UnityEngine.SceneManagement
                     Placeholders.Fill(c, Placeholders.Depth);
                     more.Add(go);
                 }
+            Placeholders.sceneCamera = Placeholders.sceneRoot = null;
             cam.Activate();
             root.Activate();
             foreach (var go in more) go.Activate();
@@ -144,6 +147,18 @@ namespace UnityEngine
         /// References to an object the scene holds elsewhere (one object referred to from several fields): its path
         /// from the scene's root object, e.g. "TacticsSet" (linked once the scene is filled; not there: a placeholder).
         public static readonly Dictionary<string, string> ScenePaths = new Dictionary<string, string>();
+        /// Referenced objects that carry these scripts as well as the field's own type (filled the same way).
+        public static readonly Dictionary<string, Type[]> Scripts = new Dictionary<string, Type[]>();
+        /// References to an object elsewhere in the same scene or prefab: its path from the root object of the
+        /// referring object's tree ("" the root itself), the component of the field's type on it; set once the whole
+        /// tree is filled (not there: left empty).
+        public static readonly Dictionary<string, string> Links = new Dictionary<string, string>();
+        /// Referenced objects placed in their parent's space instead of a grid cell: the centre is the local position,
+        /// the size the local scale (a blank sprite's area is its art's size).
+        public static readonly Dictionary<string, Bounds> Areas = new Dictionary<string, Bounds>();
+        /// References whose component sits on the scene's main camera (e.g. the script that moves the view).
+        public static readonly HashSet<string> OnCamera = new HashSet<string>();
+        internal static GameObject sceneCamera, sceneRoot;
         /// How deep references are followed from the scene's root script.
         public static int Depth = 3;
 
@@ -175,9 +190,39 @@ namespace UnityEngine
             return false;
         }
 
-        public static void Fill(object target, int depth)
+        struct PendingLink { public object Target; public System.Reflection.FieldInfo Field; public Component Owner; public string Path; }
+        static readonly List<PendingLink> pending = new List<PendingLink>();
+        static int filling;
+
+        /// Fills a script's (or a [Serializable] object's) serialized fields; holder: the component whose object
+        /// carries what a [Serializable] object refers to.
+        public static void Fill(object target, int depth, Component holder = null)
         {
-            var owner = target as Component;
+            filling++;
+            try { FillFields(target, depth, holder); }
+            finally { if (--filling == 0) ResolveLinks(); }
+        }
+
+        static void ResolveLinks()
+        {
+            var list = pending.ToList();
+            pending.Clear();
+            foreach (var l in list)
+            {
+                if (!l.Owner) continue;
+                // from the root of the owner's tree (the scene's root for what sits on its camera)
+                var root = sceneRoot != null && l.Owner.gameObject == sceneCamera ? sceneRoot.transform : l.Owner.transform.root;
+                var at = l.Path == "" ? root : root.Find(l.Path);
+                if (at == null) continue;
+                var t = l.Field.FieldType;
+                object v = t == typeof(GameObject) ? at.gameObject : t == typeof(Transform) ? (object)at : at.GetComponent(t);
+                if (v != null) l.Field.SetValue(l.Target, v);
+            }
+        }
+
+        static void FillFields(object target, int depth, Component holder)
+        {
+            var owner = target as Component ?? holder;
             var ot = target.GetType();
             foreach (var f in Object.InstanceFields(ot))
             {
@@ -191,6 +236,7 @@ namespace UnityEngine
                     if (cur is Object o && o) continue;
                     if (depth <= 0 || owner == null) continue;
                     string path;
+                    if (Find(Links, ot, f.Name, out path)) { pending.Add(new PendingLink { Target = target, Field = f, Owner = owner, Path = path }); continue; }
                     if (links != null && Find(ScenePaths, ot, f.Name, out path) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
                     {
                         var field = f; var d = depth;
@@ -209,7 +255,13 @@ namespace UnityEngine
                     Component sibling = null;
                     if (Find(SameObject, ot, f.Name, out other) && typeof(Component).IsAssignableFrom(t))
                         sibling = Object.InstanceFields(ot).FirstOrDefault(x => x.Name == other)?.GetValue(target) as Component;
-                    if (sibling)
+                    if (Has(OnCamera, ot, f.Name) && sceneCamera != null && typeof(Component).IsAssignableFrom(t))
+                    {
+                        var c = sceneCamera.GetComponent(t);
+                        if (c == null) { c = sceneCamera.AddComponentRaw(t); Fill(c, depth - 1); }
+                        made = c;
+                    }
+                    else if (sibling)
                     {
                         var c = sibling.GetComponent(t);
                         if (c == null) { c = sibling.gameObject.AddComponentRaw(t); Fill(c, depth - 1); }
@@ -236,7 +288,7 @@ namespace UnityEngine
                     else
                     {
                         Type derived;
-                        made = Make(Find(FieldTypes, ot, f.Name, out derived) ? derived : t, f.Name, owner.transform, depth - 1);
+                        made = Make(Find(FieldTypes, ot, f.Name, out derived) ? derived : t, f.Name, owner.transform, depth - 1, ot);
                     }
                     f.SetValue(target, made);
                     Decorate(made, target, f.Name, depth - 1);
@@ -249,16 +301,17 @@ namespace UnityEngine
                 {
                     var v = Activator.CreateInstance(t);
                     f.SetValue(target, v);
-                    if (depth > 0) Fill(v, depth - 1);
+                    if (depth > 0) FillFields(v, depth - 1, owner);
                 }
             }
         }
 
         // A prefab: a template outside the scene that never wakes; Instantiate copies it. Its placeholders are laid
         // out as a scene's are, around its own origin (a copy's parts sit by the copy, wherever the game puts it).
+        // (one an asset refers to, not a scene, stays when scenes change)
         static GameObject Prefab(Type script, string name, int depth)
         {
-            var go = new GameObject(name, false);
+            var go = new GameObject(name, false) { keptOnLoad = sceneRoot == null };
             var c = go.AddComponentRaw(script);
             if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
             int sceneSlot = slot;
@@ -278,6 +331,14 @@ namespace UnityEngine
             Vector2 size;
             if (go != null && Find(Colliders, owner, field, out size)) ((BoxCollider2D)go.AddComponentRaw(typeof(BoxCollider2D))).size = size;
             if (go != null && Has(Inactive, owner, field)) go.activeSelfFlag = false;
+            Type[] scripts;
+            if (go != null && Find(Scripts, owner, field, out scripts))
+                foreach (var st in scripts)
+                {
+                    var c = go.AddComponentRaw(st);
+                    if (c is MonoBehaviour m) Frames.CallByName(m, "Reset", null);
+                    Fill(c, depth);
+                }
             string method;
             if (made is UI.Button button && Find(Clicks, owner, field, out method))
             {
@@ -328,14 +389,25 @@ namespace UnityEngine
                     Type script;
                     var made = e == typeof(GameObject) && Find(SceneObjectScripts, target.GetType(), entry, out script)
                         ? ((Component)Make(script, f.Name + i, owner.transform, depth - 1)).gameObject
-                        : Make(e, f.Name + i, owner.transform, depth - 1);
+                        : e == typeof(GameObject) && Find(ObjectScripts, f.DeclaringType, f.Name, out script)
+                        ? Prefab(script, f.Name + i, depth - 1)
+                        : Make(e, f.Name + i, owner.transform, depth - 1, f.DeclaringType, f.Name);
                     a.SetValue(made, i);
                     Decorate(made, target, entry);
                 }
                 else if (e.IsClass && e.GetConstructor(Type.EmptyTypes) != null && e != typeof(string))
                 {
                     var v = Activator.CreateInstance(e);
-                    if (depth > 0) Fill(v, depth - 1);
+                    // what the element refers to sits on an object of its own (named after the field and index)
+                    Component elementHolder = null;
+                    if (owner != null && depth > 0)
+                    {
+                        var go = new GameObject(f.Name + i, false);
+                        go.transform.SetParentRaw(owner.transform);
+                        go.transform.localPosition = Vector3.zero;
+                        elementHolder = go.transform;
+                    }
+                    if (depth > 0) FillFields(v, depth - 1, elementHolder);
                     a.SetValue(v, i);
                 }
                 else if (e == typeof(string)) a.SetValue("", i);
@@ -343,7 +415,8 @@ namespace UnityEngine
             return a;
         }
 
-        static Object Make(Type t, string name, Transform parent, int depth)
+        // owner and field: the reference's "Type.field" (an array's for its entries)
+        static Object Make(Type t, string name, Transform parent, int depth, Type owner = null, string field = null)
         {
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
@@ -353,6 +426,12 @@ namespace UnityEngine
                 int i = slot++;
                 go.transform.position = new Vector3((i % 8) * 1.5f - 5.25f, 7f - (i / 8) * 1.5f, parent.position.z);
                 go.transform.localScale = Vector3.one;
+                Bounds area;
+                if (owner != null && Find(Areas, owner, field ?? name, out area))
+                {
+                    go.transform.localPosition = area.center;
+                    go.transform.localScale = area.size;
+                }
                 if (t == typeof(GameObject)) return go;
                 if (t == typeof(Transform)) return go.transform;
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(MonoBehaviour)) return null;
