@@ -283,9 +283,9 @@ namespace HsdServer
         }
 
         // D001 {"sid", "cid", "items": [consumable indexes used as boosts]}: a reservation object
-        // {"sid", "cid", "items", "reserved_info": {}} (BCEnterDungeon reads it from create_models; no floors are
-        // reserved here, so no drops, gold or exp are rolled ahead); each boost used is one consumable less and
-        // its time in boost_item_time. info.ri = the server time as a string, or "can_not_enter_dungeon" for a
+        // {"sid", "cid", "items", "reserved_info": {fid: {"floor": {"exp", "gold"}, "fixed": [boxes], "routeData"}}}
+        // (BCEnterDungeon reads it from create_models) with the stage's floors as the tables give them
+        // (Tables.ReservedFloors); each boost used is one consumable less and its time in boost_item_time. info.ri = the server time as a string, or "can_not_enter_dungeon" for a
         // character the user does not have or a training dungeon already cleared.
         void EnterDungeon()
         {
@@ -306,7 +306,7 @@ namespace HsdServer
                 ["sid"] = Int(bc["sid"]),
                 ["cid"] = chara["obj_id"].ToString(),
                 ["items"] = bc["items"]?.DeepClone() ?? new JsonArray(),
-                ["reserved_info"] = new JsonObject(),
+                ["reserved_info"] = tables.ReservedFloors(Str(bc["sid"])),
             }));
             updated.Add(chara);
             info["ri"] = Now.ToString();

@@ -118,6 +118,61 @@ namespace HsdServer
             return null;
         }
 
+        /// The floors of stage `sid` reserved ahead for a dungeon run, in the shape BCEnterDungeon reads
+        /// ({fid: {"floor": {"exp", "gold"}, "fixed": [boxes], "routeData": []}}): stage_floor_master gives each floor
+        /// of the stage (fid at 0, stage at 3), its gold (between the minimum at 23 and the maximum at 22: the middle)
+        /// and the items its boxes hold (8: "10100,20100", a trailing "B" for the floor's black box); floor_wave_1
+        /// its exp (the first variant of each wave, as the client plays it when no waves are reserved).
+        public JsonObject ReservedFloors(string sid)
+        {
+            var res = new JsonObject();
+            int bindex = 0;
+            foreach (var row in Csv("stage_floor_master"))
+            {
+                if (Cell(row, 3) != sid) continue;
+                int min, max;
+                int.TryParse(Cell(row, 23), out min);
+                int.TryParse(Cell(row, 22), out max);
+                var boxes = new JsonArray();
+                int black = 0;
+                foreach (var item in Cell(row, 8).Split(',').Select(x => x.Trim()).Where(x => x.Length > 0))
+                {
+                    bool isBlack = item.EndsWith("B");
+                    long id;
+                    if (!long.TryParse(isBlack ? item.Substring(0, item.Length - 1) : item, out id)) continue;
+                    boxes.Add(new JsonObject
+                    {
+                        ["box_type"] = isBlack ? 3 : 1, ["bindex"] = ++bindex, ["item_id"] = id, ["gold"] = 0,
+                        ["box_seq"] = isBlack ? black++ : 0, ["normal_flag"] = !isBlack, ["boost_flag"] = false,
+                        ["attr"] = new JsonArray(), ["skill"] = new JsonArray(),
+                    });
+                }
+                res[Cell(row, 0)] = new JsonObject
+                {
+                    ["floor"] = new JsonObject { ["exp"] = FloorExp(Cell(row, 0)), ["gold"] = (min + max) / 2 },
+                    ["fixed"] = boxes,
+                    ["routeData"] = new JsonArray(),
+                };
+            }
+            return res;
+        }
+
+        // floor_wave_1: the exp (cell 2) of the first line of each wave ("event_start_N") of the floor "FloorID:NNN".
+        long FloorExp(string fid)
+        {
+            long exp = 0;
+            bool inFloor = false;
+            var seen = new HashSet<string>();
+            foreach (var l in Lines("floor_wave_1"))
+            {
+                var c0 = Cell(l, 0);
+                if (c0.StartsWith("FloorID:")) { int f; inFloor = int.TryParse(c0.Substring(8), out f) && f.ToString() == fid; continue; }
+                long e;
+                if (inFloor && c0.StartsWith("event_start") && seen.Add(c0) && long.TryParse(Cell(l, 2), out e)) exp += e;
+            }
+            return exp;
+        }
+
         /// dungeon_stage_master: the keys a training dungeon needs (its first stage's extra flag "name:N",
         /// DungeonStage.GetRequiredShurenKeys), or -1 when the table does not say.
         public int ShurenKeys(string did)
