@@ -197,6 +197,7 @@ public class HSDLocalDocuments
 		TacticsStates = NewObject();
 		TacticsDevelopFinish = -1;
 		InDevelopTacticsName = string.Empty;
+		applyTacticsEffect();
 
 		HCCharaCache = new Dictionary<string, HSDCharaEntry>();
 		BCEquipCache = new Dictionary<string, BCEquipEntry>();
@@ -407,6 +408,21 @@ public class HSDLocalDocuments
 		TacticsStates = ReadObject(src, "tactics_states", TacticsStates);
 		TacticsDevelopFinish = ReadInt(src, "tactics_develop_finish", TacticsDevelopFinish);
 		InDevelopTacticsName = ReadString(src, "in_develop_tactics_name", InDevelopTacticsName);
+		applyTacticsEffect();
+	}
+
+	/// 開発済みの戦法の効果を戦闘計算（CombatJudgement.TheTacticsEffect）に反映する
+	void applyTacticsEffect()
+	{
+		var ws = new CombatJudgement.TacticsEffectWorkSpace();
+		ws.Init();
+		foreach (string id in TacticsStates.Keys) {
+			if (TacticsStates[id].GetInt() != 1) { continue; }
+			Action<CombatJudgement.TacticsEffectWorkSpace> act;
+			if (CombatJudgement.TacticsEffectActions.TryGetValue(id, out act)) { act(ws); }
+			else { CombatJudgement.AddBuffToTacticsEffectOtherActions(ws, id); }
+		}
+		CombatJudgement.TheTacticsEffect = ws;
 	}
 
 	/// キャラ一体。既にあるキャラはその場で更新する（画面が持っている現在HPなどは残す）
