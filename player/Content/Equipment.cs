@@ -1,5 +1,7 @@
 // What the equipment, synthesis, selling, possession and tactics screens hold beyond their root scripts' references,
 // as far as the game's code needs it (the scenes and their art are not here; everything else is a blank placeholder).
+// The town's own parts that these screens use too (the status's attribute cells, the login bonus, the skit, the touch
+// guide) are in Town.cs.
 using UnityEngine;
 
 namespace PlayerContent
@@ -8,19 +10,8 @@ namespace PlayerContent
     {
         public static void Register()
         {
-            // an item's attribute marks: one cell a slot of the equip window (3 x 5), the status field uses the first 3
-            Placeholders.ArraySizes["SsItemStatsEffectLayer.Cells"] = 15;
-
             // the synthesis result: one success animation per success level the server can answer (0, 1, 2)
             Placeholders.ArraySizes["WindowCompoAfterComponent.SucccessAnimes"] = 3;
-
-            // the town's windows that open before the town takes taps (login bonus) or before tactics (a skit) play once
-            Placeholders.Values["LoginBonusComponent.MainSprite._playCount"] = 1;
-            Placeholders.Values["LoginBonusComponent.StampEffect._playCount"] = 1;
-            Placeholders.Values["CharaAndBaloon.CineScreenEffect._playCount"] = 1;
-
-            // the touch guide over a finished development's button
-            Resources.RegisterPrefab("Prefabs/Tutorial/TutorialTouchGuide", typeof(SsSprite));
 
             // the town's tactics windows refer to each other and to the town's own parts
             Placeholders.ScenePaths["TacticsGroupListSetComponent.TacticsSet"] = "TacticsSet";
@@ -42,8 +33,14 @@ namespace PlayerContent
             Placeholders.Values["TacticsSelectorRootComponent.Direction"] = PrefabTableViewScrollDirection.Vertical;
             Placeholders.ObjectScripts["TacticsGroupListSetComponent.Root.Source"] = typeof(TacticsGroupCellDisplayRootComponent);
             Placeholders.ObjectScripts["TacticsListSetComponent.Root.Source"] = typeof(TacticsCellDisplayRootComponent);
-            Placeholders.Colliders["TacticsGroupListSetComponent.Root"] = new Vector2(640, 960);
-            Placeholders.Colliders["TacticsListSetComponent.Root"] = new Vector2(640, 960);
+            // over the screen, its centre at the screen's (the lists tell their cells apart by the touch's height on
+            // the screen), which a touch reaches
+            Placeholders.Positions["CaravanScene.TacticsGroupSet"] = Vector3.zero;
+            Placeholders.Positions["CaravanScene.TacticsSet"] = Vector3.zero;
+            Placeholders.Positions["TacticsGroupListSetComponent.Root"] = Vector3.zero;
+            Placeholders.Positions["TacticsListSetComponent.Root"] = Vector3.zero;
+            Placeholders.Colliders["TacticsGroupListSetComponent.Root"] = new Vector2(Screen.width, Screen.height);
+            Placeholders.Colliders["TacticsListSetComponent.Root"] = new Vector2(Screen.width, Screen.height);
         }
     }
 }

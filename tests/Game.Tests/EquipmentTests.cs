@@ -10,10 +10,11 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Tab = EquipWindowState.TabName;
 
-// Equipment, synthesis, selling, possession and caravan tactics. Each job runs from the player: a new user of the
-// server stand-in (Data/Equipment/start.json: past the town's tutorials, caravan level 5) is made by the boot flow and
-// loaded by the title, then the player starts at the job's scene (the town, or the preparation menu's screen) and
-// taps as a user does. The rules under them run on the game's classes with a user read from Data/Equipment/user.json.
+// Equipment, synthesis, selling, possession and caravan tactics, as a user runs them from the town. Each test starts
+// a new user of the server stand-in (Data/Equipment/start.json: past the town's tutorials, caravan level 5) the way
+// the boot flow makes one (terms, name), enters the town from the title and taps as the user does; frames run
+// unpaced and each step waits for the state the game shows. The rules under the jobs run on the game's classes with a
+// user read from Data/Equipment/user.json.
 public class EquipmentTests : EngineRun
 {
     static readonly string DataDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../Data/Equipment"));
@@ -25,7 +26,7 @@ public class EquipmentTests : EngineRun
     }
     static string Scene() { return SceneManager.GetActiveScene().name; }
     static T Root<T>() where T : Component { var go = GameObject.Find(Scene()); return go == null ? null : go.GetComponent<T>(); }
-    static object Field(object o, string name)
+    static object Get(object o, string name)
     {
         for (var t = o.GetType(); t != null; t = t.BaseType)
         {
@@ -34,43 +35,71 @@ public class EquipmentTests : EngineRun
         }
         throw new MissingFieldException(o.GetType().Name, name);
     }
-    static string State(Component scene) { return scene == null ? null : Field(scene, "state").ToString(); }
+    static string State(object o, string field = "state") { return o == null ? null : Get(o, field).ToString(); }
+    static string TownState() { return Scene() == "Caravan" ? State(Root<CaravanScene>()) : null; }
 
-    // A new user made by the boot flow (terms, name), as BootTests runs it.
-    static readonly string[] NewUser =
+    // Runs frames as fast as they go until the condition holds; the server's answers arrive meanwhile.
+    static void Until(Func<bool> condition, int seconds = 30)
     {
-        "InitialFlow +30 tap Oshirase/ACheck#part 1",
-        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-    };
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(seconds), "waited in vain in " + Scene() + " (" + TownState() + ")");
+            Frames.Step();
+        }
+    }
+    static void Tap(string path) { Assert.True(Player.Do(Player.ParseStep("tap " + path)), path); Frames.Step(); }
 
-    // The new user's data loaded by the title; then the player starts at the job's scene and takes its steps.
-    static void FromTitle(string scene, int frames, Func<bool> until, params string[] steps)
+    // A new user as the boot flow makes one (at a user's pace), at the title with the user's data.
+    static void NewUserAtTitle()
     {
         Player.RegisterScenes();
-        Player.Run(NewUser.Select(Player.ParseStep), 3000, 60, "InitialScene", () =>
+        Player.Run(new[] {
+            "InitialFlow +30 tap Oshirase/ACheck#part 1",
+            "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
+            "UserNameEntryScene +60 type InputDialog/UserInput Hero",
+            "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
+            "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
+        }.Select(Player.ParseStep), 3000, 60, "InitialScene", () => Scene() != "UserNameEntryScene");
+        Until(() =>
         {
-            var title = Root<TitleScene>();
-            var loads = title == null ? null : (IEnumerable<KeyValuePair<string, bool>>)Field(title, "serverDataLoadFlags");
+            var title = Scene() == "Title" ? Root<TitleScene>() : null;
+            var loads = title == null ? null : (IEnumerable<KeyValuePair<string, bool>>)Get(title, "serverDataLoadFlags");
             return State(title) == "Playing" && loads.Any() && loads.All(kv => kv.Value);
         });
-        Assert.Equal("Title", Scene());
-        Player.Run(steps.Select(Player.ParseStep), frames, 60, scene, until);
     }
 
-    // The new user goes from the title to the town as a user does; on the first start of the day the town opens with
-    // the login bonus, its note and the day's news. Then the job's steps.
-    static void InTown(int frames, Func<bool> until, params string[] steps)
+    // From the title into the town; its first visit of the day opens the login bonus, its note and the day's news.
+    static void Town()
     {
-        Player.RegisterScenes();
-        Player.Run(NewUser.Concat(new[] {
-            "Title +180 tap Field",
-            "Caravan +100 tap LoginBonusWindow/MainSprite#bt_close",
-            "Caravan +45 tap Win02/MainSprite#bt_ok",
-            "Caravan +45 tap OshiraseWebView/CloseButton",
-        }).Concat(steps).Select(Player.ParseStep), frames, 60, "InitialScene", until);
+        NewUserAtTitle();
+        Tap("Field");
+        Until(() => TownState() == "PlayingLogonBonus");
+        Tap("LoginBonusWindow/MainSprite#bt_close");
+        Until(() => TownState() == "PlayingWindow02");
+        Tap("Win02/MainSprite#bt_ok");
+        Until(() => TownState() == "PlayingOshiraseWebView");
+        Tap("OshiraseWebView/CloseButton");
+        Until(() => TownState() == "Playing");
+    }
+
+    // From the town through the global menu's preparation to one of its screens, ready for taps.
+    static T Preparation<T>(string button) where T : HSDLocalScene
+    {
+        Town();
+        Tap("SsGlobalMenu/ThisMainSprite#preparation");
+        Until(() => Scene() == "EquipMenu" && State(Root<EquipMenuScene>()) == "Playing");
+        Tap("MenuWindowRoot/ThisMainWindowSprite#" + button);
+        Until(() => State(Root<T>()) == "Playing");
+        return Root<T>();
+    }
+
+    // A skit's line, once it waits for a tap; a tap goes on.
+    static void SkitLine(string line)
+    {
+        var town = Root<CaravanScene>();
+        Until(() => TownState() == "PlayingSkit" && town.CaBR.MainText.text == line && !(bool)Get(Get(town, "skitPlayer"), "onProcess"));
+        Tap("Anchors");
     }
 
     [Fact]
@@ -78,10 +107,14 @@ public class EquipmentTests : EngineRun
     {
         using (var server = new ServerRun("--start", StartFile))
         {
-            InTown(2000, () => server.Log.Contains("UPDATE_USER_STATE") && State(Root<CaravanScene>()) == "Playing",
-                "Caravan +45 tap StatusField/MainSprite#bt_equip",
-                "Caravan +45 tap WindowEquip/EquipWindowMain#icon_area02",
-                "Caravan +30 tap WindowEquip/SubmitButton#part 3");
+            Town();
+            var window = Root<CaravanScene>().WindowEquip;
+            Tap("StatusField/MainSprite#bt_equip");
+            Until(() => TownState() == "SelectingEquip");
+            Tap("WindowEquip/EquipWindowMain#icon_area02");
+            Until(() => window.WindowState.CurrentCursorPos[Tab.Weapon] == 1);
+            Tap("WindowEquip/SubmitButton#part 3");
+            Until(() => server.Log.Contains("UPDATE_USER_STATE") && TownState() == "Playing");
 
             Assert.Equal(Doc().GetCurrentEquip(Tab.Weapon, 1).HoneyCombObjectId, Doc().CurrentChara.Equips[0]);
             Assert.Equal(new[] { HSActiveAttrType.AttackFire, HSActiveAttrType.None, HSActiveAttrType.None }, Doc().GetEquipItemAttrs()[0].Select(a => a.AttrType));
@@ -96,19 +129,23 @@ public class EquipmentTests : EngineRun
     {
         using (var server = new ServerRun("--start", StartFile))
         {
-            FromTitle("NewItemGousei", 600, () => State(Root<NewItemGouseiScene>()) == "ResultComp",
-                "NewItemGousei +60 tap BaseWindowEquip/EquipWindowMain#icon_area02",
-                "NewItemGousei +30 tap BaseWindowEquip/EquipWindowMain#icon_area04",
-                "NewItemGousei +30 tap ButtonExecute#text",
-                "NewItemGousei +40 tap CompoVerifyWindow/MainWindowSprite#bt_compo");
+            var scene = Preparation<NewItemGouseiScene>("text_bt02");
+            var ws = scene.BaseWindowEquip.WindowState;
+            Tap("BaseWindowEquip/EquipWindowMain#icon_area02");
+            Until(() => ws.IsGouseiMoto(1));
+            Tap("BaseWindowEquip/EquipWindowMain#icon_area04");
+            Until(() => ws.IsGouseiSozai(3));
+            Tap("ButtonExecute#text");
+            Until(() => State(scene) == "ConfirmComp" && State(scene.CompoVerifyWindow, "lstate") == "Playing");
+            Tap("CompoVerifyWindow/MainWindowSprite#bt_compo");
+            Until(() => State(scene) == "ResultComp");
 
             Assert.Contains("rule S002", server.Log);
             var fire = Doc().GetCurrentEquip(Tab.Weapon, 1).ActiveAttrs[0];      // lv1 + a lv1 source's 10 exp: lv2
             Assert.Equal((HSActiveAttrType.AttackFire, 2, 0), (fire.AttrType, fire.AttrLevel, fire.AttrExp));
             Assert.Equal(3, Doc().GetItemAmount(Tab.Weapon));                 // of 4: the source is used up
             Assert.Equal(5000 - 10, Doc().Gold);
-            var after = Root<NewItemGouseiScene>().CompoAfterWindow;
-            Assert.Equal((1, 2), ((int)Field(after, "beforeLv"), (int)Field(after, "afterLv")));
+            Assert.Equal((1, 2), ((int)Get(scene.CompoAfterWindow, "beforeLv"), (int)Get(scene.CompoAfterWindow, "afterLv")));
         }
     }
 
@@ -117,21 +154,26 @@ public class EquipmentTests : EngineRun
     {
         using (var server = new ServerRun("--start", StartFile))
         {
-            FromTitle("ItemBaikyaku", 600, () => State(Root<ItemBaikyakuScene>()) == "ResultSale",
-                "ItemBaikyaku +60 tap BaseWindowEquip/EquipWindowMain#icon_area01",
-                "ItemBaikyaku +30 tap BaseWindowEquip/EquipWindowMain#icon_area02",
-                "ItemBaikyaku +30 tap BaseWindowEquip/EquipWindowMain#icon_area04",
-                "ItemBaikyaku +30 tap BaseWindowEquip/SubmitButton#part 3",
-                "ItemBaikyaku +40 tap SaleVerifyWindow/MainWindowSprite#bt_sell");
+            var scene = Preparation<ItemBaikyakuScene>("text_bt03");
+            var ws = scene.BaseWindowEquip.WindowState;
+            var worn = Doc().CurrentChara.Equips[0];
+            foreach (var n in new[] { 0, 1, 3 })
+            {
+                Tap("BaseWindowEquip/EquipWindowMain#icon_area0" + (n + 1));
+                Until(() => ws.LastSelectPos[Tab.Weapon] == n);
+            }
+            Assert.Equal(new[] { 1, 3 }, ws.GetCurrentSelectedIndexesForGousei());   // the worn one (0) is refused
+            Tap("BaseWindowEquip/SubmitButton#part 3");
+            Until(() => State(scene) == "ConfirmSale" && State(scene.SaleVerifyWindow, "lstate") == "Playing");
+            Tap("SaleVerifyWindow/MainWindowSprite#bt_sell");
+            Until(() => State(scene) == "ResultSale");
 
             // 10200 fire lv1: 200 + 100; 10100 fire lv1 with passive skill 0: 100 + 100 + 50
-            var scene = Root<ItemBaikyakuScene>();
             Assert.Contains("550コインで売却しますか", scene.SaleVerifyWindow.WindowMessage.text.Replace("\n", ""));
-            Assert.Equal("550コインで\n売却しました。", Field(scene, "saleResultMessage"));
+            Assert.Equal("550コインで\n売却しました。", Get(scene, "saleResultMessage"));
             Assert.Equal(5550, Doc().Gold);                                 // the stock the server answered
             Assert.Equal(2, Doc().GetItemAmount(Tab.Weapon));               // left: the two worn ones
-            Assert.Equal(Doc().CurrentChara.Equips[0], Doc().GetCurrentEquip(Tab.Weapon, 0).HoneyCombObjectId);
-            Assert.StartsWith("10300_", Doc().GetCurrentEquip(Tab.Weapon, 1).HoneyCombObjectId);
+            Assert.Equal(worn, Doc().GetCurrentEquip(Tab.Weapon, 0).HoneyCombObjectId);
         }
     }
 
@@ -140,14 +182,32 @@ public class EquipmentTests : EngineRun
     {
         using (var server = new ServerRun("--start", StartFile))
         {
-            FromTitle("ItemShoji", 400, () => State(Root<ItemShojiScene>()) == "Playing" && !Root<ItemShojiScene>().ItemDetailWindowObject.activeSelf,
-                "ItemShoji +60 tap BaseWindowPossession/MainSprite#icon_base01",
-                "ItemShoji +60 tap ItemDetailWindowComponent/itemSprite#bt_close");
-
-            var detail = Root<ItemShojiScene>().ItemDetailWindowComponent;
-            Assert.Equal("回復薬", detail.itemName.text);
-            Assert.StartsWith("HPを全回復する薬\n（所持数 ", detail.itemDescription.text);
+            var scene = Preparation<ItemShojiScene>("text_bt05");
+            Tap("BaseWindowPossession/MainSprite#icon_base01");
+            Until(() => State(scene) == "WindowOpen");
+            Assert.Equal("回復薬", scene.ItemDetailWindowComponent.itemName.text);
+            Assert.StartsWith("HPを全回復する薬\n（所持数 ", scene.ItemDetailWindowComponent.itemDescription.text);
+            Tap("ItemDetailWindowComponent/itemSprite#bt_close");
+            Until(() => State(scene) == "Playing");
         }
+    }
+
+    // The caravan's tactics: its attendant (ラカノフ) opens them after his skit line; a development waits on its cell.
+    static TacticsCellInDevelopComponent DevelopmentCell(string line)
+    {
+        Tap("SDIconJuusha");
+        SkitLine(line);
+        var cell = Root<CaravanScene>().TacticeCellInDevelop;
+        Until(() => TownState() == "TacticsGroupPlaying" && Listing(Root<CaravanScene>().TacticsGroupSet.Root)
+            || TownState() == "TacticsPlaying" && State(cell, "lState") == "PushTutorial");
+        return cell;
+    }
+
+    // A list shown with its cells in place (scrolled to its top), ready for a tap.
+    static bool Listing(PrefabTableView list)
+    {
+        return list.gameObject.activeInHierarchy && Get(list, "topMost") != null
+            && list.ScrollRoot.transform.localPosition.y == (float)Get(list, "initOffset");
     }
 
     [Fact]
@@ -155,18 +215,24 @@ public class EquipmentTests : EngineRun
     {
         using (var server = new ServerRun("--start", StartFile))
         {
-            InTown(2500, () => Doc().TacticsStates.ContainsKey("bt_red_00_010"),
-                "Caravan +45 tap SDIconJuusha",
-                "Caravan +45 tap Kanban",                                        // the skit's line
-                "Caravan +45 tap TacticsGroupSet/Root/ScrollRoot/Source(Clone)/MainSprite",
-                "Caravan +40 tap TacticsSet/Root/ScrollRoot/Source(Clone)/MainSprite#bt_comp",
-                "Caravan +40 tap TacticsSet/Win01/WindowSprite#bt_ok",
-                "Caravan +60 tap TacticeCellInDevelop/Win01/WindowSprite#bt_ok",  // the completion notice: yes
-                "Caravan +40 tap TacticeCellInDevelop/MainSprite#bt_comp",
-                "Caravan +40 tap TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
-
-            var cell = Root<CaravanScene>().TacticeCellInDevelop;
+            Town();
+            var cell = DevelopmentCell("どの戦法を開発する？");
+            var list = Root<CaravanScene>().TacticsSet;
+            Tap("TacticsGroupSet/Root/ScrollRoot/Source(Clone)/MainSprite");         // the first group: basic training
+            Until(() => TownState() == "TacticsPlaying" && State(list, "lState") == "Listing" && Listing(list.Root));
+            Tap("TacticsSet/Root/ScrollRoot/Source(Clone)/MainSprite#bt_comp");     // its first tactic: 1000 coins, 60 minutes
+            Until(() => State(list, "lState") == "Comfirm");
+            Tap("TacticsSet/Win01/WindowSprite#bt_ok");
+            Until(() => State(cell, "lState") == "PushTutorial");                  // asks whether to notify: yes
+            Tap("TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
+            Until(() => State(cell, "lState") == "Displaying");
+            Assert.Equal((4000, 300), (Doc().Gold, Doc().Mahouseki));
+            Tap("TacticeCellInDevelop/MainSprite#bt_comp");
+            Until(() => State(cell, "lState") == "Comfirm");
             Assert.Equal("60マナストーンを支払って\n開発をすぐに完了させますか？", cell.Win01.WindowText.text);
+            Tap("TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
+            Until(() => Doc().TacticsStates.ContainsKey("bt_red_00_010"));
+
             Assert.Equal((4000, 240, -1), (Doc().Gold, Doc().Mahouseki, Doc().TacticsDevelopFinish));
             Assert.Contains("rule FinishTactics: \"ok\"", server.Log);
         }
@@ -183,14 +249,16 @@ public class EquipmentTests : EngineRun
         File.WriteAllText(file, start.ToJsonString());
         using (var server = new ServerRun("--start", file))
         {
-            InTown(2500, () => Doc().TacticsStates.ContainsKey("bt_red_00_010"),
-                "Caravan +45 tap SDIconJuusha",
-                "Caravan +45 tap Kanban",
-                "Caravan +60 tap TacticeCellInDevelop/Win01/WindowSprite#bt_ok",
-                "Caravan +40 tap TacticeCellInDevelop/MainSprite#bt_comp",
-                "Caravan +40 tap TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
+            Town();
+            var cell = DevelopmentCell("開発が終わったぞ！");
+            Tap("TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
+            Until(() => State(cell, "lState") == "Displaying");
+            Tap("TacticeCellInDevelop/MainSprite#bt_comp");
+            Until(() => State(cell, "lState") == "Comfirm");
+            Assert.Equal("開発を完了させますか？", cell.Win01.WindowText.text);
+            Tap("TacticeCellInDevelop/Win01/WindowSprite#bt_ok");
+            Until(() => Doc().TacticsStates.ContainsKey("bt_red_00_010"));
 
-            Assert.Equal("開発を完了させますか？", Root<CaravanScene>().TacticeCellInDevelop.Win01.WindowText.text);
             Assert.Equal((5000, 300, -1), (Doc().Gold, Doc().Mahouseki, Doc().TacticsDevelopFinish));
         }
     }
