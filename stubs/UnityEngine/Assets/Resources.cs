@@ -43,6 +43,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Type> prefabs = new Dictionary<string, Type>();
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        // a fresh engine (Frames.Reset) loads its assets anew
+        internal static void Forget() { loaded.Clear(); }
         static string folder;
 
         /// The folder that holds the game's resource files (default: the setting HSD_RESOURCES).

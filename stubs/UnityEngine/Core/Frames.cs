@@ -40,7 +40,7 @@ namespace UnityEngine
         {
             foreach (var g in GameObject.all.ToList()) g.DestroyNow();
             GameObject.all.Clear(); states.Clear(); order.Clear(); timers.Clear(); destroyQueue.Clear();
-            Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset();
+            Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); Resources.Forget();
             PlayerPrefs.Forget(); Application.isQuitRequested = false;
         }
 
