@@ -179,13 +179,13 @@ public static class Player
         return go != null && go.activeInHierarchy;
     }
 
-    /// Runs the game from its first scene (or the one named) at fps frames a second of real time, as a device does,
-    /// so that the server's answers arrive after as many frames as they would (0: as fast as it can); returns the
-    /// number of frames run.
+    /// Runs the game from its first scene (or the one named; null: on from the scene there is) at fps frames a second
+    /// of real time, as a device does, so that the server's answers arrive after as many frames as they would (0: as
+    /// fast as it can); returns the number of frames run.
     public static int Run(IEnumerable<Step> steps, int frameLimit, int fps = 60, string firstScene = "InitialScene", Func<bool> until = null)
     {
         var queue = new Queue<Step>(steps);
-        SceneManager.LoadNow(firstScene);
+        if (firstScene != null) SceneManager.LoadNow(firstScene);     // null: on from the scene that is there
         var clock = System.Diagnostics.Stopwatch.StartNew();
         int waited = 0, frame = 0;
         for (; frame < frameLimit && !Application.isQuitRequested && (until == null || queue.Count > 0 || !until()); frame++)
