@@ -73,6 +73,8 @@ namespace PlayerContent
             Placeholders.ArraySizes["StaticObjectManager.Prefabs"] = 6;
             Placeholders.ArraySizes["SsItemStatsEffectLayer.Cells"] = 15;       // a status: 3 (weapon, shield, accessory); the equip window: a page (15)
 
+            // an enemy prefab's own HP (what one made without a wave's entry has: the tutorial's guard lesson makes one)
+            Placeholders.Values["EnemyScript.MaxHP"] = 30;
             // a bullet's or effect's enemy is set when it is fired (empty in its prefab)
             Placeholders.Values["BulletBaseScript.Parent"] = null;
             Placeholders.Values["EffectBaseScript.ParentEnemy"] = null;
