@@ -15,6 +15,9 @@ public abstract class EngineRun : IDisposable
         Frames.Reset();
         Application.persistentDataPath = SaveDir;
         Application.logToConsole = false;
+        // the game's session store (a static, kept for a run of the program) starts empty, as in a new process
+        ((System.Collections.Generic.Dictionary<string, int>)typeof(HSDLocalScene).GetField("gameSessionData",
+            System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 
     protected static Camera MainCamera()

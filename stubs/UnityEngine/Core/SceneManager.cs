@@ -384,14 +384,16 @@ namespace UnityEngine
             {
                 if (typeof(Object).IsAssignableFrom(e))
                 {
-                    if (owner == null || depth <= 0) continue;
+                    if (depth <= 0) continue;
                     var entry = f.Name + "[" + i + "]";
                     Type script;
-                    var made = e == typeof(GameObject) && Find(SceneObjectScripts, target.GetType(), entry, out script)
-                        ? ((Component)Make(script, f.Name + i, owner.transform, depth - 1)).gameObject
-                        : e == typeof(GameObject) && Find(ObjectScripts, f.DeclaringType, f.Name, out script)
-                        ? Prefab(script, f.Name + i, depth - 1)
-                        : Make(e, f.Name + i, owner.transform, depth - 1, f.DeclaringType, f.Name);
+                    Object made;
+                    if (owner != null && e == typeof(GameObject) && Find(SceneObjectScripts, target.GetType(), entry, out script))
+                        made = ((Component)Make(script, f.Name + i, owner.transform, depth - 1)).gameObject;
+                    else if (e == typeof(GameObject) && Find(ObjectScripts, f.DeclaringType, f.Name, out script))
+                        made = Prefab(script, f.Name + i, depth - 1);   // an asset's prefabs too
+                    else if (owner != null) made = Make(e, f.Name + i, owner.transform, depth - 1, f.DeclaringType, f.Name);
+                    else continue;
                     a.SetValue(made, i);
                     Decorate(made, target, entry);
                 }
