@@ -78,6 +78,16 @@ public class DungeonTests : EngineRun
         typeof(DebugScene).GetMethod("TryStageByFloorId", Any).Invoke(null, new object[] { floor, Doc(), Data() });
     }
 
+    // The town in the state (Skit: a skit line shown in full; ShowDetail: its equipment window's skill detail).
+    static bool TownReady(string state)
+    {
+        var town = Scene() == "Caravan" ? GameObject.Find("Caravan").GetComponent<CaravanScene>() : null;
+        if (town == null) return false;
+        if (state == "ShowDetail") return Get(town.WindowEquip, "lstate").ToString() == state;
+        if (state != "Skit") return Get(town, "state").ToString() == state;
+        return Get(town, "state").ToString() == "PlayingSkit" && town.CaBR.MainText.text != "" && !(bool)Get(Get(town, "skitPlayer"), "onProcess");
+    }
+
     // Runs on from the scene there is, as fast as frames go, the steps in order, until the condition holds.
     static void Play(Func<bool> until, params string[] steps)
     {
@@ -114,6 +124,23 @@ public class DungeonTests : EngineRun
 
             Play(() => Scene() == "Caravan");                                       // the tutorial's end: the town
             Assert.Equal(1, PlayerPrefs.GetInt(BCPPKeys.BattleTutorial, 0));
+
+            // the town's first visit (skit005, the login bonus, the notices), then its equipment lesson: the second
+            // sword, the detail of its passive skill, equip it; the dungeon button is shown
+            foreach (var step in new[] { "Skit Anchors", "Skit Anchors", "PlayingLogonBonus LoginBonusWindow/MainSprite#bt_close",
+                "PlayingWindow02 Win02/MainSprite#bt_ok", "PlayingOshiraseWebView OshiraseWebView/CloseButton",
+                "TutorialToEquipButton StatusField/MainSprite#bt_equip", "Skit Anchors", "SelectingEquipTutorial WindowEquip/EquipWindowMain#icon_area02",
+                "Skit Anchors", "SelectingEquipTutorial WindowEquip/DetailSprite#icon_skl_psv01", "ShowDetail Anchors", "Skit Anchors",
+                "SelectingEquipTutorial WindowEquip/SubmitButton#part 3" })
+            {
+                var state = step.Split(' ')[0];
+                Play(() => TownReady(state));
+                Act("tap " + step.Substring(state.Length + 1));
+                Play(() => true, "+10 wait");                                       // the tap taken
+            }
+            Play(() => TownReady("AfterEquipTutorial"));
+            Assert.Equal(Doc().GetCurrentEquip(EquipWindowState.TabName.Weapon, 1).HoneyCombObjectId, Doc().CurrentChara.Equips[0]);
+            Assert.True(BCConnectFlow.CheckServerFlag(Doc(), "Tutorial"));
         }
     }
 
