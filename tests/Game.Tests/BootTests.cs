@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -6,22 +5,6 @@ using Xunit;
 // The start, as a new user runs it from the player: terms, name, loading, title.
 public class BootTests : EngineRun
 {
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-    }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-    static Player.Step[] Steps(params string[] lines) { return System.Array.ConvertAll(lines, Player.ParseStep); }
-
-    static readonly string[] TermsAndName =
-    {
-        "InitialFlow +30 tap Oshirase/ACheck#part 1",
-        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-    };
-
     [Fact]
     public void FreshSaveReachesTitleWithTheUsersDataAndSecondStartSkipsTermsAndName()
     {

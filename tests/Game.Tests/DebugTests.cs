@@ -12,25 +12,13 @@ using Xunit;
 // The debug menu (DebugRoot) opened as the editor opens it, its server calls, and the stored log and its post.
 public class DebugTests : EngineRun, IDisposable
 {
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)Static("doc").GetValue(null);
-    }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
     static DebugScene Menu() { return UnityEngine.Object.FindObjectOfType<DebugScene>(); }
 
     // A user made by the boot flow (terms, name, loading, title); then the program is closed.
     static void MakeUser()
     {
         Player.RegisterScenes();
-        Player.Run(new[]
-        {
-            "InitialFlow +30 tap Oshirase/ACheck#part 1",
-            "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-            "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-            "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-            "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-        }.Select(Player.ParseStep), 6000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
+        Player.Run(Steps(TermsAndName), 6000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
         Assert.Equal("Title", Scene());
         Restart();
     }
@@ -65,7 +53,7 @@ public class DebugTests : EngineRun, IDisposable
     static void Restart()
     {
         Frames.Reset();
-        ((System.Collections.IDictionary)Static("gameSessionData").GetValue(null)).Clear();
+        ClearSessionStore();
         Static("masterListManager").SetValue(null, null);
     }
 

@@ -14,10 +14,7 @@ using Xunit;
 public class DungeonTests : EngineRun
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-    static object Get(object o, string field) { return o.GetType().GetField(field, Any).GetValue(o); }
-    static HSDLocalDocuments Doc() { return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", Any).GetValue(null); }
     static MainGameData Data() { return HSDLocalScene.GetMainGameDataS(); }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
     static StageDemoMaster Stage() { return Scene() == "DungeonMain" ? StageDemoMaster.Master : null; }
     static string StageState()
     {
@@ -41,24 +38,6 @@ public class DungeonTests : EngineRun
     // Each test is a run of the program: no BGM plays yet (the game keeps the playing one's bundle in a static, and a
     // new BGM unloads the old one's: another run's boss BGM would take this run's with it).
     public DungeonTests() { BGMComponent.currentClip = null; }
-
-    static Player.Step[] Steps(params string[] lines) { return Array.ConvertAll(lines, Player.ParseStep); }
-
-    static readonly string[] TermsAndName =
-    {
-        "InitialFlow +30 tap Oshirase/ACheck#part 1",
-        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-    };
-
-    static bool TitleReady()
-    {
-        var title = Scene() == "Title" ? GameObject.Find("Title").GetComponent<TitleScene>() : null;
-        return title != null && Get(title, "state").ToString() == "Playing"
-            && ((ICollection<KeyValuePair<string, bool>>)Get(title, "serverDataLoadFlags")).MatchForAllForBoolValues(false);
-    }
 
     // A new user (terms and name, at a device's pace while the account is made) at the title, the tables and the
     // user's objects loaded.

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,9 +17,47 @@ public abstract class EngineRun : IDisposable
         Frames.Reset();
         Application.persistentDataPath = SaveDir;
         Application.logToConsole = false;
-        // the game's session store (a static, kept for a run of the program) starts empty, as in a new process
-        ((System.Collections.Generic.Dictionary<string, int>)typeof(HSDLocalScene).GetField("gameSessionData",
-            System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+        ClearSessionStore();
+    }
+
+    /// The game's session store (a static of HSDLocalScene, kept for a run of the program) emptied, as in a new process.
+    protected static void ClearSessionStore()
+    {
+        ((System.Collections.IDictionary)typeof(HSDLocalScene).GetField("gameSessionData", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+    }
+
+    /// A new user's first steps in the player: the terms agreed, the name Hero entered.
+    protected static readonly string[] TermsAndName =
+    {
+        "InitialFlow +30 tap Oshirase/ACheck#part 1",
+        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
+        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
+        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
+        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
+    };
+
+    protected static Player.Step[] Steps(params string[] lines) { return Array.ConvertAll(lines, Player.ParseStep); }
+    protected static string Scene() { return SceneManager.GetActiveScene().name; }
+    /// The game's documents (HSDLocalScene's static doc).
+    public static HSDLocalDocuments Doc() { return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
+    /// The active scene's root script.
+    protected static T Root<T>() where T : Component { var go = GameObject.Find(Scene()); return go == null ? null : go.GetComponent<T>(); }
+    /// The title playing, the user's objects read from the server.
+    protected static bool TitleReady()
+    {
+        var title = Root<TitleScene>();
+        return title != null && Get(title, "state").ToString() == "Playing"
+            && ((System.Collections.Generic.ICollection<System.Collections.Generic.KeyValuePair<string, bool>>)Get(title, "serverDataLoadFlags")).MatchForAllForBoolValues(false);
+    }
+    /// A field of an object, its own or a base type's, private ones too.
+    protected static object Get(object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(o);
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
     }
 
     protected static Camera MainCamera()

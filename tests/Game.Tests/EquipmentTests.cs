@@ -20,21 +20,6 @@ public class EquipmentTests : EngineRun
     static readonly string DataDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../Data/Equipment"));
     static readonly string StartFile = Path.Combine(DataDir, "start.json");
 
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-    static T Root<T>() where T : Component { var go = GameObject.Find(Scene()); return go == null ? null : go.GetComponent<T>(); }
-    static object Get(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, name);
-    }
     static string State(object o, string field = "state") { return o == null ? null : Get(o, field).ToString(); }
     static string TownState() { return Scene() == "Caravan" ? State(Root<CaravanScene>()) : null; }
 
@@ -54,13 +39,7 @@ public class EquipmentTests : EngineRun
     static void NewUserAtTitle()
     {
         Player.RegisterScenes();
-        Player.Run(new[] {
-            "InitialFlow +30 tap Oshirase/ACheck#part 1",
-            "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-            "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-            "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-            "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-        }.Select(Player.ParseStep), 3000, 60, "InitialScene", () => Scene() != "UserNameEntryScene");
+        Player.Run(Steps(TermsAndName), 3000, 60, "InitialScene", () => Scene() != "UserNameEntryScene");
         Until(() =>
         {
             var title = Scene() == "Title" ? Root<TitleScene>() : null;

@@ -18,11 +18,6 @@ public static class DungeonRunForResult
 {
     public const int Slime = 1, FloorExp = 30, FloorGold = 10, BoxItem = 10200;
 
-    public static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-
     static void Call(object o, string method, params object[] args)
     {
         typeof(HSDLocalScene).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
@@ -48,7 +43,7 @@ public static class DungeonRunForResult
     /// Enters stage 1 with the current character; each floor holds one box.
     public static void Enter()
     {
-        var doc = Doc();
+        var doc = EngineRun.Doc();
         var mgd = HSDLocalScene.GetMainGameDataS();
         doc.CurrentTryingDungeonId = 1;
         doc.CurrentTryingStageId = 1;
@@ -79,7 +74,7 @@ public static class DungeonRunForResult
     /// reserved boxes picked up (or left), `seconds` on each floor.
     public static void PlayFloors(int kills, int seconds, bool pickUp = true)
     {
-        var doc = Doc();
+        var doc = EngineRun.Doc();
         var mgd = HSDLocalScene.GetMainGameDataS();
         foreach (var f in new[] { 1, 2 })
         {
@@ -96,7 +91,7 @@ public static class DungeonRunForResult
     /// EndStageProcess: the last floor cleared, the result sent (D002) and read back, as the clear animation's end does.
     public static void Clear(double hpPerCent)
     {
-        var doc = Doc();
+        var doc = EngineRun.Doc();
         var mgd = HSDLocalScene.GetMainGameDataS();
         mgd.StoreClearedFloodId(doc.CurrentTryingFloorId);
         mgd.StoreClearResult();
@@ -146,7 +141,7 @@ public static class DungeonRunForResult
     /// StageDemoMaster's game-over touch: the run is lost with what it picked up.
     public static void Lose(double hpPerCent)
     {
-        var doc = Doc();
+        var doc = EngineRun.Doc();
         var mgd = HSDLocalScene.GetMainGameDataS();
         HSDCharaEntry ce = doc.CurrentChara;
         ce.LiveHPPerCent = hpPerCent;
@@ -160,17 +155,12 @@ public static class DungeonRunForResult
 /// The dungeon result (DungeonResultScene): both flows from the player after a run of stage 1, and the rules they rest on.
 public class ResultTests : EngineRun
 {
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-    static HSDLocalDocuments Doc() { return DungeonRunForResult.Doc(); }
-    static Player.Step[] Steps(params string[] lines) { return Array.ConvertAll(lines, Player.ParseStep); }
 
     /// A new user at the title, as the boot flow leaves them (terms, name, loading).
     static void Boot()
     {
         Player.RegisterScenes();
-        Player.Run(Steps("InitialFlow +30 tap Oshirase/ACheck#part 1", "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-            "UserNameEntryScene +60 type InputDialog/UserInput Hero", "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-            "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok"), 3000, 60, "InitialScene",
+        Player.Run(Steps(TermsAndName), 3000, 60, "InitialScene",
             () => Scene() == "Title" && Doc() != null && Doc().GetCharaIds().Length > 0);
         Assert.Equal("Title", Scene());
     }

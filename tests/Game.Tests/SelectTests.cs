@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using LitJson;
 using UnityEngine;
@@ -16,22 +15,7 @@ public class SelectTests : EngineRun
 {
     static readonly string[] TutorialDone = { "TutorialSkit", "TutorialImage", "TutorialGlobalMenuDungeon" };
 
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-    }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-    static Player.Step[] Steps(params string[] lines) { return System.Array.ConvertAll(lines, Player.ParseStep); }
     static DungeonSelectScene Select() { return GameObject.Find("DungeonSelect").GetComponent<DungeonSelectScene>(); }
-
-    static readonly string[] TermsAndName =
-    {
-        "InitialFlow +30 tap Oshirase/ACheck#part 1",
-        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-    };
 
     /// The server stand-in, its new users starting with these flags on their root user.
     ServerRun Server(params string[] flags)

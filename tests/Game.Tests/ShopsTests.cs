@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The shops, as a user runs them from the player. Each job test starts the player as a new user does (terms, name,
@@ -12,24 +10,12 @@ using Xunit;
 // town's shop button leads to, and taps through it.
 public class ShopsTests : EngineRun
 {
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
-    }
-    static string Scene() { return SceneManager.GetActiveScene().name; }
     static string Text(string path) { return Player.FindPath(path).GetComponent<TextMesh>().text; }
 
     static void ToTitle()
     {
         Player.RegisterScenes();
-        Player.Run(Array.ConvertAll(new[]
-        {
-            "InitialFlow +30 tap Oshirase/ACheck#part 1",
-            "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-            "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-            "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-            "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-        }, Player.ParseStep), 6000, 60, "InitialScene", () => Scene() == "Title" && Doc() != null && Doc().GetCharaIds().Length > 0);
+        Player.Run(Steps(TermsAndName), 6000, 60, "InitialScene", () => Scene() == "Title" && Doc() != null && Doc().GetCharaIds().Length > 0);
         Assert.Equal("Title", Scene());
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,29 +14,6 @@ using Xunit;
 // then taps as the user does; frames run unpaced and each step waits for the state the game shows.
 public class TownTests : EngineRun
 {
-    static readonly string[] TermsAndName =
-    {
-        "InitialFlow +30 tap Oshirase/ACheck#part 1",
-        "InitialFlow +20 tap Oshirase/AgreeBtn#part 4",
-        "UserNameEntryScene +60 type InputDialog/UserInput Hero",
-        "UserNameEntryScene +10 tap InputDialog/MainSprite#bt_ok",
-        "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
-    };
-
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-    static T Root<T>() where T : Component { var g = GameObject.Find(Scene()); return g == null ? null : g.GetComponent<T>(); }
-    static HSDLocalDocuments Doc()
-    {
-        return (HSDLocalDocuments)typeof(HSDLocalScene).GetField("doc", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-    }
-    static object Get(object o, string field)
-    {
-        for (var t = o.GetType(); ; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) return f.GetValue(o);
-        }
-    }
     static string State(object o) { return o == null ? null : Get(o, "state").ToString(); }
     static string TownState() { return Scene() == "Caravan" ? State(Root<CaravanScene>()) : null; }
     static string OthersState() { return Scene() == "Others" ? State(Root<OthersMenuScene>()) : null; }
@@ -53,13 +29,6 @@ public class TownTests : EngineRun
         }
     }
     static void Tap(string path) { Assert.True(Player.Do(Player.ParseStep("tap " + path)), path); Frames.Step(); }
-
-    static bool TitleReady()
-    {
-        var title = Root<TitleScene>();
-        return title != null && State(title) == "Playing"
-            && ((ICollection<KeyValuePair<string, bool>>)Get(title, "serverDataLoadFlags")).MatchForAllForBoolValues(false);
-    }
 
     // A new user as the boot flow makes one (at a user's pace: the device signs up while the user reads the terms),
     // at the title with the user's data.
