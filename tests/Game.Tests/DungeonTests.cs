@@ -275,6 +275,23 @@ public class DungeonTests : EngineRun
     }
 
     [Fact]
+    public void FinishedTrainingsJoinTheAttackTheDefenceAndTheEquipmentLimit()
+    {
+        var f = new Fight();
+        var boss = f.Enemy(6);
+        var before = f.Blow(() => CombatJudgement.ProcessNormalAttack(f.Doc, f.Chara, boss, f.Stage));
+        int limit = f.Doc.MaxEquips;
+
+        // attack and defence training (3 each) and the storage tactic (5 places) finished, as the stock reads them
+        f.Doc.ReadUserStockInfo(JsonMapper.ToObject(@"{""tactics_states"": {""bt_red_00_010"": 1, ""bt_red_00_020"": 1, ""bt_red_01_060"": 1}}"));
+        var after = f.Blow(() => CombatJudgement.ProcessNormalAttack(f.Doc, f.Chara, boss, f.Stage));
+        Assert.Equal(before.Item1 * 24 / 21, after.Item1, 3);
+        // the boss's 30 against the defence 13: 30 - 13 + 30 / (13 / 2 + 1) = 21 in place of 25
+        Assert.Equal(before.Item2 * 21 / 25, after.Item2, 3);
+        Assert.Equal(limit + 5, f.Doc.MaxEquips);
+    }
+
+    [Fact]
     public void AttributesAndGuardShapeTheDamage()
     {
         var f = new Fight();

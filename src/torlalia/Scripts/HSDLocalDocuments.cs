@@ -64,8 +64,9 @@ public class HSDLocalDocuments
 	/// 光・バイオレット・漆黒のクリスタル
 	public List<int> Crystals;
 
-	/// 装備の所持上限
-	public int MaxEquips;
+	/// 装備の所持上限（開発済みの戦法による拡張を含む）
+	public int MaxEquips { get { return maxEquips + CombatJudgement.TheTacticsEffect.ExpansionAmountOfEquip; } set { maxEquips = value; } }
+	int maxEquips;
 	/// 無料回復薬の残り回数
 	public int FreePotionRemain;
 	/// 宝箱保護の残り回数
@@ -397,7 +398,7 @@ public class HSDLocalDocuments
 		crystalsBeforeStore = new List<int>(Crystals);
 		Crystals = ReadIntList(src, "crystals", Crystals);
 
-		MaxEquips = ReadInt(src, "max_equips", MaxEquips);
+		MaxEquips = ReadInt(src, "max_equips", maxEquips);
 		FreePotionRemain = ReadInt(src, "free_recover", FreePotionRemain);
 		FreeReserveRemain = ReadInt(src, "free_reserve", FreeReserveRemain);
 		MovieAdCount = ReadInt(src, "movie_ad_count", MovieAdCount);
@@ -1634,20 +1635,20 @@ public class HSDLocalDocuments
 		return (e == null || e.PassiveSkills == null) ? new List<HSDItemPassiveSkill>() : e.PassiveSkills;
 	}
 
-	/// 攻撃力 = (キャラの攻撃力 + 武器) x 倍率 x ステージの攻撃力補正
+	/// 攻撃力 = (キャラの攻撃力 + 武器 + 戦法) x 倍率 x ステージの攻撃力補正
 	public float GetCurrentAttack(float ratio, StageDemoMaster stage)
 	{
 		var w = CurrentEquipItem(0);
-		float atk = CharactorMaster.GetAttack(CurrentCharId, CurrentLevel) + (w == null ? 0f : w.MainValue);
+		float atk = CharactorMaster.GetAttack(CurrentCharId, CurrentLevel) + (w == null ? 0f : w.MainValue) + CombatJudgement.TheTacticsEffect.BasicAttackBonus;
 		return atk * ratio * (stage == null ? 1f : stage.BuffAtkRatio);
 	}
 
-	/// 防御力 = キャラの防御力 + 盾 x 盾補正 + アクセサリ
+	/// 防御力 = キャラの防御力 + 戦法 + 盾 x 盾補正 + アクセサリ
 	public float GetCurrentDefence(float shieldRatio)
 	{
 		var s = CurrentEquipItem(1);
 		var a = CurrentEquipItem(2);
-		float def = CharactorMaster.GetDefence(CurrentCharId, CurrentLevel);
+		float def = CharactorMaster.GetDefence(CurrentCharId, CurrentLevel) + CombatJudgement.TheTacticsEffect.BasicDefenseBonus;
 		if (s != null) { def += s.MainValue * shieldRatio; }
 		if (a != null && !float.IsNaN(a.MainValue)) { def += a.MainValue; }
 		return def;
