@@ -302,7 +302,8 @@ namespace HsdServer
         //   GET    /v1/migrate.json        -> {"is_migrate": 1 while a PASS is out, else 0}
         //   DELETE /v1/migrate.json        -> {"is_migrate": 0}  (the PASS is withdrawn)
         //   POST   /v1/migrate/accept.json (hash, contact_id, migrate_code) -> the account of that ID and PASS moves
-        //          to the caller (its objects and messages replace the caller's; the old account is left empty):
+        //          to the caller (its objects and messages replace the caller's; the old account ends: its tokens
+        //          and its password login no longer answer, so the old device starts again as a new user):
         //          {"result": "ok", "contact_id": the old ID}
         // hash is sha512hex(sha256hex(the caller's secret) + the caller's key). A wrong hash, ID or PASS answers
         // status 200 with {"error": ...} (the accept call reads "error" as EC102).
@@ -331,7 +332,9 @@ namespace HsdServer
                 moved.Remove("migrate_until");
                 moved.Remove("migrate_key");
                 user.State = moved;
-                old.State = NewState();
+                users.Remove(old.Uuid);
+                foreach (var t in accessTokens.Where(kv => kv.Value.User == old).ToList()) accessTokens.Remove(t.Key);
+                foreach (var t in refreshTokens.Where(kv => kv.Value == old).ToList()) refreshTokens.Remove(t.Key);
                 return Json(200, new JsonObject { ["result"] = "ok", ["contact_id"] = old.ContactId }, "(migrated " + old.ContactId + " -> " + user.ContactId + ")");
             }
             if (req.Method == "POST" || req.Method == "PUT")

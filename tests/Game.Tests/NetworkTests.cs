@@ -152,6 +152,45 @@ public class NetworkTests : EngineRun
         }
     }
 
+    // A key for the next migration call, then that call with the hash of this device's secret and the key.
+    static void WithHash(Host host, AccessToken token, Action<string> call)
+    {
+        new HCMigrateKey().CallMigrateKey(host, token, HoneycombEnv.SignatureKey, HoneycombEnv.UserAgent, HoneycombEnv.AlterMode,
+            (k, h) => call(HCMigrate.CalcSHA512HexDigest(HCMigrate.CalcSHA256HexDigest(PlayerPrefs.GetString(BCPPKeys.Secret)) + k["key"])),
+            e => Assert.Fail("key: " + e));
+    }
+
+    [Fact]
+    public void AnAccountMovedToAnotherDeviceIsRefusedOnTheOldOneAsEC101()
+    {
+        using (var server = new ServerRun())
+        {
+            var host = NewHost();
+            var a = Login(host);                                          // device A issues its ID and PASS
+            string id = PlayerPrefs.GetString(BCPPKeys.ContactId), uuid = PlayerPrefs.GetString(BCPPKeys.UUID), secret = PlayerPrefs.GetString(BCPPKeys.Secret), pass = null;
+            WithHash(host, a, hash => new HCMigrate().CallMigrate(host, a, HoneycombEnv.SignatureKey, HoneycombEnv.UserAgent, HoneycombEnv.AlterMode, hash,
+                (d, h) => pass = d["migrate_code"].ToString(), e => Assert.Fail("migrate: " + e)));
+            Until(() => pass != null);
+
+            var b = Login(host);                                          // device B takes the account over with them
+            JsonData accepted = null;
+            WithHash(host, b, hash => new HCMigrateAccept().CallMigrateAccept(host, b, HoneycombEnv.SignatureKey, HoneycombEnv.UserAgent, HoneycombEnv.AlterMode,
+                hash, id, pass, (d, h) => accepted = d, e => Assert.Fail("accept: " + e)));
+            Until(() => accepted != null);
+            Assert.Equal(id, accepted["contact_id"].ToString());
+
+            // A's next call: its token, its refresh and its password login are refused
+            PlayerPrefs.SetString(BCPPKeys.UUID, uuid);
+            PlayerPrefs.SetString(BCPPKeys.Secret, secret);
+            string error = null;
+            new HCObjectsExchange().CallObjectsExchange(host, a, HoneycombEnv.SignatureKey, HoneycombEnv.UserAgent, HoneycombEnv.AlterMode,
+                "{ \"rule_id\":\"V\" }", "test", (d, h) => Assert.Fail("the old device still plays"), e => error = e);
+            Until(() => error != null);
+            Assert.Equal(HCActivation.RefreshFailedMessage, error);
+            Assert.Equal(2, Count(server.Log, @"token\.json -> 401 \(invalid_grant"));    // the refresh, then the password login
+        }
+    }
+
     [Fact]
     public void WithoutAServerACallReachesItsErrorCallback()
     {
