@@ -33,6 +33,7 @@ public static class Player
         { "GlobalError", "GlobalErrorScene" },
         { "Caravan", "CaravanScene" },
         { "DungeonMain", "StageDemoMaster" },
+        { "MonsterTestScene", "MonsterTestScene" },
         { "CharaSentaku", "CharaSelectScene" },
         { "ShopMain", "ShopScene" },
         { "ShopChara", "ShopCharaScene" },
@@ -163,6 +164,7 @@ public static class Player
                 var field = go.GetComponent<UnityEngine.UI.InputField>();
                 field.text = s.Text ?? "";
                 Debug.Log("[player] type '" + s.Text + "' into " + s.Path);
+                field.onEndEdit.Invoke(field.text);                        // the edit finished, as a user's ends
                 return true;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), s.Path));

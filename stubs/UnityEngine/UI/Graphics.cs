@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.UI's graphics and controls: each keeps the state the game sets and reads (colour,
 // text, interactable, isOn, value); nothing is drawn. A Graphic is a raycast target for the EventSystem
 // (EventSystem.cs), which sends a tap on it to its IPointerClickHandler: a Button's click calls its onClick
-// listeners when it is interactable, as Unity's does (a scene's wiring of onClick: Placeholders.Clicks).
+// listeners when it is interactable, as Unity's does (a scene's wiring of onClick: Placeholders.Clicks). An InputField's
+// onEndEdit hands the text on to its listeners when the user finishes an edit (the player's `type` step).
 // UnityEvent (UnityEngine.Events): the listeners a scene wires to a control.
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -51,8 +52,13 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
     }
 
     public class Toggle : Selectable
@@ -71,11 +77,19 @@ namespace UnityEngine.UI
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+    }
+
+    public abstract class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
