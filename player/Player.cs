@@ -2,7 +2,7 @@
 // scene (InitialScene), and runs frames until Application.Quit() or the frame limit, feeding the steps of a script:
 //   [Scene] [+N] tap PATH[#PART]   touch the object at PATH (its path from the scene's root object; NAME[k] is the
 //                                  k-th child of that name) at its screen point, or at the centre of the sprite part PART
-//   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH
+//   [Scene] [+N] type PATH TEXT    type TEXT into the input field at PATH (the edit ends: its onEndEdit)
 //   [Scene] [+N] key KEY           press a key (e.g. Escape)
 //   [Scene] [+N] press PATH[#PART] touch the object and keep the finger down (a hold)
 //   [Scene] [+N] release [PATH[#PART]]  lift the finger (after sliding it onto PATH, if given)

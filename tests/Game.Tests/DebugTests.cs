@@ -9,7 +9,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The debug menu (DebugRoot) opened as the editor opens it, its server calls, and the stored log and its post.
+// The debug menu (DebugRoot) opened as the editor opens it, its server calls, its sandbox (the monster test), and the
+// stored log and its post.
 public class DebugTests : EngineRun, IDisposable
 {
     static DebugScene Menu() { return UnityEngine.Object.FindObjectOfType<DebugScene>(); }
@@ -89,6 +90,49 @@ public class DebugTests : EngineRun, IDisposable
             OpenMenu();
             Assert.Equal(99999, Doc().Mahouseki);
             Assert.Equal(3, Doc().GetStarValueByStage(1));
+        }
+    }
+
+    [Fact]
+    public void PageTwoMakesAPieceOfEquipmentFromTheIdsTypedIntoItsFields()
+    {
+        using (var server = new ServerRun())
+        {
+            MakeUser();
+            OpenMenu();
+            Then("tap BPaging", () => Menu().Pages[1].activeSelf, 60);
+            var page = Menu().Pages[1].GetComponent<DebugPage02>();
+            Player.Do(Player.ParseStep("type Pages1/IFEID -5"));                 // no item: nothing is made
+            Then("tap Pages1/ButtonExecute", () => true, 60);
+            Assert.Equal("", page.EquipName.text);
+
+            foreach (var step in new[] { "type Pages1/IFEID 10100", "type Pages1/IFActiveIds0 1", "type Pages1/IFActiveValues0 500", "type Pages1/IFAbiIds0 20" })
+                Assert.True(Player.Do(Player.ParseStep(step)), step);
+            Assert.Equal(new[] { "ブロードソード", "火属性攻撃 Lv." + BCGameLogic.GetCurrentLevelByExp(500), "火炎強化" },
+                new[] { page.EquipName.text, page.ActiveNames[0].text, page.AbiNames[0].text });
+            Then("tap Pages1/ButtonExecute", () => server.Log.Contains("DEBUG_CREATE_EQUIP: \"ok\"") && page.ButtonExecute.interactable);
+            Assert.Single(Regex.Matches(server.Log, "DEBUG_CREATE_EQUIP"));
+
+            Restart();                                                          // the menu reads the user's equipment
+            OpenMenu();
+            var made = Doc().BCEquipCache.Values.Single(e => e.EquipItemId == 10100 && e.PassiveSkills.Any(p => p.PassiveSkillId == 20));
+            Assert.Equal(500, made.ActiveAttrs.Single(a => a.AttrType == HSActiveAttrType.AttackFire).AttrExp);
+        }
+    }
+
+    [Fact]
+    public void SandboxPlaysAMonsterTestWhoseGameOverGoesBackToTheTitle()
+    {
+        using (new ServerRun())
+        {
+            MakeUser();
+            OpenMenu();
+            Func<string> state = () => { var s = Get(StageDemoMaster.Master, "state"); return s.GetType().GetMethod("Peek").Invoke(s, null).ToString(); };
+            Then("tap BSandbox", () => Scene() == "MonsterTestScene" && state() == "Playing", 3000);
+            // no monster comes (the waves are not played; the sandbox sets no HP: 0): a monster's poison fells the character
+            StageDemoMaster.Master.MainChara.SetPoison(new CombatJudgement.CombatWorkspace { RegisterBadStatusPercentBonus = new float[3] }, 1, 0);
+            Then("wait", () => state() == "GameOver", 3000);
+            Then("tap StageFailed", () => TitleReady(), 3000);
         }
     }
 
