@@ -39,7 +39,6 @@ public static class BCIAP
 
 		/// <summary>
 		/// ストアに接続する(済みならすぐ通知)
-		/// 商品はショップのマスターにあるマナストーン商品
 		/// </summary>
 		public static void CallOnStart(Action<bool, string> onFinished)
 		{
@@ -70,38 +69,14 @@ public static class BCIAP
 		}
 
 		/// <summary>
-		/// 消費型の商品(マナストーン)のID
+		/// 消費型の商品(マナストーン item_a)のID。ストアには起動時(マスターを読む前)に登録する
 		/// </summary>
-		public static string[] ConsumableIds
-		{
-			get { return productIds(false); }
-		}
+		public static readonly string[] ConsumableIds = { "item_a_001", "item_a_002", "item_a_003", "item_a_004", "item_a_005" };
 
 		/// <summary>
 		/// 非消費型の商品(広告の削除 item_d)のID
 		/// </summary>
-		public static string[] NonConsumableIds
-		{
-			get { return productIds(true); }
-		}
-
-		static string[] productIds(bool nonConsumable)
-		{
-			var res = new List<string>();
-			if (ShopEntriesMaster.TheInstance == null || ShopEntriesMaster.TheInstance.ManaStoneEntries == null)
-			{
-				return res.ToArray();
-			}
-			foreach (var e in ShopEntriesMaster.TheInstance.ManaStoneEntries)
-			{
-				if (string.IsNullOrEmpty(e.ShopEntryId)) { continue; }
-				if (e.ShopEntryId.StartsWith("item_d") == nonConsumable)
-				{
-					res.Add(e.ShopEntryId);
-				}
-			}
-			return res.ToArray();
-		}
+		public static readonly string[] NonConsumableIds = { "item_d_001" };
 
 		/// <summary>
 		/// ストアの通貨コード(接続前は空)
