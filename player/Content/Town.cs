@@ -1,7 +1,7 @@
 // What the town (Caravan) and the other menu (Others) hold beyond their root scripts' references, as far as the
 // game's code needs it: the sizes of the arrays it indexes, the prefabs it loads, the play counts its windows and
-// skits wait on, and its two lists (the user's characters, the message box), which scroll vertically and show their
-// cell prefab.
+// skits wait on, its two lists (the user's characters, the message box), which scroll vertically, show their cell
+// prefab and take touches, and the notice's touch part.
 using UnityEngine;
 
 namespace PlayerContent
@@ -16,13 +16,20 @@ namespace PlayerContent
             Placeholders.Values["LoginBonusComponent.MainSprite._playCount"] = 1;
             Placeholders.Values["LoginBonusComponent.StampEffect._playCount"] = 1;
             Placeholders.Values["CharaAndBaloon.CineScreenEffect._playCount"] = 1;
+            Placeholders.Values["CharaDetailRoot.CharaMain._playCount"] = 1;     // the character detail's fade in and out
             // the character detail's passive skills belong to the scene they sit in
             Placeholders.UpLinks.Add("PassiveSkillRootComponent.scene");
 
-            // the character list: hidden until the town opens it (it needs the scene first), a cell a character
+            // the character list: hidden until the town opens it (it needs the scene first), a cell a character, touched
+            // through its collider
             Placeholders.Inactive.Add("CaravanScene.CharSel");
             Placeholders.Values["CaravanScene.CharSel.Direction"] = PrefabTableViewScrollDirection.Vertical;
             Placeholders.ObjectScripts["CharaSelectorRoot.Source"] = typeof(CharaSelScrollCell);
+            Placeholders.Colliders["CaravanScene.CharSel"] = new Vector2(640, 960);
+            // the notice's touch part (by the signboard): a touch object that tells the town it was touched
+            Placeholders.SceneObjectScripts["CaravanScene.OshiraseTouchPart"] = typeof(TouchObject);
+            Placeholders.UpLinks.Add("TouchObject.TouchEventTo");
+            Placeholders.Colliders["CaravanScene.OshiraseTouchPart"] = Vector2.one;
 
             // the message box: the item selector as a list of message cells over the screen, which a touch reaches
             Placeholders.FieldTypes["MessageWindowSetComponent.Root"] = typeof(BuyItemsSelectorRootComponent);

@@ -130,6 +130,30 @@ public class TownTests : EngineRun
     }
 
     [Fact]
+    public void CharacterChosenInTheListIsStillCurrentAtTheNextStart()
+    {
+        using (var server = new ServerRun())
+        {
+            EnterTown();
+            FirstVisit();
+            var second = Doc().GetCharaDataByOrderedIndex(1).CharaId;
+            Assert.NotEqual(second, Doc().CurrentCharId);
+            var cell = Root<CaravanScene>().CharSel.GetComponentsInChildren<CharaSelScrollCell>()[1];
+            Tap("CharSel/ScrollRoot/Source(Clone)[1]/StatusCellBase#ch_face");      // the cursor moves to her
+            Until(() => cell.Cursor.gameObject.activeSelf);
+            Tap("CharSel/ScrollRoot/Source(Clone)[1]/StatusCellBase#ch_face");      // she takes over
+            Until(() => TownState() == "Playing" && server.Log.Contains("rule UPDATE_USER_STATE"));
+            Assert.Equal(second, Doc().CurrentCharId);
+
+            Frames.Reset();                                                // the program starts again with the same save
+            ClearSessionStore();
+            Player.RegisterScenes();
+            Player.Run(new Player.Step[0], 200000, 0, "InitialScene", TitleReady);
+            Assert.Equal(second, Doc().CurrentCharId);
+        }
+    }
+
+    [Fact]
     public void LoginBonusIsShownOnTheFirstVisitOfTheDayOnly()
     {
         using (var server = new ServerRun())
