@@ -276,6 +276,28 @@ public class TownTests : EngineRun
     }
 
     [Fact]
+    public void CharacterDetailOpensFromTheListOfThePreparationMenu()
+    {
+        using (new ServerRun())
+        {
+            ToTown();
+            Tap("SsGlobalMenu/ThisMainSprite#preparation");
+            Until(() => Scene() == "EquipMenu" && State(Root<EquipMenuScene>()) == "Playing");
+            Tap("MenuWindowRoot/ThisMainWindowSprite#text_bt01");                 // キャラステータス
+            Until(() => Scene() == "CharaSentaku" && State(Root<CharaSelectScene>()) == "ScrollPlaying");
+            var scene = Root<CharaSelectScene>();
+            Assert.Equal(2, scene.CharSel.GetComponentsInChildren<CharaListSelectorCell>().Length);
+            Tap("CharSel/ScrollRoot/Source(Clone)[1]");
+            Until(() => State(scene) == "DisplayDetail");
+            Assert.Equal(CharaPersonalMaster.GetEntryById(2).CharaName, scene.DetailRoot.CharaName.text);
+            Tap("DetailRoot/CloseButton");
+            Until(() => State(scene) == "ScrollPlaying" && !scene.DetailRoot.gameObject.activeSelf);
+            Tap("CharSel/CloseButton");
+            Until(() => Scene() == "EquipMenu");
+        }
+    }
+
+    [Fact]
     public void TownSkitPlaysAndEnds()
     {
         using (new ServerRun())
