@@ -39,7 +39,7 @@ public class CharaSelectScene : HSDLocalScene
 			var nextLevelUpEntry = CharactorMaster.GetEntry(i + 1, charaEnt.CappedLevel + 1);
 			var pinfo = CharaPersonalMaster.GetEntryById(i + 1);
 
-			DetailRoot.SetLvExp(charaEnt.CappedLevel, charaEnt.TotalExp, curentLevelUpEntry.RequiredExp, nextLevelUpEntry.RequiredExp);
+			DetailRoot.SetLvExp(charaEnt.CappedLevel, charaEnt.TotalExp, curentLevelUpEntry.TotalExpWork - curentLevelUpEntry.RequiredExp, curentLevelUpEntry.TotalExpWork);
 			DetailRoot.SetStatusValues(curentLevelUpEntry);
 			DetailRoot.SetInfo(pinfo);
 
