@@ -19,6 +19,8 @@ public class SsSprite : MonoBehaviour
     [SerializeField] SsAnimation _animation;
     [SerializeField] int _playCount;
     [SerializeField] SsAnimePlayDirection _playDirection;
+    /// Parts a tap reaches while hidden (the scene's art keeps a button under them, e.g. an empty slot's).
+    [SerializeField] string[] _tappedHidden = new string[0];
 
     float frame, startFrame;
     float? endFrame;                            // null: the animation's last frame
@@ -339,7 +341,7 @@ public class SsSprite : MonoBehaviour
     {
         if (!Shown) return null;
         var p = GetPart(name);
-        return p != null && p.IsVisible && PartArea(p).Contains(pos) ? p : null;
+        return p != null && (p.IsVisible || Array.IndexOf(_tappedHidden, name) >= 0) && PartArea(p).Contains(pos) ? p : null;
     }
 
     public bool CheckPointForInput(Vector3 pos)
