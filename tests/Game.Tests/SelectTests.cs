@@ -17,12 +17,15 @@ public class SelectTests : EngineRun
 
     static DungeonSelectScene Select() { return GameObject.Find("DungeonSelect").GetComponent<DungeonSelectScene>(); }
 
-    /// The server stand-in, its new users starting with these flags on their root user.
-    ServerRun Server(params string[] flags)
+    /// The server stand-in, its new users starting with these flags on their root user (and their first character
+    /// at this share of its HP).
+    ServerRun Server(params string[] flags) { return Server(100, flags); }
+    ServerRun Server(int hpPercent, params string[] flags)
     {
         var root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../../.."));
         var start = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs/Server/start.json")));
         foreach (var f in flags) ((JsonArray)start["user"]["flags"]).Add(f);
+        start["charas"][0]["hp_percent"] = hpPercent;
         Directory.CreateDirectory(SaveDir);
         var file = Path.Combine(SaveDir, "start.json");
         File.WriteAllText(file, start.ToJsonString());
@@ -129,6 +132,49 @@ public class SelectTests : EngineRun
             Player.RegisterScenes();
             Player.Run(Steps(), 3000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
             Assert.Equal(2, Doc().CurrentCharId);
+        }
+    }
+
+    [Fact]
+    public void QuestWindowClosesAndAChosenBoostIsSpentOnDeparture()
+    {
+        using (var server = Server(TutorialDone))
+        {
+            // the quest window opens and closes; the departure window's empty first boost slot opens the boost
+            // window, whose first item (1: consumables[1], one in stock) is chosen
+            RunSelect(1500, () => Scene() == "DungeonMain",
+                "DungeonSelect +60 tap SSDSBC/Main#bt_quest",
+                "DungeonSelect +60 tap QuestWindow/MainWindow#bt_close",
+                "DungeonSelect +60 tap SSDSBC/Main#bt_agree",
+                "DungeonSelect +60 tap CharaVerify/SSWindowsChVerifyIn#icon_boost_xp",
+                "DungeonSelect +60 tap CharaVerify/SSWindowBoostItem#icon_base01",
+                "DungeonSelect +60 tap CharaVerify/SSWindowsChVerifyIn#bt_depart");
+            Assert.Equal("DungeonMain", Scene());
+
+            Frames.Reset();                                  // the program starts again: the server's stock
+            Player.RegisterScenes();
+            Player.Run(Steps(), 3000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
+            Assert.Equal(new[] { 2, 0, 1, 0 }, Doc().Consumables);
+            Assert.True(Doc().BoostItemTime[1] > 0);
+        }
+    }
+
+    [Fact]
+    public void RecoverButtonHealsTheCharacterWithAFreePotion()
+    {
+        using (var server = Server(50, TutorialDone))
+        {
+            RunSelect(600, () => Get(Select(), "state").ToString() == "Playing");
+            Frames.SendApplicationEvent("OnApplicationFocus", true);   // back to the game: the select reads the HP again
+            Assert.False(Select().HPGauge.RecoverButtonSprite.gameObject.activeInHierarchy);   // the departure window's, not open
+            int max = CharactorMaster.GetActiveStatus(Doc(), Doc().CurrentCharId, Doc().CurrentLevel).TotalMaxHP;
+            Player.Run(Steps(
+                "DungeonSelect +60 tap SSDSBC/Main#bt_agree",
+                "DungeonSelect +60 tap HPGauge/RecoverButtonSprite",
+                "DungeonSelect +60 tap HealWindow/WindowSprite#bt_potion",
+                "DungeonSelect +60 tap Window01/WindowSprite#bt_ok"), 1500, 60, null, () => Doc().FreePotionRemain == 2);
+            Assert.Equal(max, Doc().GetCurrentChara().CurrentHP);
+            Assert.Contains("rule USE_FREE: \"ok\"", server.Log);
         }
     }
 
