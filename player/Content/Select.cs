@@ -1,7 +1,7 @@
 // What the dungeon select scene (DungeonSelect) holds beyond its root script's references, as far as the game's code
 // needs it: the sizes of the arrays it indexes, the prefabs it loads, the play counts its skit sprites and windows
-// wait on, the departure window's parts, and the character list (a vertical scroll list of character cells, hidden until the game opens it, that a touch
-// reaches).
+// wait on, the departure window's parts, and the character list (a vertical scroll list of character cells, hidden
+// until the game opens it, that a touch reaches).
 using UnityEngine;
 
 namespace PlayerContent
