@@ -36,6 +36,15 @@ public abstract class EngineRun : IDisposable
         "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
     };
 
+    /// The program started again with the same save (a new process: the session store empty), run until the condition holds.
+    protected static void StartAgain(Func<bool> until)
+    {
+        Frames.Reset();
+        ClearSessionStore();
+        Player.RegisterScenes();
+        Player.Run(new Player.Step[0], 200000, 0, "InitialScene", until);
+    }
+
     protected static Player.Step[] Steps(params string[] lines) { return Array.ConvertAll(lines, Player.ParseStep); }
     protected static string Scene() { return SceneManager.GetActiveScene().name; }
     /// The game's documents (HSDLocalScene's static doc).

@@ -128,9 +128,7 @@ public class SelectTests : EngineRun
                 "DungeonSelect +30 tap ScrollCharaSelect/ScrollRoot/Source(Clone)[1]/StatusCellBase#ch_face");
             Assert.Equal(2, Doc().CurrentCharId);
 
-            Frames.Reset();                                  // the program starts again with the same save
-            Player.RegisterScenes();
-            Player.Run(Steps(), 3000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
+            StartAgain(() => Scene() == "Title" && Doc().GetCharaIds().Length > 0);    // the program starts again with the same save
             Assert.Equal(2, Doc().CurrentCharId);
         }
     }
@@ -151,9 +149,7 @@ public class SelectTests : EngineRun
                 "DungeonSelect +60 tap CharaVerify/SSWindowsChVerifyIn#bt_depart");
             Assert.Equal("DungeonMain", Scene());
 
-            Frames.Reset();                                  // the program starts again: the server's stock
-            Player.RegisterScenes();
-            Player.Run(Steps(), 3000, 60, "InitialScene", () => Scene() == "Title" && Doc().GetCharaIds().Length > 0);
+            StartAgain(() => Scene() == "Title" && Doc().GetCharaIds().Length > 0);    // the program starts again: the server's stock
             Assert.Equal(new[] { 2, 0, 1, 0 }, Doc().Consumables);
             Assert.True(Doc().BoostItemTime[1] > 0);
         }

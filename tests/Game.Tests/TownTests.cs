@@ -145,10 +145,7 @@ public class TownTests : EngineRun
             Until(() => TownState() == "Playing" && server.Log.Contains("rule UPDATE_USER_STATE"));
             Assert.Equal(second, Doc().CurrentCharId);
 
-            Frames.Reset();                                                // the program starts again with the same save
-            ClearSessionStore();
-            Player.RegisterScenes();
-            Player.Run(new Player.Step[0], 200000, 0, "InitialScene", TitleReady);
+            StartAgain(TitleReady);                                        // the program starts again with the same save
             Assert.Equal(second, Doc().CurrentCharId);
         }
     }
@@ -242,9 +239,7 @@ public class TownTests : EngineRun
             Until(() => OthersState() == "Playing");
             Assert.Equal(0f, HSDLocalScene.PersistentSingleton.BgmComponent.BGMSource.volume);
 
-            Frames.Reset();                                                // the program starts again with the same save
-            Player.RegisterScenes();
-            Player.Run(new Player.Step[0], 200000, 0, "InitialScene", TitleReady);
+            StartAgain(TitleReady);                                        // the program starts again with the same save
             Assert.Equal(0f, HSDLocalScene.PersistentSingleton.BgmComponent.BGMSource.volume);
             Assert.Equal(0f, HSDLocalScene.PersistentSingleton.JingleAudioSource.volume);
             Assert.Equal(0f, PlayerPrefs.GetFloat(BCPPKeys.SEVolume, 1f));
