@@ -390,7 +390,7 @@ public class EnemyScript : DEGameObject
         {
             ReleaseStun();
             OnBeated();
-			StatusInfo.gameObject.SetActive(false);
+			if( StatusInfo != null ) StatusInfo.gameObject.SetActive(false);
             OnEnemyRemoveHook(this);
             OnEnemyRemoveHook = (EnemyScript es) => { };
             OnEnemyBeatedByChar(this);
