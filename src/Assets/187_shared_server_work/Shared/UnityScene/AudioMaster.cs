@@ -60,7 +60,14 @@ public class AudioGroup{
 
 	AudioSource getAudioSourceForLoop(){
 		if (loopObj != null) {
-			return loopObj.GetComponent<AudioSource> ();
+			foreach (var s in loopObj.GetComponents<AudioSource> ()) {
+				if (!AudioMaster.ThisInstance.LoopAudioDic.ContainsValue (s)) {
+					return s;
+				}
+			}
+			var extraSource = loopObj.AddComponent<AudioSource> ();
+			extraSource.playOnAwake = false;
+			return extraSource;
 		}
 
 		loopObj = new GameObject("LoopSound");
