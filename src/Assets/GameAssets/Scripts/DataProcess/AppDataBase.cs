@@ -71,7 +71,7 @@ public abstract class AppDataBase
 
     public void Save(string path)
     {
-        using(FileStream fs = File.OpenWrite(path))
+        using(FileStream fs = File.Create(path))
         {
             this.Save((Stream) fs);
         }
@@ -87,7 +87,7 @@ public abstract class AppDataBase
                 bw.Flush();
                 ms.Flush();
 
-                MetaBinary.Write(st, this.CurrentVersion, ms.GetBuffer());
+                MetaBinary.Write(st, this.CurrentVersion, ms.ToArray());
             }
         }
     }
