@@ -149,6 +149,7 @@ public class LocalTasks
 	{
 		tasks.Add(new LocalTaskCore<IOType, IOType>(delegate(IOType i, Action<IOType> o)
 		{
+			o(i);
 			return proc(i);
 		}));
 		return this;
@@ -158,6 +159,7 @@ public class LocalTasks
 	{
 		tasks.Add(new LocalTaskCore<IOType, IOType>(delegate(IOType i, Action<IOType> o)
 		{
+			o(i);
 			return task.Process(i);
 		}));
 		return this;
@@ -191,6 +193,7 @@ public class LocalTasks
 		where TaskType : TaskClass<IOType>, new()
 	{
 		TaskType task = new TaskType();
+		o(i);
 		return task.Process(i);
 	}
 }
