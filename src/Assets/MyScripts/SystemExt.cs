@@ -29,10 +29,10 @@ public static class SystemExt
     }
 
     public static int ToInt32ForcedR(this string str, int defVal){
-      int pos = str.Length - 2;
+      int pos = str.Length - 1;
       int parsed = 0;
       int result = defVal;
-      for(; pos > 0; --pos){
+      for(; pos >= 0; --pos){
         if(!int.TryParse(str.Substring(pos), out parsed)){
           return result;
         }
