@@ -6,7 +6,7 @@ public class BCGameLogic {
 
 	public static int GetCurrentLevelByExp(int exp) {
 		var i = 1;
-		while ( GetRequiredExp(i) < exp ) {
+		while ( GetRequiredExp(i + 1) <= exp ) {
 			++i;
 			if (i > MaxLevelOfActiveSkill)
 				return MaxLevelOfActiveSkill;
