@@ -44,9 +44,10 @@ public class FloatCache{
       return cache[o][d][n];
     }
     float r = (float)n/(float)d;
+    float x = r;
     for(int i=1;i<o;i+=1)
     {
-      r *= r;
+      r *= x;
     }
     cache[o][d][n] = r;
     return r;
