@@ -89,7 +89,7 @@ public class GouseiGrowResult {
 	public float AfterGauge1 { get {
 			var maxexp = HSDItemActiveAttr.GetRequireExpForLevelup(this.AfterLv1);
 			if(maxexp < 0) {
-				maxexp = this.AfterExp1;
+				maxexp = Math.Max(this.AfterExp1, 1);
 			}
 			return this.AfterLv1 + (float)this.AfterExp1 / maxexp;
 		} }
@@ -100,7 +100,7 @@ public class GouseiGrowResult {
 	public float AfterGauge2 { get {
 			var maxexp = HSDItemActiveAttr.GetRequireExpForLevelup(this.AfterLv2);
 			if(maxexp < 0) {
-				maxexp = this.AfterExp2;
+				maxexp = Math.Max(this.AfterExp2, 1);
 			}
 			return this.AfterLv2 + (float)this.AfterExp2 / maxexp;
 		} }
@@ -111,7 +111,7 @@ public class GouseiGrowResult {
 	public float AfterGauge3 { get { 
 			var maxexp = HSDItemActiveAttr.GetRequireExpForLevelup(this.AfterLv3);
 			if(maxexp < 0) {
-				maxexp = this.AfterExp3;
+				maxexp = Math.Max(this.AfterExp3, 1);
 			}
 			return this.AfterLv3 + (float)this.AfterExp3 / maxexp;
 		} }
@@ -563,7 +563,7 @@ public class HSDItemPassiveSkill : LocalSerializable
 	{
 		var r = new HSDItemPassiveSkill();
 		r.PassiveSkillId = this.PassiveSkillId;
-		r.ParametersD = new List<double>(this.ParametersD);
+		r.ParametersD = this.ParametersD == null ? null : new List<double>(this.ParametersD);
 		return r;
 	}
 
@@ -887,7 +887,7 @@ public class BCEquipEntry : ItemTaggableEntry, ItemBaseInterface,ServerItemInfo,
 		pl = psv;
 		while(pl.Count < 5)
 		{
-			pl.Add(HSDItemPassiveSkill.Empty);
+			pl.Add(new HSDItemPassiveSkill { PassiveSkillId = -1 });
 		}
 	}
 
