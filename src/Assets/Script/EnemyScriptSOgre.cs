@@ -64,7 +64,9 @@ public class SOgreScript : EnemyScript {
 				state = LocalState.Standing;
 			}
 			else {
-				StatusInfo.gameObject.SetActive (false);
+				if (StatusInfo != null) {
+					StatusInfo.gameObject.SetActive (false);
+				}
 				OnEnemyRemoveHook(this);
 				CreateRewards (theStage.GetMainGameData ());
 				
