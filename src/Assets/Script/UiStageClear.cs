@@ -174,8 +174,8 @@ public class StageClearUI : LocalMono, FrameAction {
 	}
 	
 	private void SetEquipDetailPrevState () {
-		equipDetailPos = EquipDetail.gameObject.transform.localPosition;
-		equipDetailActive = EquipDetail.gameObject.activeInHierarchy;
+		equipDetailPos = WindowEquipRoot.gameObject.transform.localPosition;
+		equipDetailActive = WindowEquipRoot.gameObject.activeSelf;
 	}
 	
 	public void SetSelectingIconForTreasureCell (int tap, bool b) {
