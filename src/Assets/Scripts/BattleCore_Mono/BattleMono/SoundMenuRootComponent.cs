@@ -24,9 +24,12 @@ public class SoundMenuRootComponent : LocalMono {
 	// action
 	//////////////////////
 	private void closeProcess () {
+		if (state == LocalState.None) {
+			return;
+		}
 		state = LocalState.None;
 		LssProc.BlinkSprite (MainWindow, this, "bt_close_on", false, () => {
-			state = LocalState.Opened;
+			state = LocalState.None;
 			AudioMaster.ThisInstance.PlayWav (AudioMaster.SEId.SE02);
 			CloseWindow (() => {
 				OnWindowClosed ();
@@ -84,7 +87,7 @@ public class SoundMenuRootComponent : LocalMono {
 			state = LocalState.None;
 			AudioMaster.ThisInstance.PlayWav (AudioMaster.SEId.SE01);
 			LssProc.BlinkSprite (MainWindow, this, "bt_ok", false, () => {
-				state = LocalState.Opened;
+				state = LocalState.None;
 
 				initSEVolCursor = PlayerPrefs.GetInt (BCPPKeys.SEVolumeCursor, 1);
 				initBgmVolCursor = PlayerPrefs.GetInt (BCPPKeys.BGMVolumeCursor, 1);
