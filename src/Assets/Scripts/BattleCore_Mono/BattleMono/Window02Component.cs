@@ -69,6 +69,9 @@ public class Window02Component : LocalMono {
 	}
 
 	public void BackKeyProcess () {
+		if (state != LocalState.Opened) {
+			return;
+		}
 		closeProcess ();
 	}
 
@@ -76,7 +79,7 @@ public class Window02Component : LocalMono {
 		AudioMaster.ThisInstance.PlayWav (AudioMaster.SEId.SE01);
 		state = LocalState.None;
 		LssProc.BlinkSprite (MainSprite, this, "bt_ok", false, () => {
-			state = LocalState.Opened;
+			state = LocalState.None;
 			closeWindow ();
 			OnWindowCloseClicked ();
 		});
