@@ -417,6 +417,7 @@ public class DugeonSelectBaseController : LocalMono
 
 				},
 				(error) => {
+					isLoadingForDungeonIcons [le.GOIndex] = false;
 				}
 			);
 
@@ -664,7 +665,7 @@ public class DugeonSelectBaseController : LocalMono
 		if (docs.DungeonUnlocked == null) {
 			return;
 		}
-		string did = DungeonStage.IndexToAvailableDungeonId (index, docs.LoadedCurrentDungeons).ToString ();
+		string did = DungeonStage.IndexToAvailableDungeonId (SlotToListIndex (index), docs.LoadedCurrentDungeons).ToString ();
 		if (!docs.DungeonUnlocked.ContainsKey (did)) {
 			return;
 		}
@@ -700,9 +701,18 @@ public class DugeonSelectBaseController : LocalMono
 	private double timeSpanDungeonTimer(int index) {
 		var docs = scene.GetLocalDocuments ();
 		DateTime timestamp = DateTime.UtcNow;
-		string did = DungeonStage.IndexToAvailableDungeonId (index, docs.LoadedCurrentDungeons).ToString ();
+		string did = DungeonStage.IndexToAvailableDungeonId (SlotToListIndex (index), docs.LoadedCurrentDungeons).ToString ();
 		DateTime unlocked = UnixEpochTimeLogic.CreateDateTime (JsonDataExt.GetLong (docs.DungeonUnlocked [did]));
 		return (timestamp - unlocked).TotalHours;
+	}
+
+	private int SlotToListIndex(int goIndex) {
+		foreach (var g in numbers.entries) {
+			if (g.GOIndex == goIndex) {
+				return g.Index;
+			}
+		}
+		return -1;
 	}
 
 	public void ClockDungeonTimer24H(int index) {
@@ -711,7 +721,7 @@ public class DugeonSelectBaseController : LocalMono
 			return;
 		}
 		var docs = scene.GetLocalDocuments ();
-		int dungeonId = DungeonStage.IndexToAvailableDungeonId (index, docs.LoadedCurrentDungeons);
+		int dungeonId = DungeonStage.IndexToAvailableDungeonId (SlotToListIndex (index), docs.LoadedCurrentDungeons);
 		if (DungeonStage.GetDungeonState (docs, dungeonId) != DungeonStage.DungeonState.UnlockedWithoutPrompt) {
 			return;
 		}
@@ -734,7 +744,7 @@ public class DugeonSelectBaseController : LocalMono
 			return;
 		}
 		var docs = scene.GetLocalDocuments ();
-		int dungeonId = DungeonStage.IndexToAvailableDungeonId (index, docs.LoadedCurrentDungeons);
+		int dungeonId = DungeonStage.IndexToAvailableDungeonId (SlotToListIndex (index), docs.LoadedCurrentDungeons);
 		if (DungeonStage.GetDungeonState (docs, dungeonId) != DungeonStage.DungeonState.UnlockedWithoutPrompt) {
 			return;
 		}
