@@ -88,6 +88,7 @@ public class DungeonBGRoot : LocalMono {
                 if (OnCellMoveFinished != null)
                 {
                     OnCellMoveFinished();
+                    OnCellMoveFinished = null;
                 }
                 else
                 {
