@@ -227,7 +227,7 @@ public class PrefabTableView : LocalMono , FrameAction {
             return;
         }
 		for(int i = 0; i < this.elements.Count; i++) {
-			this.elements[i].OnCreateWithSetData(ProvideDataForCell(i));
+			this.elements[i].OnCreateWithSetData(ProvideDataForCell(this.elements[i].ElementIndex));
 		}
 	}
 
@@ -239,7 +239,7 @@ public class PrefabTableView : LocalMono , FrameAction {
         }
         for (var i = 0; i < this.elements.Count; i++)
         {
-            this.elements[i].OnCreate(this, i);
+            this.elements[i].OnCreate(this, this.elements[i].ElementIndex);
         }
     }
 
