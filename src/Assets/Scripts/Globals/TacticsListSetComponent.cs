@@ -48,6 +48,9 @@ public class TacticsListSetComponent : LocalMono {
 			InputExt.MouseProcessIfUpMultiKeyCallback (Camera.main, (pos) => {
 				SsSprite sp = null;
 				var pk = Root.TryHitTestAllCell (pos, out sp);
+				if(sp == null){
+					return;
+				}
 				pk.ToString();
 
 
