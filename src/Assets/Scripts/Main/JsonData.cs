@@ -127,7 +127,7 @@ public static class JsonDataExt
 			nextData = nextData[path];
 		}
 
-		return nextData.ToString ();
+		return nextData == null ? string.Empty : nextData.ToString ();
 	}
 
 	/// <summary>
@@ -146,7 +146,7 @@ public static class JsonDataExt
 			nextData = nextData[path];
 		}
 
-		return nextData.GetInt ();
+		return nextData == null ? ifNotExists : nextData.GetInt ();
 	}
 
 	public static void Each(this JsonData data, Action<JsonData> act)
@@ -168,7 +168,7 @@ public static class JsonDataExt
 				doubleList.Add (Double.Parse (((IJsonWrapper)data[i]).GetString ()));
 			}
 			else {
-				doubleList.Add ((double)((IJsonWrapper)data[i]).GetDouble ());
+				doubleList.Add (d.GetDouble ());
 			}
 		}
 		return doubleList;
