@@ -22,7 +22,7 @@ public class LocalRandom {
     public static bool Challenge(int num, int den) {
         System.Random r = Instance;
         int c = r.Next(den);
-        return c <= num;
+        return c < num;
     }
 
     public static string RandomString {
