@@ -59,8 +59,12 @@ public class GlobalErrorScene : HSDLocalScene {
 
     private static void RestrictedAccessLoad(SceneNameCode sceneName)
     {
-        HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
-        JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        if (HSDLocalScene.PersistentSingleton != null
+            && HSDLocalScene.PersistentSingleton.BgmComponent != null)
+        {
+            HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
+            JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        }
 
         ErrorMessage = string.Format("現在接続に制限をかけています。\n\n以下の情報と一緒にサポートに連絡をしてください\n問い合わせID: {0}", PlayerPrefs.GetString(BCPPKeys.ContactId));
 
@@ -71,8 +75,12 @@ public class GlobalErrorScene : HSDLocalScene {
 
     private static void RequireUpdateLoad(SceneNameCode sceneName)
     {
-        HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
-        JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        if (HSDLocalScene.PersistentSingleton != null
+            && HSDLocalScene.PersistentSingleton.BgmComponent != null)
+        {
+            HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
+            JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        }
 
         ErrorMessage = "アプリの更新が必要です。\n\nストアからアプリのアップデートを\n行ってから起動してください。";
 
@@ -83,8 +91,12 @@ public class GlobalErrorScene : HSDLocalScene {
 
     private static void MaintenanceLoad(SceneNameCode sceneName)
     {
-        HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
-        JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        if (HSDLocalScene.PersistentSingleton != null
+            && HSDLocalScene.PersistentSingleton.BgmComponent != null)
+        {
+            HSDLocalScene.PersistentSingleton.BgmComponent.StopBGMWithUnloadAB();
+            JingleMaster.GetInstance().StopJingleWithUnloadAB();
+        }
 
         ErrorMessage = "サーバのメンテナンス中です。\n現在アプリをプレイすることは\n出来ません。\n\nメンテナンスの終了を\nお待ちください。";
 
