@@ -156,12 +156,9 @@ public class OpSceneScript : HSDLocalScene
 
             case LocalState.WaitForInputText2Sec:
                 waitCounter++;
-                if (waitCounter > 2 * 60)
+                if (waitCounter <= 2 * 60 && !InputExt.InputAnyFirstDown())
                 {
 
-                }
-                else if (InputExt.InputAnyFirstDown())
-                {
                 }
                 else
                 {
