@@ -126,7 +126,7 @@ public class TacticsEntriesMaster
                 importEntry.RewardId = rowDatas[7];
                 importEntry.RewardIconName = rowDatas[8];
                 var tempRewardText = rowDatas[9].Replace("\r\n", "\n").Split('\n');
-                importEntry.RewardText = (rowDatas[9] == string.Empty) ? string.Empty : string.Format("{0}\n{1}", tempRewardText[0], tempRewardText[1]);
+                importEntry.RewardText = (rowDatas[9] == string.Empty) ? string.Empty : (tempRewardText.Length < 2) ? tempRewardText[0] : string.Format("{0}\n{1}", tempRewardText[0], tempRewardText[1]);
                 importEntry.RewardName = rowDatas[10];
 				importEntry.RewardContents = rowDatas[11];
                 importEntry.RewardAmounts = rowDatas[12] != string.Empty ? SystemExt.ToInt32(rowDatas[12]) : 0;
