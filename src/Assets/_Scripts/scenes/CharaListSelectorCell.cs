@@ -28,7 +28,7 @@ public class CharaListSelectorCell : LocalMonoPrefabCellBase
 			int charaId = i + 1;
 
 			var doc = scene.GetLocalDocuments();
-			var charaEnt = doc.CurrentChara;
+			var charaEnt = doc.GetChara(charaId);
 
 			// 画像付きのロード.
 			scene.RequestAssetBundles(doc.GetEquipItemAssetBundlePathesById(charaEnt), () => {
@@ -46,7 +46,7 @@ public class CharaListSelectorCell : LocalMonoPrefabCellBase
 					doc.GetCurrentLevelById(charaId));
 
 				var charaeditex = doc.GetEquipItemAssetBundlePathesById(charaEnt).Map(eee => scene.LoadDownloadedAssetAsTexture(eee));
-				var grades = doc.GetEquipItemIconEntries().Map(eee => eee.ItemIconGrade);
+				var grades = doc.GetItemIconGrades(charaEnt);
 
 				StatusFieldComponent.SetEquipTexturesPart(
 					StatusCellBase,
