@@ -538,6 +538,7 @@ private float waitForChangeAPI;
 
 			var lbe = LoginBonusMaster.GetEntry (doc.LBResult [lbPos].EventId);
 			if(lbe == null){
+				this.state = LocalState.BeforePlaying;
 				break;
 			}
 
@@ -1608,11 +1609,17 @@ private float waitForChangeAPI;
 	private void changeEquipFavorite(){
 		var FavsIDs = doc.ApplyFavs ();
 		if (FavsIDs.Item1.Count != 0 || FavsIDs.Item2.Count != 0) {
+			var prevState = this.state;
 			this.state = LocalState.None;
 			 
 			processForChangeFav.CancelProcessIfWaiting();
 			processForChangeFav = new HCObjectsExchange(waitForChangeAPI);
 			processForChangeFav.UpdateFavState (this,FavsIDs.Item1, FavsIDs.Item2,(bo, he) => {
+				if (WindowEquip.IsGameObjectActive ()) {
+					if (WindowEquip.CanSubmitLastTapped == false)
+						this.state = prevState;
+					return;
+				}
 				this.state = LocalState.Playing;
 			}, (er) => {
 			});
