@@ -1470,7 +1470,7 @@ public class WindowEquipComponent : LocalMono
 			var ate = ActiveAttrs.GetActiveAttrEntryByAttr (estGrowth.AttrType1);
 			int val_result = 0;
 			if (estGrowth.GrowthLv1 > 0) {
-				val_result = (int)ate.TableValues [estGrowth.AfterLv1 - 1] - (int)ate.TableValues [estGrowth.BeforeLv1 - 1];
+				val_result = (int)ate.TableValues [estGrowth.AfterLv1 - 1] - (estGrowth.BeforeLv1 > 0 ? (int)ate.TableValues [estGrowth.BeforeLv1 - 1] : 0);
 			}
 			int[] vals_r = val_result.SplitToDigit (3);
 			WillCompoSkl.SetPictAreaTemporaryForDigit ("add_num_100", 152, 760, 16, vals_r [0]);
