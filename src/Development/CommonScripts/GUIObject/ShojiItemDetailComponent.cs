@@ -250,7 +250,7 @@ public class ShojiItemDetailComponent : LocalMono
                     if (days > 0)
                     {
                         TargetSprite.SetPictAreaTemporary("num_l_10", 40, 784);
-                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_l_1", 40, 784, 24, daysArray[0]);
+                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_l_1", 40, 784, 24, daysArray[1]);
                     } else
                     {
                         TargetSprite.SetPictAreaTemporary("num_l_10", 40, 784);
@@ -292,7 +292,7 @@ public class ShojiItemDetailComponent : LocalMono
                     if(hours > 0)
                     {
                         TargetSprite.SetPictAreaTemporary("num_l_10", 40, 808);
-                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_l_1", 40, 808, 24, hoursArray[0]);
+                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_l_1", 40, 808, 24, hoursArray[1]);
                     } else
                     {
                         TargetSprite.SetPictAreaTemporary("num_l_10", 40, 808);
@@ -310,7 +310,7 @@ public class ShojiItemDetailComponent : LocalMono
                     if(mins > 0)
                     {
                         TargetSprite.SetPictAreaTemporary("num_r_10", 40, 808);
-                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_r_1", 40, 808, 24, minsArray[0]);
+                        TargetSprite.SetPictAreaTemporaryForTrimmedDigit("num_r_1", 40, 808, 24, minsArray[1]);
                     } else
                     {
                         TargetSprite.SetPictAreaTemporary("num_r_10", 40, 808);
