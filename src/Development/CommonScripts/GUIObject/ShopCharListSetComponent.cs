@@ -60,7 +60,7 @@ public class ShopCharListSetComponent : LocalMono
                         refForDelete = r;
                         DetailRoot.OpenDetail(ParentScene.GetLocalDocuments(), dat,r.GetAssetTexture());
                         lState = LocalState.Detail;
-                    }, (f) => { });
+                    }, (f) => { lState = LocalState.Listing; });
                     DetailRoot.KanyuKanryo = () =>
                     {
                         KanyuKanryo(dat.CharaName);
