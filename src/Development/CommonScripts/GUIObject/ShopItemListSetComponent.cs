@@ -51,7 +51,11 @@ public class ShopItemListSetComponent : LocalMono
             {
                 SsSprite outValue = null;
                 string key = Root.TryHitTestAllCell(pos,out outValue);
-                key.ToString();
+                if (string.IsNullOrEmpty(key))
+                {
+                    lState = LocalState.Listing;
+                    return;
+                }
                 LssProc.BlinkWholeSprite(outValue, this, false, () =>
                 {
                     AudioMaster.ThisInstance.PlayWav(AudioMaster.SEId.SE01);
