@@ -84,7 +84,7 @@ public class BGMComponent : LocalMono {
 		switch(direction)
 		{
 		case FaderDirection.FadeIn:	
-			volume = volume + volume * Time.deltaTime*3.0f;
+			volume = volume + Mathf.Max(volume, 0.1f) * Time.deltaTime*3.0f;
 			if(0.95f <= volume)
 			{
 				SetBGMVolume(1.0f);
