@@ -14,6 +14,8 @@ public class JingleMaster
 	private bool resetOtherSoundVol = false;
 	private static string currentClip;
 	private bool forceStopCoroutine;
+	private MonoBehaviour jingleRunner;
+	private Coroutine jingleCoroutine;
 
 	public static JingleMaster GetInstance(){
 		if (theInstance == null){
@@ -25,25 +27,32 @@ public class JingleMaster
 
 	public void PlayJ1ToJ2(MonoBehaviour mono){
 		this.ForceStop();
-		mono.StartCoroutine(playJingle01To02Proc());
+		jingleRunner = mono;
+		jingleCoroutine = mono.StartCoroutine(playJingle01To02Proc());
 	}
 	public void PlayJ3(MonoBehaviour mono){
 		this.ForceStop();
-		mono.StartCoroutine(playJingle03Proc());
+		jingleRunner = mono;
+		jingleCoroutine = mono.StartCoroutine(playJingle03Proc());
 	}
 	public void PlayJ4(MonoBehaviour mono){
 		this.ForceStop();		
-		mono.StartCoroutine(playJingle04Proc());
+		jingleRunner = mono;
+		jingleCoroutine = mono.StartCoroutine(playJingle04Proc());
 	}
 	public void ForceStop(){
 		this.forceStopCoroutine = true;
+		if(jingleCoroutine != null && jingleRunner != null){
+			jingleRunner.StopCoroutine(jingleCoroutine);
+		}
+		jingleCoroutine = null;
 		this.JingleSource.Stop();
 		this.forceStopCoroutine = false;
 	}
 
 	private IEnumerator playJingle01To02Proc()
 	{
-		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield return null;}
+		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield break;}
 		
 		JingleSource.clip = jingle01;
 		JingleSource.loop = false;
@@ -77,7 +86,7 @@ public class JingleMaster
 	
 	private IEnumerator playJingle03Proc()
 	{
-		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield return null;}
+		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield break;}
 		
 		JingleSource.clip = jingle03;
 		JingleSource.loop = false;
@@ -99,7 +108,7 @@ public class JingleMaster
 	
 	private IEnumerator playJingle04Proc()
 	{
-		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield return null;}
+		if(PlayerPrefs.GetInt(BCPPKeys.JingleVolumeCursor, 1) != 1){yield break;}
 		
 		JingleSource.clip = jingle04;
 		JingleSource.loop = false;
