@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 public class DocumentStorage {
 	public Dictionary<string, string> Str;
@@ -62,6 +63,7 @@ public class DocumentStorage {
 	public List<int> LoadInts(string key) {
 		List<int> ret = new List<int>();
 		string numbers = this.LoadString(key, string.Empty);
+		if (string.IsNullOrEmpty(numbers)) return ret;
 		string[] strs = numbers.Split(',');
 		System.Array.ForEach( strs, s => {
 			int tmp = 0;
@@ -93,7 +95,7 @@ public class DocumentStorage {
 
 		sb.Append("@");
 		foreach(string key in this.Float.Keys) {
-			sb.Append(escape(key)).Append(":").Append(this.Float[key]).Append(",");
+			sb.Append(escape(key)).Append(":").Append(this.Float[key].ToString(CultureInfo.InvariantCulture)).Append(",");
 		}
 
 		return sb.ToString();
@@ -131,7 +133,7 @@ public class DocumentStorage {
 			if(string.IsNullOrEmpty(s)) continue;
 			if(!s.Contains(":")) continue;
 			string[] tmp = s.Split(':');
-			this.Float[this.rescueEscape(tmp[0])] = System.Convert.ToSingle(tmp[1]);
+			this.Float[this.rescueEscape(tmp[0])] = System.Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture);
 		}
 	}
 
