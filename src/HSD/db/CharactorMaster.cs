@@ -61,14 +61,14 @@ public class CharactorMaster {
   public static CharLevelUpTableEntry GetMaxEntry(int charaId, int totalExp) {
     var targetLevelcapTable = theInstance.table[charaId];
     var curExp = totalExp;
-    for (int i = 1; i < targetLevelcapTable.Count; ++i) {
+    for (int i = 1; i <= targetLevelcapTable.Count; ++i) {
       if (curExp < targetLevelcapTable[i].RequiredExp) {
         return targetLevelcapTable[i];
       }
       curExp -= targetLevelcapTable[i].RequiredExp;
     }
 
-    return targetLevelcapTable[1];
+    return targetLevelcapTable[targetLevelcapTable.Count];
   }
 
   public class CharStatusEntry {
