@@ -14,7 +14,7 @@ public class CrystalScript : DEGameObject
 	{
 		transform.position = pos.CurrentValue;
 		pos.OnFrame ();
-		if( eraseNextFlag > 1 ) {
+		if( eraseNextFlag > 0 ) {
 			--eraseNextFlag;
 		}else if( eraseNextFlag == 0){
 			theStage.UnregisterActionInFrame (this);
