@@ -185,6 +185,7 @@ public class LocalScene : LocalMono {
 		for (int i = 0; i < Input.touchCount; ++i)
 		{
 			var t = Input.touches[i];
+			mono = null;
 			switch (t.phase)
 			{
 				case TouchPhase.Began:
@@ -223,6 +224,7 @@ public class LocalScene : LocalMono {
         for (int i = 0; i < Input.touchCount; ++i)
         {
             var t = Input.touches[i];
+            mono = null;
             switch (t.phase)
             {
                 case TouchPhase.Began:
@@ -264,6 +266,7 @@ public class LocalScene : LocalMono {
 			for (int i = 0; i < Input.touchCount; ++i)
 			{
 				var t = Input.touches[i];
+				mono = null;
 				switch (t.phase)
 				{
 				case TouchPhase.Began:
