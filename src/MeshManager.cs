@@ -551,8 +551,8 @@ public class MeshManager
     			
                 float uvLeft = (textureLeft+k*width) / w;
                 float uvRight = (textureLeft + (k+1)*width) / w;
-                float uvBottom = 1.0f - (textureTop + j*height) / h;
-                float uvTop = 1.0f - (textureTop + (j+1)*height) / h;
+                float uvBottom = 1.0f - (textureTop + textureHeight - j*height) / h;
+                float uvTop = 1.0f - (textureTop + textureHeight - (j+1)*height) / h;
 
                 // 1, 1      0,  1
                 // 1, 0      0,  0
@@ -586,8 +586,8 @@ public class MeshManager
     			
                 float uvLeft = (textureLeft+k*width) / w;
                 float uvRight = (textureLeft + (k+1)*width) / w;
-                float uvBottom = 1.0f - (textureTop + j*height) / h;
-                float uvTop = 1.0f - (textureTop + (j+1)*height) / h;
+                float uvBottom = 1.0f - (textureTop + textureHeight - j*height) / h;
+                float uvTop = 1.0f - (textureTop + textureHeight - (j+1)*height) / h;
 
                 // 1, 1      0,  1
                 // 1, 0      0,  0
