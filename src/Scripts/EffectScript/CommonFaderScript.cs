@@ -69,8 +69,10 @@ public class CommonFader : LocalMono {
   public void PlayFadeoutToFullWhite(Action onFadeouted)
   {
     this.SetGameObjectActive(true);
-    SetFullWhiteToFadeout();
     PlayFadeOut(onFadeouted);
+    SetFullWhiteToFadeout();
+    isPlaying = true;
+    state = LocalState.FadeOut;
   }
   
   public void SetHalfBlack()
