@@ -35,6 +35,9 @@ public static class CombatJudgement
             this.SpecialAttackDamageRatio = 0;
             this.ReducePoisonTime = 0;
             this.SpecialAttackDamageRatioIfLance = 0;
+            this.BasicCliticalPercentBonus = 0;
+            this.CliticalPerCentRatioIfKnife = 0;
+            this.DamageToCharaReduceBonusByJustGuard = 0;
             this.AttrDamagePercentBonus = new float[5];
             this.KillerDamagePercentBonus = new float[5];
             this.ChangeChargeTimeSecondSA = new Dictionary<int, int>();
@@ -814,7 +817,7 @@ public static class CombatJudgement
         if (args.es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Dragon))
         {
             asw.TotalResultAttackRatioBonus += args.skill.PreparedParametersFMinus100Ratio[0];
-            asw.TotalResultDefencePercentBonus += args.skill.PreparedParametersFMinus100Ratio[1];
+            asw.TotalResultDefencePercentBonus += args.skill.PreparedParametersFMinus100[1];
         }
     }
     private static void ProcessAwakeSkill88(AwakeSkillArguments args)
@@ -840,7 +843,7 @@ public static class CombatJudgement
         if (args.es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Undead))
         {
             asw.TotalResultAttackRatioBonus += args.skill.PreparedParametersFMinus100Ratio[0];
-            asw.TotalResultDefencePercentBonus += args.skill.PreparedParametersFMinus100Ratio[1];
+            asw.TotalResultDefencePercentBonus += args.skill.PreparedParametersFMinus100[1];
         }
     }
     #region 攻撃時のアウェイク効果
