@@ -46,7 +46,7 @@ public class ABLoader {
     states.Remove(abu);
     delegates.Remove(abu);
     if (cache.ContainsKey(abu)) {
-      cache[abu].GetWWW().assetBundle.Unload(true);
+      if (!cache[abu].IsError) cache[abu].GetWWW().assetBundle.Unload(true);
       cache.Remove(abu);
     }
   }
@@ -115,6 +115,7 @@ public class ABLoader {
     res = new ABResult();
     
     if (!url.IsResolved) {
+      res.Url = url;
       res.IsError = true;
       cache[url] = res;
       states[url] = ABLoadingState.LoadedError;
