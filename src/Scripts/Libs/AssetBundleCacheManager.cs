@@ -89,6 +89,7 @@ public class AssetBundleCacheManager {
       var ent = e;
       Action<ABResult> c = www => {
         if (forceBreakFlag) {
+          currentWorkder--;
           return;
         }
         
@@ -108,6 +109,10 @@ public class AssetBundleCacheManager {
       };
       
       Action<ABResult> d = www => {
+        currentWorkder--;
+        if (forceBreakFlag) {
+          return;
+        }
         loader.ReleaseContents();
         DownloadFinished = true;
         forceBreakFlag = true;
