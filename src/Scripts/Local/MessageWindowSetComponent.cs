@@ -96,6 +96,11 @@ public class MessageWindowSetComponent : LocalMono
 				LssProc.SetGameObjectActive (this.ButtonIkkatsu, false);
 				LssProc.SetGameObjectActive (this.BaloonYuubinya, false);
 			}
+			else
+			{
+				LssProc.SetGameObjectActive (this.ButtonIkkatsu, true);
+				LssProc.SetGameObjectActive (this.BaloonYuubinya, true);
+			}
 
 
 
