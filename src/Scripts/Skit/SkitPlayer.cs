@@ -28,7 +28,7 @@ public class SkitPlayer : FrameAction {
 			_actor1.OnSkipButonTapped = () => {
 				Actor1.SetSkipButtonsVisible(false);
 				CloseActor1(() => {
-					counter.DecrRef(prevDownload, () => { });
+					counter.DecrRef(currentDownload, () => { });
 					Actor1.FadeOutCineScreen(() => {
 						Actor1.SetAllVisible(false);
 						OnScenePlayFinished();
@@ -147,7 +147,7 @@ public class SkitPlayer : FrameAction {
 		SkitEntry nextEnt = TheScenario.NextEntry();
 		if (nextEnt == null) {// Number of line is over.
 			CloseActor1(() => {
-				counter.DecrRef(prevDownload, () => { });
+				counter.DecrRef(currentDownload, () => { });
 				Actor1.FadeOutCineScreen(() => {
 					Actor1.SetAllVisible(false);
 					OnScenePlayFinished();
