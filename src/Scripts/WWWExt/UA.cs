@@ -35,7 +35,7 @@ public class UA {
 
 	public static void ReplaceUserAgent(IDictionary<string,string> h)
 	{
-        h.Add("User-Agent",userAgent);
+        h["User-Agent"] = userAgent;
 	}
 
 	public static void Trans(string productId,decimal amount,string currency,string receipt,string sign){
