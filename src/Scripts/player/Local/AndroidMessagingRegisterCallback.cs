@@ -11,6 +11,8 @@ public class AndroidMessagingRegisterCallback : MonoBehaviour {
 
     public void OnRegisteriOS( string message )
     {
+        PlayerPrefs.SetString(BCPPKeys.PushToken, message);
+        PlayerPrefs.Save();
         MessagingRegisterServer.Register(this, true, message, "1.2.3");        
     }
 
