@@ -2436,7 +2436,7 @@ public class StageDemoMaster : HSDLocalScene, FrameAction
 
     public void CreateGuardEffect(Vector3 pos)
     {
-        CreateHitEffect(pos.x, pos.y);
+        CreateGuardEffect(pos.x, pos.y);
     }
 
     public void CreateGuardEffect(float x, float y)
