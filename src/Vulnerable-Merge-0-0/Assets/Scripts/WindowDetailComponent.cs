@@ -448,7 +448,7 @@ public class WindowEquipDetailComponent : LocalMono
 
 		if (eq.EquipItemTypeString == "weapon")
 		{
-			int subValue = (int)item.MaxSubValue;
+			int subValue = (int)eq.SubValue;
 			int[] splitSubValue = SystemExt.SplitToTrimmedDigit( subValue, 3 );
 			int cr_d100 = splitSubValue[ 0 ];
 			int cr_d10 = splitSubValue[ 1 ];
