@@ -359,7 +359,7 @@ public class StageFloor
 
     public static int[] GetNextFloorIDs (int i)
     {
-        var ret=theInstance.floors [i].nextDoor.Split (',');
+        var ret=theInstance.floors [i].nextDoor.Split (new char[]{ ',' }, StringSplitOptions.RemoveEmptyEntries);
 
         if (ret.Length == 0) {
             return new int[]{};
