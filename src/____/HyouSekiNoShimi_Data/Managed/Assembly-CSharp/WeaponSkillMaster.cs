@@ -200,7 +200,7 @@ public class WeaponSkillMaster
             return null;
         }
 
-        var lst = EntriesByGroup [key];
+        var lst = new List<WeaponSkillEntry> (EntriesByGroup [key]);
 
         // Except for using.
         lst.RemoveAll ((en) => {
