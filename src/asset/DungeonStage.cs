@@ -205,6 +205,7 @@ public class DungeonStage
 			break;
 		}
 
+		ret = new List<DungeonEntry>(ret);
 		ret.RemoveAll(ent =>
 		    {
 		        // 表示順序をマイナスにすれば画面非表示処理へ
@@ -594,7 +595,7 @@ public class DungeonStage
 			se.ExtraFlag = row.GetSafety(15, string.Empty); // ExtraFlag無く無ければEmpty;
 			theInstance.stages[row[6]] = se;
 
-			theInstance.dungeons [row [0]].stages.Add(se);
+			theInstance.dungeons [string.IsNullOrEmpty(row [0]) ? currentDungeonId.ToString() : row [0]].stages.Add(se);
 
 		}
 
