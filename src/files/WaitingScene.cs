@@ -475,15 +475,16 @@ public class WaitingScene : HSDLocalScene
 	{
 		var ch = CaravanRandomSkitChooser.ChooseCaravanCharas(doc);
 		
-		AddNextDownloadEnties(CharaImages.GetCharaImagePathes(ch.Map((e) => e.CharaId).ToArray()));
+		string[] charaPathes = CharaImages.GetCharaImagePathes(ch.Map((e) => e.CharaId).ToArray());
 		
 		CaravanScene.ReservedDisplayCharas = ch;
 		
 		LoadNextWaitingSceneWithInit(ScenesDefinition.SceneCaravanName,
+		                             new string[] {
 		                             DungeonStage.AssetBundlePath,
 		                             StageFloor.AssetBundlePath,
 		                             FloorWaves.AssetBundlePath,
-		                             Monsters.AssetBundlePath);
+		                             Monsters.AssetBundlePath }.Concat(charaPathes).ToArray());
 	}
 	
 	public static void LoadWaitSceneForPrepare()
