@@ -365,7 +365,7 @@ public class HCObjectsExchange
 		var s = string.Empty;
 		if (c != null)
 		{
-			s = string.Format("[\"{0}\",{1}]", c.CharObjId, c.LiveHPPerCent);
+			s = string.Format(System.Globalization.CultureInfo.InvariantCulture, "[\"{0}\",{1}]", c.CharObjId, c.LiveHPPerCent);
 		}
 
 		this.CallObjectsExchange(
@@ -572,7 +572,7 @@ public class HCObjectsExchange
   }}
 }} 
 ",
-              fids.ToCSVString(), iids.ToCSVString(), sid, hpratio, protectMode, allCleared, score, quests.ToQuestNoCSV(), hashToBeatCount(beatCount)), 
+              fids.ToCSVString(), iids.ToCSVString(), sid, hpratio.ToString(System.Globalization.CultureInfo.InvariantCulture), protectMode, allCleared, score, quests.ToQuestNoCSV(), hashToBeatCount(beatCount)), 
 		 string.Format("ApplyResult,[{0},{1}]", protectMode, iids.ToCSVString()), 
 		              	onSuccessCallback,
 		              onFailureCallback
