@@ -487,8 +487,8 @@ public class TitleScene : HSDLocalScene
 			HoneycombEnv.UserAgent,
 			HoneycombEnv.AlterMode,
 			string.Format(
-				"{{\"rule_id\":\"C001\",\"bc\": {{ \"username\": \"{0}\" }} }}",
-				doc.UserName),
+				"{{\"rule_id\":\"C001\",\"bc\": {{ \"username\": {0} }} }}",
+				JsonMapper.ToJson(doc.UserName ?? string.Empty)),
 			"CreateUser",
 			(info, header) =>
 				{
@@ -504,7 +504,13 @@ public class TitleScene : HSDLocalScene
 					state = next;
 				},
 
-			error => UnityEngine.Debug.LogError(error)
+			error =>
+				{
+					UnityEngine.Debug.LogError(error);
+					GlobalErrorScene.LoadErrorScene(
+						this.CreateSubSceneCode(5),
+						error);
+				}
 			);
 	}
 	
