@@ -1260,7 +1260,7 @@ public class HSDLocalDocuments
 		int cid = c.CharaId;
 		r.CharIdForMaster = cid;
 		r.beforeAwakeLevel = new Dictionary<int, int>(workCurrentAwakeLevel);
-		r.afterAwakeLevel = new Dictionary<int, int>(workCurrentAwakeLevel);
+
 
 		r.BeforeCoin = goldBeforeStore;
 		r.AfterCoin = Gold;
@@ -1276,6 +1276,7 @@ public class HSDLocalDocuments
 		r.BeforeLv = c.CappedLevel;
 		int afterLv = CharactorMaster.GetMaxEntry(cid, r.AfterExp).Level;
 		r.AfterLv = Math.Min(40, Math.Max(r.BeforeLv, afterLv));
+		r.afterAwakeLevel = awakeLevels(cid, r.AfterLv);
 
 		var before = CharactorMaster.GetActiveStatus(this, cid, r.BeforeLv);
 		var after = CharactorMaster.GetActiveStatus(this, cid, r.AfterLv);
