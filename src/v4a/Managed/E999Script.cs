@@ -49,7 +49,7 @@ public class E999Script : EnemyScript
 		else {
 			ReleaseStun ();
 			OnBeated ();
-			StatusInfo.gameObject.SetActive (false);
+			if( StatusInfo != null ) StatusInfo.gameObject.SetActive (false);
 			OnEnemyRemoveHook (this);
 			OnEnemyRemoveHook = (EnemyScript es) => {};
 			OnEnemyBeatedByChar (this);
