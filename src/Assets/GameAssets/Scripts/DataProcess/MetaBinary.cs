@@ -124,7 +124,7 @@ public class MetaBinary
                     bw.Write<T>(target);
                     bw.Flush();
                     ms.Flush();
-                    MetaBinary.Write(fs, CurrentVersion, ms.GetBuffer());
+                    MetaBinary.Write(fs, CurrentVersion, ms.ToArray());
                 }
             }
         }
