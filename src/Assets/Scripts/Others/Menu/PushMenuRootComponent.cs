@@ -22,9 +22,12 @@ public class PushMenuRootComponent : LocalMono {
 	
 	void closeProcess()
 	{
+		if (state == LocalState.None) {
+			return;
+		}
 		state = LocalState.None;
 		LssProc.BlinkSprite(MainWindow,this,"bt_close_on",false,()=>{
-			state = LocalState.Opened;
+			state = LocalState.None;
 			processForCancel(()=>{
 				
 				AudioMaster.ThisInstance.PlayWav(AudioMaster.SEId.SE02);
@@ -70,7 +73,7 @@ public class PushMenuRootComponent : LocalMono {
 			state = LocalState.None;
 
 			LssProc.BlinkSprite(MainWindow, this, "bt_ok", false,()=>{
-				state = LocalState.Opened;
+				state = LocalState.None;
 				processForOK(()=>{
 						OnOKButton();
 				});
