@@ -68,6 +68,9 @@ public class Window01Component : LocalMono {
     }
 
     public void BackKeyProcess() {
+        if (state != LocalState.Opened) {
+            return;
+        }
         closeProcess();
     }
 

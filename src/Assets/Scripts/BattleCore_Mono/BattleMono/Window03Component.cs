@@ -48,6 +48,9 @@ public class Window03Component : LocalMono {
 
 
 	public void BackKeyProcess () {
+		if (state != LocalState.Opened) {
+			return;
+		}
 		closeProcess ();
 	}
 

@@ -76,6 +76,9 @@ public class Window06Component : LocalMono {
 	}
 
 	public void BackKeyProcess () {
+		if (state != LocalState.Opened) {
+			return;
+		}
 		closeProcess ();
 	}
 
@@ -83,7 +86,7 @@ public class Window06Component : LocalMono {
 		AudioMaster.ThisInstance.PlayWav (AudioMaster.SEId.SE01);
 		state = LocalState.None;
 		LssProc.BlinkSprite (MainSprite, this, "bt_close_on", false, () => {
-			state = LocalState.Opened;
+			state = LocalState.None;
 			closeWindow ();
 			OnWindowCloseClicked ();
 		});
