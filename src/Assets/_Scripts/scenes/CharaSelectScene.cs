@@ -44,7 +44,7 @@ public class CharaSelectScene : HSDLocalScene
 			DetailRoot.SetInfo(pinfo);
 
 			var eq_info = doc.GetEquipItemAssetBundlePathesById(charaEnt);
-			var grades = doc.GetEquipItemIconEntries().Map(eee => eee.ItemIconGrade);
+			var grades = doc.GetItemIconGrades(charaEnt);
 
 			var ch = CharaImages.GetCharaStandingImageAssetBundlePath(i+1);
 			var f = new string[] { eq_info[0], eq_info[1], eq_info[2], ch };
