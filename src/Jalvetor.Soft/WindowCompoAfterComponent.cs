@@ -105,7 +105,7 @@ public class WindowCompoAfterComponent : LocalMono
             var ae = ActiveAttrs.GetActiveAttrEntryByAttr(Attr1);
             var exValue = Begin1;
 
-            BeforeValue1 = (int)ae.TableValues[(int)Mathf.Floor(exValue) - 1];
+            BeforeValue1 = exValue < 1 ? 0 : (int)ae.TableValues[(int)Mathf.Floor(exValue) - 1];
 
             int[] spliedValue = SystemExt.SplitToDigit(BeforeValue1, 3);
             int bw = 1024;
@@ -242,8 +242,8 @@ public class WindowCompoAfterComponent : LocalMono
         MainWindowSprite.SetPictAreaTemporaryForDigit("skl_lv_10", 1024, 440, 16, splittedLv[0]);
         MainWindowSprite.SetPictAreaTemporaryForDigit("skl_lv_1", 1024, 440, 16, splittedLv[1]);
 
-        var splittedValue = SystemExt.SplitToDigit((int)ae.TableValues[(int)Mathf.Floor(exValue) - 1], 3);
-        var splittedValueIncr = SystemExt.SplitToDigit(((int)ae.TableValues[(int)Mathf.Floor(exValue) - 1]) - BeforeValue1, 3);
+        var splittedValue = SystemExt.SplitToDigit(exValue < 1 ? 0 : (int)ae.TableValues[(int)Mathf.Floor(exValue) - 1], 3);
+        var splittedValueIncr = SystemExt.SplitToDigit((exValue < 1 ? 0 : (int)ae.TableValues[(int)Mathf.Floor(exValue) - 1]) - BeforeValue1, 3);
 
         // 左下段（スキルの値）
         int bw = 1024;
