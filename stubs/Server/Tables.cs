@@ -215,14 +215,14 @@ namespace HsdServer
             }
             if (req.Count == 0) return 0;
             long cur = totalExp;
-            for (int i = 1; i < req.Count; i++)
+            for (int i = 1; i <= req.Count; i++)
             {
                 long need;
                 if (!req.TryGetValue(i, out need)) break;
                 if (cur < need) return i;
                 cur -= need;
             }
-            return 1;
+            return req.Count;
         }
     }
 }
