@@ -36,13 +36,14 @@ public abstract class EngineRun : IDisposable
         "UserNameEntryScene +30 tap Window01/WindowSprite#bt_ok",
     };
 
-    /// The program started again with the same save (a new process: the session store empty), run until the condition holds.
+    /// The program started again with the same save (a new process: the session store empty), run until the condition holds;
+    /// at 1000 frames a second, as the title's Loading shows its notice for five seconds of real time.
     protected static void StartAgain(Func<bool> until)
     {
         Frames.Reset();
         ClearSessionStore();
         Player.RegisterScenes();
-        Player.Run(new Player.Step[0], 200000, 0, "InitialScene", until);
+        Player.Run(new Player.Step[0], 200000, 1000, "InitialScene", until);
     }
 
     protected static Player.Step[] Steps(params string[] lines) { return Array.ConvertAll(lines, Player.ParseStep); }
