@@ -306,7 +306,7 @@ public class ResultTests : EngineRun
         CharactorMaster.InitInstance(Table("char_tables.txt"));            // level 1 needs 50, level 2 100 more
         CharaPersonalMaster.InitInstance(Table("char_master.txt"));
         AwakeSkillMaster.InitInstance(Table("awake_skill_master.txt"));
-        foreach (var (level, exp, gained, after) in new[] { (1, 0, 49, 1), (1, 0, 50, 2), (1, 20, 130, 3), (5, 0, 10, 5), (40, 400000, 5000, 40) })
+        foreach (var (level, exp, gained, after) in new[] { (1, 0, 49, 1), (1, 0, 50, 2), (1, 20, 130, 3), (5, 0, 10, 5), (38, 37050, 1950, 40), (40, 400000, 5000, 40) })
         {
             var doc = new HSDLocalDocuments();
             doc.ReadCharInfo(JsonMapper.ToObject("{\"obj_id\":\"ch_1\",\"chara_id\":1,\"level\":" + level + ",\"total_exp\":" + exp + "}"));
