@@ -281,7 +281,11 @@ public class TownTests : EngineRun
             Tap("MenuWindowRoot/ThisMainWindowSprite#text_bt01");                 // キャラステータス
             Until(() => Scene() == "CharaSentaku" && State(Root<CharaSelectScene>()) == "ScrollPlaying");
             var scene = Root<CharaSelectScene>();
-            Assert.Equal(2, scene.CharSel.GetComponentsInChildren<CharaListSelectorCell>().Length);
+            var cells = scene.CharSel.GetComponentsInChildren<CharaListSelectorCell>();
+            Assert.Equal(2, cells.Length);
+            var weapon = cells.Single(c => c.ElementIndex == 1).StatusCellBase.GetPart("weapon");   // ラカノフ's cell: her lance, not the current character's sword
+            Until(() => weapon.Texture != null);
+            Assert.Equal("item_lance001", weapon.Texture.name);
             Tap("CharSel/ScrollRoot/Source(Clone)[1]");
             Until(() => State(scene) == "DisplayDetail");
             Assert.Equal(CharaPersonalMaster.GetEntryById(2).CharaName, scene.DetailRoot.CharaName.text);
