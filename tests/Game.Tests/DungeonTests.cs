@@ -82,6 +82,9 @@ public class DungeonTests : EngineRun
         {
             NewUserAtTitle();
             Act("tap Field");                                                       // the opening, then the tutorial floor
+            Play(() => Scene() == "Op" && Get(Root<OpSceneScript>(), "state").ToString() == "WaitForInputText2Sec");
+            var op = Root<OpSceneScript>();                                         // after a text, two seconds before the next
+            Assert.True(Player.Run(Steps(), 1000, 0, null, () => Get(op, "state").ToString() != "WaitForInputText2Sec") > 2 * 60);
             Play(() => StageState() == "PlayingWindow04");
             Assert.Equal(9990, Doc().CurrentTryingFloorId);
 
