@@ -73,7 +73,7 @@ public class AudioGroup{
 		loopObj = new GameObject("LoopSound");
 		loopObj.transform.SetParent (HSDLocalScene.PersistentSingleton.SERoot.transform, false);
 		loopObj.AddComponent<AudioSource> ();
-		((AudioSource)loopObj.GetComponent<AudioSource>()).playOnAwake = false;
+		loopObj.GetComponent<AudioSource>().playOnAwake = false;
 
 		return loopObj.GetComponent<AudioSource> ();
 	}
