@@ -29,10 +29,8 @@ public class OthersMenuScene : HSDLocalScene {
 	private const int RulesReadings = 6;
 	private const int MahousekiSetting = 7;
 
-	#region ISSUE#151
 	 //btn-07
 	private bool isLatestInfo = false;
-	#endregion
 
 	enum LocalState {
 		None,
@@ -57,10 +55,8 @@ public class OthersMenuScene : HSDLocalScene {
 		base.OnAwake();
 		BCGoogleAds.ShowBanner();
 
-		#region ISSUE#151
         //btn-07
         isLatestInfo = false;
-		#endregion
 
 		HikitsugiCautionWindow.gameObject.SetActive(false);
 		HikitsugiWindow.gameObject.SetActive(false);
@@ -264,7 +260,6 @@ public class OthersMenuScene : HSDLocalScene {
 				LssProc.BlinkSprite(MenuWindowRoot.ThisMainWindowSprite, this, "bt07", false, delegate() {
 					state = LocalState.None;
 
-					#region ISSUE#151
 	                //btn-07
 	                if (isLatestInfo == false) {
 
@@ -292,7 +287,6 @@ public class OthersMenuScene : HSDLocalScene {
 					} else {
                         CallStoneInfo();
                     }
-					#endregion
 				});
 				
 				break;
