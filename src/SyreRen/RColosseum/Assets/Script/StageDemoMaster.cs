@@ -1069,8 +1069,7 @@ public class StageDemoMaster : HSDLocalScene, FrameAction
             MainCamera.SetCameraRelative();
         }
 
-        var ssss = state.Peek();
-        switch (ssss)
+        switch (state.Peek())
         {
             case LocalState.FadeIn:
                 break;
