@@ -168,7 +168,7 @@ public class LocalTasks
 	public LocalTasks AddTask<IOType, TaskType>()
 		where TaskType : TaskClass<IOType>, new()
 	{
-		tasks.Add(new LocalTaskCore<IOType, IOType>(dgg<IOType, TaskType>));
+		tasks.Add(new LocalTaskCore<IOType, IOType>(processNewTask<IOType, TaskType>));
 		return this;
 	}
 	public IEnumerator proc()
@@ -189,7 +189,7 @@ public class LocalTasks
 		}
 		yield break;
 	}
-	static IEnumerator dgg<IOType, TaskType>(IOType i, Action<IOType> o)
+	static IEnumerator processNewTask<IOType, TaskType>(IOType i, Action<IOType> o)
 		where TaskType : TaskClass<IOType>, new()
 	{
 		TaskType task = new TaskType();
