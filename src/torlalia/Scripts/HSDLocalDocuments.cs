@@ -1261,7 +1261,6 @@ public class HSDLocalDocuments
 		r.CharIdForMaster = cid;
 		r.beforeAwakeLevel = new Dictionary<int, int>(workCurrentAwakeLevel);
 
-
 		r.BeforeCoin = goldBeforeStore;
 		r.AfterCoin = Gold;
 		r.BeforeCryS = crystal(crystalsBeforeStore, 0);
