@@ -110,7 +110,7 @@ public class ShopsTests : EngineRun
         {
             ToTitle();
             RunShop("ShopMain", 900, () => Scene() == "GlobalError",
-                "ShopMain +30 tap ButtonMenu#bt_text_04",
+                "ShopMain +120 tap ButtonMenu#bt_text_04",                    // the menu takes taps once the server has the currency code
                 "ShopMoney +40 tap ConfirmAgeWindow/MainSprite#bt_20",
                 "ShopMoney +40 tap ItemListAndWindow/Root/ScrollRoot/Source(Clone)/MainSprite",
                 "ShopMoney +40 tap ItemListAndWindow/DetailWindow/MainSprite#bt_buy");
