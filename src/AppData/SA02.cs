@@ -70,6 +70,8 @@ public class SA02 : SAProcessBase
 						es.SetSpecialAttackedFlags ();
 						es.SetDamagedBlowRatio (1.5f * pushRatio);
 
+						es.DecreaseHPWithBlowPower ((int)ws.ResultDamageToEnemy);
+
 						theStage.CreateSmallHitEffect (es.gameObject);
 						theChara.PManager.PlayHitEffect (es.gameObject.transform.position);
 
