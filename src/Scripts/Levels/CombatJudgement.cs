@@ -946,13 +946,13 @@ public static class CombatJudgement
     {
         if (es == null) return;
         if (es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Human))
-            work.KillerDamagePercentBonus[0] += p.ParameterF1;
+            work.KillerDamagePercentBonus[1] += p.ParameterF1;
     }
     private static void ProcessWeaponAbility85To89(HSDItemPassiveSkill p, MovingChara ch, EnemyScript es, CombatWorkspace work)
     {
         if (es == null) return;
         if (es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Dragon))
-            work.KillerDamagePercentBonus[1] += p.ParameterF1;
+            work.KillerDamagePercentBonus[0] += p.ParameterF1;
     }
     private static void ProcessWeaponAbility90To94(HSDItemPassiveSkill p, MovingChara ch, EnemyScript es, CombatWorkspace work)
     {
@@ -1099,13 +1099,13 @@ public static class CombatJudgement
     {
         if (es == null) return;
         if (es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Human))
-            cws.KillerDamagePercentBonus[0] += p.ParameterF1;
+            cws.KillerDamagePercentBonus[1] += p.ParameterF1;
     }
     private static void ProcessAccessoryAbility60To64(HSDItemPassiveSkill p, MovingChara ch, EnemyScript es, CombatWorkspace cws)
     {
         if (es == null) return;
         if (es.RefData.GetMasterData().CheckRaceFlag(EnemyScript.Race.Dragon))
-            cws.KillerDamagePercentBonus[1] += p.ParameterF1;
+            cws.KillerDamagePercentBonus[0] += p.ParameterF1;
     }
     private static void ProcessAccessoryAbility65To69(HSDItemPassiveSkill p, MovingChara ch, EnemyScript es, CombatWorkspace cws)
     {
