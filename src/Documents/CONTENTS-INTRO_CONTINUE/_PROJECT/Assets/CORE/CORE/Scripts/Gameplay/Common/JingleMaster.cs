@@ -64,7 +64,7 @@ public class JingleMaster
 		BGMSourceDiversion.Stop();
 		JingleSource.Play();
 		
-		while(true){
+		while(BGMSourceDiversion.isPlaying == false){
 			setOtherSoundsVolume(false);
 			observeOtherSoundsVolume();
 			
