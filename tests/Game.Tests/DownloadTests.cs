@@ -139,6 +139,13 @@ public class DownloadTests : EngineRun
             Until(() => cacheFailed);                        // asked for anyway: the server's 404
             Assert.Single(Regex.Matches(server.Log, @"no_such_master\.txt\.mobile\?nocache=\S* -> 404"));
             Assert.False(LocalCaching.CheckAvairable(url));
+
+            // a window's bundle missing: its error is told, and the requests still end (the window shows without it)
+            typeof(HSDLocalScene).GetField("masterListManager", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, MasterList(host));
+            bool shown = false, told = false;
+            new GameObject("Title").AddComponent<TablesScene>().RequestAssetBundles(new[] { url.OriginalRelPath }, () => shown = true, () => told = true);
+            Until(() => shown);
+            Assert.True(told);
         }
     }
 }

@@ -492,6 +492,10 @@ public class HSDLocalScene : LocalScene {
                 {
                     downloads--;
                     ole();
+                    if (downloads <= 0)
+                    {
+                        ols();
+                    }
                 };
 
                 RequestAssetBundle(r, olsb, oleb);
