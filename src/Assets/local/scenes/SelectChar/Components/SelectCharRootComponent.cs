@@ -163,12 +163,12 @@ public class SelectCharRootComponent : LocalMono {
 	public void ResetLoadedIcons()
 	{
 		EffectLayer.SetAttrInfoForStatus(doc.GetEquipItemAttrs());
-		SSStatusBase02.SetNewTexture("weapon", scene.LoadDownloadedAssetAsTexture(initialEntries[0].ItemIconAssetBundlePath));
-		SSStatusBase02.SetNewTexture("shield", scene.LoadDownloadedAssetAsTexture(initialEntries[1].ItemIconAssetBundlePath));
-		SSStatusBase02.SetNewTexture("accessory", scene.LoadDownloadedAssetAsTexture(initialEntries[2].ItemIconAssetBundlePath));
-		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base01", initialEntries[0].ItemIconGrade);
-		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base02", initialEntries[1].ItemIconGrade);
-		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base03", initialEntries[2].ItemIconGrade);
+		SSStatusBase02.SetNewTexture("weapon", scene.LoadDownloadedAssetAsTexture(initialEntries[0] == null ? null : initialEntries[0].ItemIconAssetBundlePath));
+		SSStatusBase02.SetNewTexture("shield", scene.LoadDownloadedAssetAsTexture(initialEntries[1] == null ? null : initialEntries[1].ItemIconAssetBundlePath));
+		SSStatusBase02.SetNewTexture("accessory", scene.LoadDownloadedAssetAsTexture(initialEntries[2] == null ? null : initialEntries[2].ItemIconAssetBundlePath));
+		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base01", initialEntries[0] == null ? -1 : initialEntries[0].ItemIconGrade);
+		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base02", initialEntries[1] == null ? -1 : initialEntries[1].ItemIconGrade);
+		ItemIconBaseManipulator.SetItemIconBase(SSStatusBase02, MaterialForItemIconBase, "icon_base03", initialEntries[2] == null ? -1 : initialEntries[2].ItemIconGrade);
 		StatusFieldComponent.SetFaceTexturePart(SSStatusBase02, scene.LoadDownloadedAssetAsTexture(CharaImages.GetCharaFaceIconAssetBundlePath(doc.CurrentCharId)));
 		StatusFieldComponent.SetLevelPart(SSStatusBase02, doc.CurrentLevel);
 		SSStatusBase02.UpdateAlways();
@@ -350,7 +350,7 @@ public class SelectCharRootComponent : LocalMono {
 			{
 				AudioMaster.ThisInstance.PlayWav(AudioMaster.SEId.SE04);
 				LssProc.SetGameObjectActive(SSWindowBoostItem, true);
-				OnBoostIconClicked(1);
+				OnBoostIconClicked(2);
 				print("icon_boost_coin");
 			});
 			return true;
@@ -360,7 +360,7 @@ public class SelectCharRootComponent : LocalMono {
 			{
 				AudioMaster.ThisInstance.PlayWav(AudioMaster.SEId.SE04);
 				LssProc.SetGameObjectActive(SSWindowBoostItem, true);
-				OnBoostIconClicked(2);
+				OnBoostIconClicked(3);
 				print("icon_boost_crystal");
 			});
 			return true;
@@ -370,7 +370,7 @@ public class SelectCharRootComponent : LocalMono {
 			{
 				AudioMaster.ThisInstance.PlayWav(AudioMaster.SEId.SE04);
 				LssProc.SetGameObjectActive(SSWindowBoostItem, true);
-				OnBoostIconClicked(3);
+				OnBoostIconClicked(1);
 				print("icon_boost_xp");
 			});
 			return true;
