@@ -406,6 +406,8 @@ public class DataTests : EngineRun
             ""info"": {""ri"": [4]}
         }");
         Assert.Equal(new[] { 4 }, answer["info"]["ri"].GetIntArray());
+        var stock = answer.GetUpdateModels()[0].AsDictionary();            // its strings as strings, the rest as read
+        Assert.Equal(("s1", 280), ((string)stock["obj_id"], ((JsonData)stock["mahouseki"]).GetInt()));
         var equip = doc.ReadEquipInfo(Assert.Single(answer.GetCreateModels()));
         doc.ReadUserStockInfo(answer.GetUpdateModels().GetBCUserStockEntry());
         answer.GetUpdateModels().GetBCUserCharEntries().ForEach(e => doc.ReadCharInfo(e));

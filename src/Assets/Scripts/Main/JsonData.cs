@@ -204,7 +204,8 @@ public static class JsonDataExt
 
 		foreach (var key in (data as IDictionary).Keys) {
 			var strKey = key.ToString ();
-			dic [strKey] = ((IJsonWrapper)data [strKey]).GetString ();
+			var value = data [strKey];
+			dic [strKey] = (value != null && value.IsString) ? ((IJsonWrapper)value).GetString () : (object)value;
 		}
 
 		return dic;
