@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using LitJson;
 //------------------------------------------------------------------------------
 
-public class EqupMenuTextButton : LocalMono
+public class EquipMenuTextButton : LocalMono
 {
 	public EquipMenuScene EventSendTo;
 
