@@ -40,12 +40,12 @@ public class DungeonTests : EngineRun
     public DungeonTests() { BGMComponent.currentClip = null; }
 
     // A new user (terms and name, at a device's pace while the account is made) at the title, the tables and the
-    // user's objects loaded.
+    // user's objects loaded (at 1000 frames a second: the Loading shows its notice for five seconds of real time).
     static void NewUserAtTitle()
     {
         Player.RegisterScenes();
         Player.Run(Steps(TermsAndName), 3000, 60, "InitialScene", () => Scene() == "Loading");
-        Player.Run(Steps(), 300000, 0, null, TitleReady);
+        Player.Run(Steps(), 300000, 1000, null, TitleReady);
         Assert.True(TitleReady(), "stopped in " + Scene());
     }
 
@@ -134,7 +134,9 @@ public class DungeonTests : EngineRun
             NewUserAtTitle();
             Enter(1);
             var floors = new List<int>();
-            Play(() => { if (Stage() != null && !floors.Contains(Doc().CurrentTryingFloorId)) floors.Add(Doc().CurrentTryingFloorId); return Scene() == "DungeonResultScene"; },
+            var jingles = JingleMaster.GetInstance();                                // the clear's first jingle, of 10 ms here
+            var shortJingle = (AudioClip)Activator.CreateInstance(typeof(AudioClip), Any, null, new object[] { "jingle01", 0.01f }, null);
+            Play(() => { if (Stage() != null) jingles.jingle01 = shortJingle; if (Stage() != null && !floors.Contains(Doc().CurrentTryingFloorId)) floors.Add(Doc().CurrentTryingFloorId); return Scene() == "DungeonResultScene"; },
                 "DungeonMain +30 tap EventSkitObject/BaloonIcon",                 // skit801 at the way on
                 "DungeonMain +30 tap UIButtonForOpenRouteWindow#bt_next",
                 "DungeonMain +30 tap WindowRoute/MainWindow#text_bt");            // on to floor 2
@@ -142,6 +144,34 @@ public class DungeonTests : EngineRun
             Assert.True(Data().SessionTotalDamage > 0);                            // the slimes hit back
             Assert.True(Doc().IsStageCleared(1));
             Assert.Contains("rule D002: [", server.Log);
+            Assert.True(jingles.BGMSourceDiversion.isPlaying);                     // the second plays on as the BGM: its routine is over
+            Assert.True((bool)Get(Get(jingles, "jingleCoroutine"), "done"));
+        }
+    }
+
+    [Fact]
+    public void SecondCharactersSecondSpecialAttackHurtsTheEnemyItHits()
+    {
+        var start = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Server/start.json")));
+        start["charas"][1]["level"] = 5;                                        // character 2's 疾風突き (SA02) opens at level 5
+        Directory.CreateDirectory(SaveDir);
+        File.WriteAllText(Path.Combine(SaveDir, "start.json"), start.ToJsonString());
+        using (new ServerRun("--start", Path.Combine(SaveDir, "start.json")))
+        {
+            NewUserAtTitle();
+            Doc().SetCurrentCharId(2);
+            Enter(1);
+            // the hold charges both special attacks; a slime in reach, the second's button takes the focus (as the stage
+            // gives it to a finger over the button: the stand-in's buttons have no touch area) and the finger lets go
+            Play(() => StageState() == "Playing");
+            Act("press GameMainTouchField");
+            Play(() => (bool)Get(Stage().MainChara, "completeAllFinishBlow") && EnemyWithin(200));
+            Assert.IsType<SA02>(Stage().MainChara.SAMotions[1].SAProcess);
+            var enemies = Enemies();
+            Act("release");
+            Stage().MainChara.UIFeedbackUIFocus(1);
+            Play(() => enemies.Any(e => e.HitBySpecialAttack));
+            Assert.Contains(enemies, e => e.HitBySpecialAttack && e.EnemyCurrentHP < e.MaxHP);
         }
     }
 
@@ -311,6 +341,13 @@ public class DungeonTests : EngineRun
 
         // an enemy's guard of 50% halves what lands
         Assert.Equal(plain * 0.5f, f.Blow(() => CombatJudgement.ProcessNormalAttack(f.Doc, f.Chara, f.Enemy(3), f.Stage)).Item1, 3);
+
+        // the sword's human killer (skill 80) of 10% on the forest's boss, of that race (魔): +10%, shown as a killer hit
+        var onBoss = f.Blow(() => CombatJudgement.ProcessNormalAttack(f.Doc, f.Chara, f.Enemy(6), f.Stage)).Item1;
+        f.Doc.ReadEquipInfo(JsonMapper.ToObject(@"{""obj_id"": ""10100_1700000000_3"", ""bc_user_equip"": 10100, ""pasvs"": [[80, [10]]]}"));
+        var killer = f.Blow(() => CombatJudgement.ProcessNormalAttack(f.Doc, f.Chara, f.Enemy(6), f.Stage));
+        Assert.Equal(onBoss * 1.1f, killer.Item1, 3);
+        Assert.Equal(10, killer.Item3.WeakEffectPercent);
     }
 
     [Fact]
