@@ -136,7 +136,7 @@ public class DungeonTests : EngineRun
             var floors = new List<int>();
             var jingles = JingleMaster.GetInstance();                                // the clear's first jingle, of 10 ms here
             var shortJingle = (AudioClip)Activator.CreateInstance(typeof(AudioClip), Any, null, new object[] { "jingle01", 0.01f }, null);
-            Play(() => { if (Stage() != null) jingles.jingle01 = shortJingle; if (Stage() != null && !floors.Contains(Doc().CurrentTryingFloorId)) floors.Add(Doc().CurrentTryingFloorId); return Scene() == "DungeonResultScene"; },
+            Play(() => { if (Stage() != null) { jingles.jingle01 = shortJingle; if (!floors.Contains(Doc().CurrentTryingFloorId)) floors.Add(Doc().CurrentTryingFloorId); } return Scene() == "DungeonResultScene"; },
                 "DungeonMain +30 tap EventSkitObject/BaloonIcon",                 // skit801 at the way on
                 "DungeonMain +30 tap UIButtonForOpenRouteWindow#bt_next",
                 "DungeonMain +30 tap WindowRoute/MainWindow#text_bt");            // on to floor 2
@@ -152,11 +152,8 @@ public class DungeonTests : EngineRun
     [Fact]
     public void SecondCharactersSecondSpecialAttackHurtsTheEnemyItHits()
     {
-        var start = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Server/start.json")));
-        start["charas"][1]["level"] = 5;                                        // character 2's 疾風突き (SA02) opens at level 5
-        Directory.CreateDirectory(SaveDir);
-        File.WriteAllText(Path.Combine(SaveDir, "start.json"), start.ToJsonString());
-        using (new ServerRun("--start", Path.Combine(SaveDir, "start.json")))
+        // character 2's 疾風突き (SA02) opens at level 5
+        using (new ServerRun("--start", EditedStart(start => start["charas"][1]["level"] = 5)))
         {
             NewUserAtTitle();
             Doc().SetCurrentCharId(2);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -18,6 +19,18 @@ public abstract class EngineRun : IDisposable
         Application.persistentDataPath = SaveDir;
         Application.logToConsole = false;
         ClearSessionStore();
+    }
+
+    /// A start file for the server stand-in (its --start): stubs/Server/start.json, or the file `from`, changed by `edit`,
+    /// written to the save folder.
+    protected string EditedStart(Action<JsonNode> edit, string from = null)
+    {
+        var start = JsonNode.Parse(File.ReadAllText(from ?? Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Server/start.json")));
+        edit(start);
+        Directory.CreateDirectory(SaveDir);
+        var file = Path.Combine(SaveDir, "start.json");
+        File.WriteAllText(file, start.ToJsonString());
+        return file;
     }
 
     /// The game's session store (a static of HSDLocalScene, kept for a run of the program) emptied, as in a new process.

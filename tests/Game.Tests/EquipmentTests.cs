@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.Json.Nodes;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -220,12 +219,11 @@ public class EquipmentTests : EngineRun
     [Fact]
     public void ATacticPastItsTimeFinishesFree()
     {
-        var start = JsonNode.Parse(File.ReadAllText(StartFile));
-        start["stock"]["tactics_develop_finish"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
-        start["stock"]["in_develop_tactics_name"] = "bt_red_00_010";
-        Directory.CreateDirectory(SaveDir);
-        var file = Path.Combine(SaveDir, "start.json");
-        File.WriteAllText(file, start.ToJsonString());
+        var file = EditedStart(start =>
+        {
+            start["stock"]["tactics_develop_finish"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
+            start["stock"]["in_develop_tactics_name"] = "bt_red_00_010";
+        }, StartFile);
         using (var server = new ServerRun("--start", file))
         {
             Town();

@@ -22,14 +22,11 @@ public class SelectTests : EngineRun
     ServerRun Server(params string[] flags) { return Server(100, flags); }
     ServerRun Server(int hpPercent, params string[] flags)
     {
-        var root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../../.."));
-        var start = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs/Server/start.json")));
-        foreach (var f in flags) ((JsonArray)start["user"]["flags"]).Add(f);
-        start["charas"][0]["hp_percent"] = hpPercent;
-        Directory.CreateDirectory(SaveDir);
-        var file = Path.Combine(SaveDir, "start.json");
-        File.WriteAllText(file, start.ToJsonString());
-        return new ServerRun("--start", file);
+        return new ServerRun("--start", EditedStart(start =>
+        {
+            foreach (var f in flags) ((JsonArray)start["user"]["flags"]).Add(f);
+            start["charas"][0]["hp_percent"] = hpPercent;
+        }));
     }
 
     /// A new user made by the boot flow up to the title, then the dungeon select run with these steps.

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -27,13 +26,7 @@ public class ShopsTests : EngineRun
     // the server's starting objects (stubs/Server/start.json) with another amount of mana stones
     string StartWithStones(int stones)
     {
-        var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
-        var start = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs/Server/start.json")));
-        start["stock"]["mahouseki"] = stones;
-        Directory.CreateDirectory(SaveDir);
-        var path = Path.Combine(SaveDir, "start.json");
-        File.WriteAllText(path, start.ToJsonString());
-        return path;
+        return EditedStart(start => start["stock"]["mahouseki"] = stones);
     }
 
     // the character detail of the list's first cell (メリル, 500 stones), through her words, to the join dialog
